@@ -1,0 +1,54 @@
+using Microsoft.Win32;
+
+namespace IBM.SysMgmt.Common.Log
+{
+    /// <summary>
+    /// Holds one static key handle shared by all calls; the Set/Open call chosen last decides which
+    /// key later reads and writes use.
+    /// </summary>
+    public class RegistryEdit
+    {
+        private static RegistryKey reg_key;
+        public static RegistryKey SetTargetPath(string path)
+        {
+            string subkey_path = path;
+            // Creates the key under HKLM, or opens it for writing if it already exists.
+            reg_key = Registry.LocalMachine.CreateSubKey(subkey_path);
+            return reg_key;
+        }
+        public static RegistryKey OpenTargetPath(string path)
+        {
+            string subkey_path = path;
+            // Returns null when the key does not exist; callers test for that to decide whether to
+            // create it.
+            reg_key = Registry.LocalMachine.OpenSubKey(subkey_path, true);
+            return reg_key;
+        }
+
+        public static string SetKeyValue(string key, string value)
+        {
+            string key_path = key;
+            string key_value = value;
+            if (reg_key != null)
+            {
+                reg_key.SetValue(key_path, key_value);
+                // Reads the value back, so the caller sees what was stored.
+                return (string)(reg_key.GetValue(key_path));
+            }
+            return null;
+        }
+
+        public static string GetValue(string key)
+        {
+            if (reg_key != null)
+                return (string)reg_key.GetValue(key);
+            return null;
+        }
+
+        public static void CloseTargetPath()
+        {
+            if (null != reg_key)
+                reg_key.Close();
+        }
+    }
+}
