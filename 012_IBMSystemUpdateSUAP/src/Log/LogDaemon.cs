@@ -41,9 +41,9 @@ namespace IBM.SystemUpdate.SUAP.Log
                     Queue log_queue = log_buffer.Pop((string)log_name, LogGlobalConfig.log_unit_count);
                     if (log_queue.Count == 0)
                     {
-                        //check whether main thread have died and all the logevents are logged to the file, if true, 
+                        //main_exit is set just before Main returns: once all the logevents are logged to the file,
                         //terminate the daemon thread
-                        if (LogGlobalConfig.main_exit && !LogManager.ThreadsAlive())
+                        if (LogGlobalConfig.main_exit)
                             break;
                         //if buffer is blank, sleep a while
                         Thread.Sleep(LogGlobalConfig.log_record_interval);

@@ -48,8 +48,8 @@ namespace IBM.SystemUpdate.SUAP.Log
         }
 
         /// <summary>
-        /// Loops until the main program sets main_exit and no other log threads are alive, and a
-        /// poll returns nothing. Events queued before exit are still written, because the loop only
+        /// Loops until the main program sets main_exit (just before Main returns) and a poll
+        /// returns nothing. Events queued before exit are still written, because the loop only
         /// leaves on an empty batch.
         /// </summary>
         public static void DaemonThread(object log_name)
@@ -70,7 +70,7 @@ namespace IBM.SystemUpdate.SUAP.Log
                     {
                         // Ends only when the main program has finished and the buffer is drained;
                         // otherwise it waits and polls again.
-                        if (LogGlobalConfig.main_exit && LogManager.ThreadsAlive() == false)
+                        if (LogGlobalConfig.main_exit)
                         {
                             break;
                         }

@@ -433,8 +433,8 @@ namespace IBM.SystemUpdate.SUAP.Log
 
 		/// <summary>
 		/// Drains up to log_unit_count events per pass and sleeps log_record_interval milliseconds
-		/// between passes; it stops only on an empty pass after main_exit is set and no registered
-		/// thread is alive, so events pushed before main_exit are written first.
+		/// between passes; it stops on an empty pass after main_exit is set (just before Main
+		/// returns), so events pushed before main_exit are written first.
 		/// </summary>
 		public static void DaemonThread( object log_name )
 		{
@@ -447,7 +447,7 @@ namespace IBM.SystemUpdate.SUAP.Log
 					
 					if( log_events.Count == 0 )
 					{
-						if( LogGlobalConfig.main_exit && !LogManager.ThreadsAlive() ) // stop
+						if( LogGlobalConfig.main_exit ) // stop
 						{
 							break;
 						}

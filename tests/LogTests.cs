@@ -1,0 +1,28 @@
+using System.IO;
+using System.Threading;
+using IBM.SysMgmt.Common.Log;
+using Xunit;
+
+namespace IBM.SysMgmt.Tests
+{
+    public class LogTests
+    {
+        [Fact]
+        public void LoggerWritesSmsLinesAtTheConfiguredLevel()
+        {
+            string file = Path.Combine(TestEnv.NewFolder("log"), "test.log");
+            LogGlobalConfig.InitLogModule(file);
+            ILog log = LogManager.GetLogObject("LogTests");
+            LogManager.SetLogLevel("IBM Systems Management Integrations", LogLevel.Info);
+            log.Debug("debug line filtered");
+            log.Warn("warning line kept");
+            for (int i = 0; i < 50 && !File.Exists(file); i++)
+                Thread.Sleep(100);
+            Thread.Sleep(300);
+            string text = File.ReadAllText(file);
+            Assert.Contains("<![LOG[Warn: warning line kept]LOG]!>", text);
+            Assert.Contains("component=\"LogTests\"", text);
+            Assert.DoesNotContain("debug line filtered", text);
+        }
+    }
+}

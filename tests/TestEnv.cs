@@ -1,0 +1,119 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+
+namespace IBM.SysMgmt.Tests
+{
+    /// <summary>
+    /// One environment for the whole test run, as an installer would leave it: a fresh Mono
+    /// registry folder and a folder that stands for the system drive. Programs run as separate
+    /// processes under mono with the same settings.
+    /// </summary>
+    static class TestEnv
+    {
+        public static readonly string Root;
+        public static readonly string RegistryPath;
+        public static readonly string SystemDrive;
+
+        static TestEnv()
+        {
+            Root = Path.Combine(Path.GetTempPath(), "ibmsu-tests-" + Process.GetCurrentProcess().Id);
+            RegistryPath = Path.Combine(Root, "registry");
+            SystemDrive = Path.Combine(Root, "drive");
+            Directory.CreateDirectory(RegistryPath);
+            Directory.CreateDirectory(SystemDrive);
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryPath);
+            Environment.SetEnvironmentVariable("SystemDrive", SystemDrive);
+        }
+
+        /// <summary>The folder the tests and the programs they start are built into.</summary>
+        public static string Bin
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
+        public static string Data(string name)
+        {
+            return Path.Combine(Bin, "data", name);
+        }
+
+        /// <summary>A new empty folder below the run's root.</summary>
+        public static string NewFolder(string name)
+        {
+            string path = Path.Combine(Root, name + "-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        /// <summary>
+        /// Reads a value another process wrote under HKLM from the Mono registry folder itself,
+        /// since this process keeps the keys it has opened in memory. Key names ignore case.
+        /// </summary>
+        public static string RegistryValue(string keyPath, string name)
+        {
+            string dir = Path.Combine(RegistryPath, "LocalMachine");
+            foreach (string part in keyPath.Split('\\'))
+            {
+                string next = null;
+                if (Directory.Exists(dir))
+                    foreach (string d in Directory.GetDirectories(dir))
+                        if (string.Equals(Path.GetFileName(d), part, StringComparison.OrdinalIgnoreCase))
+                            next = d;
+                if (next == null)
+                    return null;
+                dir = next;
+            }
+            string file = Path.Combine(dir, "values.xml");
+            if (!File.Exists(file))
+                return null;
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.Load(file);
+            System.Xml.XmlNode node = doc.SelectSingleNode("//value[@name='" + name + "']");
+            return node == null ? null : node.InnerText;
+        }
+
+        /// <summary>Writes HKLM values as an installer would, and closes the key so they reach the disk.</summary>
+        public static void SetRegistryValue(string keyPath, string name, string value)
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(keyPath))
+            {
+                key.SetValue(name, value);
+                key.Flush();
+            }
+        }
+
+        /// <summary>Runs a program of the build under mono and returns its exit code.</summary>
+        public static int Run(string exe, string args, string cwd, out string output, int timeoutMs = 120000)
+        {
+            // Mono splits the argument string as a POSIX shell does, where a backslash escapes.
+            ProcessStartInfo info = new ProcessStartInfo("mono", "--debug \"" + Path.Combine(Bin, exe) + "\" " + args.Replace("\\", "\\\\"));
+            info.WorkingDirectory = cwd;
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
+            info.EnvironmentVariables["MONO_REGISTRY_PATH"] = RegistryPath;
+            info.EnvironmentVariables["MONO_IOMAP"] = "all";
+            info.EnvironmentVariables["SystemDrive"] = SystemDrive;
+            StringBuilder text = new StringBuilder();
+            using (Process p = new Process())
+            {
+                p.StartInfo = info;
+                p.OutputDataReceived += (s, e) => { if (e.Data != null) lock (text) text.AppendLine(e.Data); };
+                p.ErrorDataReceived += (s, e) => { if (e.Data != null) lock (text) text.AppendLine(e.Data); };
+                p.Start();
+                p.BeginOutputReadLine();
+                p.BeginErrorReadLine();
+                if (!p.WaitForExit(timeoutMs))
+                {
+                    p.Kill();
+                    throw new TimeoutException(exe + " " + args + " did not end");
+                }
+                p.WaitForExit();
+                output = text.ToString();
+                return p.ExitCode;
+            }
+        }
+    }
+}
