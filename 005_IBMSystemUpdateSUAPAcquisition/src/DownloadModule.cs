@@ -187,11 +187,11 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 {
                     // The list's types decide which passes run. Any SEP entry rejects the whole
                     // request before anything starts.
-                    if (updateID.UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI)
+                    if (updateID.UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP)
                     {
                         uxspDownType = true;
                     }
-                    else if (updateID.UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.SEP)
+                    else if (UpdateManagement.IsSep(updateID.RemoteUpdateId))
                     {
                         msg = LanguageManager.GetMessage("Msg_00001");
                         logFile.Warn("GetRemoteUpdateByNameMachineList: " + msg);
@@ -374,7 +374,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                     logFile.Warn("The update name: " + SelectedUpdateList[i].Name + " is not found on website\r\n");
                                 }
                             }
-                            else if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI)
+                            else if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP)
                             {
                                 tmpUxspi.Add(i, i);
                             }
@@ -386,7 +386,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                         else
                         {
 
-                            if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI)
+                            if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP)
                             {
                                 for (j = 0; j < UpdatePackageList.Count; j++)
                                 {
@@ -595,7 +595,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                     // A missing entry is reported only when it belongs to the pass
                                     // being handled. Entries of the other type are left
                                     // unprocessed for their own pass.
-                                    if ((SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI && updateType == DownloadType.UXSP))
+                                    if ((SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP && updateType == DownloadType.UXSP))
                                     {
                                         if (updateType == DownloadType.UXSP)
                                         {
@@ -713,7 +713,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                 }
                                 if (!Flag) //Some IDs in UpdatePackageList maybe not found
                                 {
-                                    if ((SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI && updateType == DownloadType.UXSP))
+                                    if ((SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP && updateType == DownloadType.UXSP))
                                     {
                                         if (updateType == DownloadType.UXSP)
                                         {
@@ -940,7 +940,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                         }
                         else if (UpdateType == DownloadType.UXSP && updatePackage.UpdateType == DownloadType.UXSP)
                         {
-                            newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI;
+                            newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP;
                             SelectedUpdateList.Add(newpTmp);
                         }
                     }
@@ -1337,7 +1337,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 }
                 else if (downloadType == DownloadType.UXSP)
                 {
-                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI, out downFolder, out msg);
+                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP, out downFolder, out msg);
                     if (ret)
                     {
                         downFolder = downFolder + "\\SynTemp";
@@ -1353,7 +1353,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 }
                 else if (downloadType == DownloadType.UXSP)
                 {
-                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI, out downFolder, out msg);
+                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP, out downFolder, out msg);
                 }
             }
             if (!ret)

@@ -18,11 +18,11 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
         {
             //Instantiate all variables to default values
             this.name = "";
-            this.arch = UpdateArch.Unknown;
+            this.arch = UpdateArch.None;
             this.remoteId = "";
-            // With no arguments the package type falls back to LCU and the size to zero, so
+            // With no arguments the package type falls back to NONE and the size to zero, so
             // callers must set the real values.
-            this.packType = PackageType.LCU;
+            this.packType = PackageType.NONE;
             this.size = 0;
             // Overrides the field initializer Default, so a newly built package always starts as
             // NotStarted.

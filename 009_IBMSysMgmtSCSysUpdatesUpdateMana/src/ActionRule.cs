@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 using IBM.SysMgmt.Common.Log;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using IBM.SysMgmt.Common.License.EntitlementManager;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager

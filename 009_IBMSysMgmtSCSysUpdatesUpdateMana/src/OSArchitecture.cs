@@ -1,6 +1,5 @@
-using IBM.SysMgmt.Common.NLS;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 {
@@ -22,6 +21,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         x32bitPowerPC,
         x64bitPowerPC,
         S390x32,
-        S390x64
+        S390x64,
+        ALL_ARCHITECTURE,
+        X86_32 = x32bit,                //the name the publisher uses
+        EM64T = x64bit                  //the name the publisher uses
     }
 }

@@ -26,5 +26,13 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         Windows2008 = 109,
         Windows2012 = 112,
         Windows2012R2 = 113,
+        Windows95 = 114,
+        Windows98 = 115,
+        WindowsMe = 116,
+        Windows7 = 117,
+        Win2008R2X86_64 = 118,
+        ALL_OS = 119,                   //any operating system
+        WindowsNt = WindowsNT,          //the name the publisher uses
+        Win2k12 = Windows2012,          //the name the publisher uses
     }
 }

@@ -1,5 +1,4 @@
-using IBM.SysMgmt.Common.NLS;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 {

@@ -5225,35 +5225,4 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         #endregion
     }
 
-#region Updates Sort class
-
-    /// <summary>
-    /// This class is used to store the updates that have the same update name.
-    /// </summary>
-    struct SameNameUpdates
-    {
-        //update name
-        public string updateName;
-
-        //update process arch
-        public UpdateArch arch;
-
-        //multi local updates
-        public List<UpdateBase> localUpdateList;        
-        public bool localUpdateExisted;
-
-
-        //one remote update
-        public UpdateBase remoteUpdate;
-        public bool remoteUpdateExisted;
-
-        //multi WSUS updates, sorted by version, the biggest version first
-        public List<WsusUpdate> wsusUpdateList;
-        public bool wsusUpdateExisted;
-             
-
-    }
-
-#endregion
-
 }

@@ -64,15 +64,15 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                                     lvItem.SubItems.Add(mt);
                                     // A package type other than the three handled leaves the item
                                     // with no image key.
-                                    if (u.Packagetype==PackageType.INV)
+                                    if (u.Packagetype==PackageType.UXSP)
                                     {
                                         lvItem.ImageKey = "Package";
                                     }
-                                    else if (u.Packagetype == PackageType.UPDATE)
+                                    else if (u.Packagetype == PackageType.Individual)
                                     {
                                         lvItem.ImageKey = "File";
                                     }
-                                    else if (u.Packagetype == PackageType.BASIC)
+                                    else if (u.Packagetype == PackageType.SeqPackage)
                                     {
                                         lvItem.ImageKey = "Package";
                                     }

@@ -407,7 +407,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                             wsusInfo.WSUSTitle = wsus.Title;
 
                             // Every state other than NotExpired is shown as expired.
-                            if (wsus.IsExpired == Expired.NotExpired)
+                            if (wsus.IsExpired == Expired.NO)
                             {
                                 wsusInfo.WSUSState = UIConstants.WSUSNotExpired;
                             }
