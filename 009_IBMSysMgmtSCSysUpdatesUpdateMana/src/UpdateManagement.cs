@@ -5078,7 +5078,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             #region UXSP
 
             ///add uxsp to list
-            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.UXSP, out buildPath, out msg);
+            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.UXSP, out buildPath, out tmpMsg);
+            msg = msg + tmpMsg;
             if (!ret)
             {
                 return ret;
@@ -5094,13 +5095,13 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 {
                     if (updateTmp.Packagetype == PackageType.UXSP)
                     {
-                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out msg);
+                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
 
                         msg = msg + tmpMsg;
                     }
                     else if (true == UpdateManagement.IsSep(updateTmp.LocalID))
                     {
-                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out msg);
+                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
 
                         msg = msg + tmpMsg;
                     }
@@ -5110,7 +5111,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
             #region sequence
 
-            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.SeqPackage, out buildPath, out msg);
+            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.SeqPackage, out buildPath, out tmpMsg);
+            msg = msg + tmpMsg;
 
             if (!ret)
             {
@@ -5127,7 +5129,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     if (updateTmp.Packagetype == PackageType.SeqPackage)
                     {
 
-                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out msg);
+                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
 
                         msg = msg + tmpMsg;
                     }
