@@ -153,7 +153,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
                 }
             }
-            catch (XmlException ex)
+            catch (Exception ex)
             {
                 ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
                 log.Error("The " + xmlName + " is not integrity!", ex);
@@ -353,7 +353,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     }
                 }
             }
-            catch (XmlException ex)
+            catch (Exception ex)
             {
                 ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
                 log.Error("The " + xmlName + " is not integrity!", ex);
