@@ -63,7 +63,8 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                   + sysTime.wMonth.ToString("00") + "-"
                   + sysTime.wDay.ToString("00") + " "
                   + sysTime.wHour.ToString("00") + ":"
-                  + sysTime.wMinute.ToString("00") + "."
+                  + sysTime.wMinute.ToString("00") + ":"
+                  + sysTime.wSecond.ToString("00") + "."
                   + sysTime.wMilliseconds.ToString("000")
                   + "(UTC)";
       }

@@ -84,7 +84,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          sLoggerName = sLogFileLowered.Substring(0, nIndexSplitter + 1);// move 1 step pass the ':'
          foreach (LoggerCfg eachLogger in allLoggers)
          {
-            if (eachLogger.LoggerName.Equals(sLogFileNameIn, StringComparison.OrdinalIgnoreCase))
+            if (eachLogger.LoggerName.Equals(sLoggerName, StringComparison.OrdinalIgnoreCase))
             {
                sLogFileNameOut = sLogFileNameIn.Substring(nIndexSplitter + 1); // move 1 step pass the ':'
                return eachLogger;
@@ -168,13 +168,12 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
 
             m_currLoggerObj
                   = createLogger(m_currLoggerCfg.LoggerType,
-                                 sLogFileName);
+                                 sLogFileNameOut);
          }
          catch (Exception ex2)
          {
-            // m_currLoggerCfg is still null here if LocateLogger threw.
             LogInternalError("Failed to set up TraceLog '" + sLogFileName
-                                   + "' of '" + m_currLoggerCfg.LoggerType
+                                   + "' of '" + (null == m_currLoggerCfg ? null : m_currLoggerCfg.LoggerType)
                                    + "' - " + ex2.Message);
          }
       }
@@ -217,7 +216,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                disposeCurrLogger();
 
             if (null == m_currLoggerObj)
-               m_currLoggerObj = createLogger(newLoggerCfg.LoggerType, sLogFileName);
+               m_currLoggerObj = createLogger(newLoggerCfg.LoggerType, sLogFileNameOut);
             else
                m_currLoggerObj.LogFileName = sLogFileNameOut;
             // Assigned last, so a failure above leaves the previous config in place.
@@ -333,6 +332,11 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          return logMsg(nLogLevel, sMsg, 1 + nCallFramesBack);
       }
 
+      public string LogMsg(LOG_LEVEL_e nLogLevel, string sMsg)
+      {
+         return logMsg(nLogLevel, sMsg, 1);
+      }
+
       /// <summary>
       /// Returns the message passed in, not the logging result, so callers can reuse it, for
       /// example in a throw.
@@ -356,6 +360,11 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                 , 1 + nCallFramesBack );
 
          return sExceptionMsg;
+      }
+
+      public string LogException(LOG_LEVEL_e nLogLevel, string sExceptionMsg, Exception ex)
+      {
+         return LogException(nLogLevel, sExceptionMsg, ex, 1);
       }
 
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using IBM.SysMgmt.Common.Log;
 using IBM.Lib.xMgmtIntegrations.LicMgmt;
-using IBM.Lib.xMgmtIntegrations.LicMgmt.LicFileDefs;
+using static IBM.Lib.xMgmtIntegrations.LicMgmt.LicFileDefs;
 using IBM.SysMgmt.Common.License.Entitlement.View;
 using IBM.SysMgmt.Common.License.EntitlementManager.Language;
 

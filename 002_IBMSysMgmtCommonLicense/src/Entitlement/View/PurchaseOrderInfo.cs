@@ -80,7 +80,7 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             lbPurchaseURL.Text = Language.LanguageInit.GetLangInstance().GetMessage(
                 "PurchaseOrderInfo_lbPurchaseURL");
             // Commitment license 
-            if (license == LicenseEntitlement.LicenseType.CommitmentLicense)
+            if (license == LicenseEntitlement.LicenseType.OfficialLicense)
             {
                 // Both commitment outcomes show the success icon and the same re-activation text.
                 // Only the validation message differs: _2 when this is not the highest licence, _3
