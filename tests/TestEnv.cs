@@ -24,6 +24,11 @@ namespace IBM.SysMgmt.Tests
             SystemDrive = Path.Combine(Root, "drive");
             Directory.CreateDirectory(RegistryPath);
             Directory.CreateDirectory(SystemDrive);
+            // The code names the support folder as ibm_support and as IBM_Support, one folder on
+            // Windows: here one is a link to the other.
+            Directory.CreateDirectory(Path.Combine(SystemDrive, "ibm_support"));
+            if (Path.DirectorySeparatorChar == '/')
+                Process.Start(new ProcessStartInfo("ln", "-s ibm_support \"" + Path.Combine(SystemDrive, "IBM_Support") + "\"") { UseShellExecute = false }).WaitForExit();
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryPath);
             Environment.SetEnvironmentVariable("SystemDrive", SystemDrive);
         }

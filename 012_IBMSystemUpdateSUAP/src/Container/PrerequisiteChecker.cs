@@ -13,7 +13,11 @@ namespace IBM.SystemUpdate.SUAP.Container
             System.Diagnostics.Process[] p = System.Diagnostics.Process.GetProcesses();
             foreach (System.Diagnostics.Process pro in p)
             {
-                string pName = pro.ProcessName;
+                string pName;
+                // Under Mono the name is read only now, and a process that has exited meanwhile
+                // throws; it is no running instance either.
+                try { pName = pro.ProcessName; }
+                catch (InvalidOperationException) { continue; }
                 if (pName.StartsWith("uxspi"))
                 {
                     pro.WaitForExit();
