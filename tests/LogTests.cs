@@ -16,10 +16,13 @@ namespace IBM.SysMgmt.Tests
             LogManager.SetLogLevel("IBM Systems Management Integrations", LogLevel.Info);
             log.Debug("debug line filtered");
             log.Warn("warning line kept");
-            for (int i = 0; i < 50 && !File.Exists(file); i++)
+            string text = "";
+            for (int i = 0; i < 300 && !text.Contains("warning line kept"); i++)
+            {
                 Thread.Sleep(100);
-            Thread.Sleep(300);
-            string text = File.ReadAllText(file);
+                if (File.Exists(file))
+                    text = File.ReadAllText(file);
+            }
             Assert.Contains("<![LOG[Warn: warning line kept]LOG]!>", text);
             Assert.Contains("component=\"LogTests\"", text);
             Assert.DoesNotContain("debug line filtered", text);

@@ -4,6 +4,9 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
+// The parts keep process-wide state (log file, settings, registry), so test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IBM.SysMgmt.Tests
 {
     /// <summary>
