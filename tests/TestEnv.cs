@@ -26,6 +26,7 @@ namespace IBM.SysMgmt.Tests
             Directory.CreateDirectory(SystemDrive);
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryPath);
             Environment.SetEnvironmentVariable("SystemDrive", SystemDrive);
+            Environment.SetEnvironmentVariable("WSUS_STANDIN_DIR", Path.Combine(Root, "wsus"));
         }
 
         /// <summary>The folder the tests and the programs they start are built into.</summary>

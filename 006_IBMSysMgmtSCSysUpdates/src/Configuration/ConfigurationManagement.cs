@@ -6,6 +6,8 @@ using IBM.SysMgmt.Common.NLS;
 using System.IO;
 using IBM.SysMgmt.Common.Log;
 using System.Net;
+using System.Collections;
+using System.Xml;
 using Microsoft.Win32;
 
 namespace IBM.SysMgmt.SC.SysUpdates.Configuration
@@ -542,5 +544,242 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             System.Threading.Thread t1 = new System.Threading.Thread(new System.Threading.ThreadStart(RetrieveDeploymentLaunchSetting));
             t1.Start();
         }
+    }
+
+    /// <summary>
+    /// The settings the user interface pushes in (WSUS server, outbound connection, repository) and
+    /// the other parts read back, the install folder and the tool paths built on it, and the
+    /// UXSPi tool's descriptor that lists the supported machine types.
+    /// </summary>
+    public static class ConfigurationManagement
+    {
+        private const string IBM_SYSTEMUPDATE_CONFIGURATIONMANAGER = "IBM.SysMgmt.SC.SysUpdates.Configuration";
+        private static ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_CONFIGURATIONMANAGER);
+
+        // The UXSPi tool that ships with the program; UpdateUXSPiInfor records a newer one under
+        // HKLM\SOFTWARE\<ProductRegistryPath>.
+        private const string UXSPI_FILE = "ibm_utl_uxspi_1.00_winsrvr_32-64.exe";
+        private const string UXSPI_XML = "ibm_utl_uxspi_1.00_winsrvr_32-64.xml";
+        private const string UXSPI_VERSION = "1.00";
+        private const string UXSPI_FILE_VALUE = "UXSPiFile";
+        private const string UXSPI_XML_VALUE = "UXSPiXml";
+        private const string UXSPI_VERSION_VALUE = "UXSPiVersion";
+
+        private static string uxspiFile = UXSPI_FILE;
+        private static string uxliteFile = UXSPI_XML;
+        private static string uxspiVersion = UXSPI_VERSION;
+        private static bool uxliteFileFlag = false;
+
+        private static bool wsusServerLocalLocation = true;
+        private static string wsusServerHostAddr = "";
+        private static int wsusServerPort = 0;
+        private static bool wsusServerSSL = false;
+        private static string wsusServerCertPath = "";
+
+        // 1: no connection, 2: direct, 3: through the proxy below
+        private static int netConnectivityChoose = 1;
+        private static string netConnectivityHostName = "";
+        private static int netConnectivityHostPort = 0;
+        private static bool netConnectivityAuth = false;
+        private static string netConnectivityAuthUserName = "";
+        private static string netConnectivityAuthUserPwd = "";
+
+        #region Install folder and tools
+
+        /// <summary>The folder of the program's executable.</summary>
+        public static string GetInstallationPath()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory;
+        }
+
+        public static string GetUXSPiExtractPath
+        {
+            get { return Path.Combine(GetInstallationPath(), "UXSPI"); }
+        }
+
+        /// <summary>Lower case: the running tool is found by a lower-cased process name.</summary>
+        public static string GetUXSPiCLIFileName
+        {
+            get { return "uxspi.exe"; }
+        }
+
+        public static string GetUXSPiCLIFullName
+        {
+            get { return Path.Combine(GetUXSPiExtractPath, GetUXSPiCLIFileName); }
+        }
+
+        public static string GetUXSPiEXEFullName
+        {
+            get { return Path.Combine(GetInstallationPath(), uxspiFile); }
+        }
+
+        public static string GetRetrieveDeploymentFullName
+        {
+            get { return Path.Combine(GetInstallationPath(), "RetrieveDeployment.exe"); }
+        }
+
+        /// <summary>"" when the SEP tool is not installed.</summary>
+        public static string GetSeptoolFullName
+        {
+            get
+            {
+                string septool = Path.Combine(GetInstallationPath(), "SEPTool", "septool.exe");
+                return File.Exists(septool) ? septool : "";
+            }
+        }
+
+        #endregion
+
+        #region UXSPi tool and supported machine types
+
+        /// <summary>Takes the UXSPi tool recorded by an earlier upgrade, if its descriptor is in place.</summary>
+        public static void InitUxliteFile()
+        {
+            try
+            {
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\" + LanguageHelper.ProductRegistryPath))
+                {
+                    string xml = key == null ? null : key.GetValue(UXSPI_XML_VALUE) as string;
+                    if (!string.IsNullOrEmpty(xml) && File.Exists(Path.Combine(GetInstallationPath(), xml)))
+                    {
+                        uxliteFile = xml;
+                        uxspiFile = (string)key.GetValue(UXSPI_FILE_VALUE, UXSPI_FILE);
+                        uxspiVersion = (string)key.GetValue(UXSPI_VERSION_VALUE, UXSPI_VERSION);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("InitUxliteFile: " + ex.Message);
+            }
+            log.Info("InitUxliteFile: UXSPi " + uxspiVersion + ", " + uxliteFile);
+        }
+
+        public static string GetUpdateUxLiteFile()
+        {
+            return uxliteFile;
+        }
+
+        public static string GetUXSPIVersion()
+        {
+            return uxspiVersion;
+        }
+
+        /// <summary>Records a newer UXSPi tool (file names relative to the install folder).</summary>
+        public static void UpdateUXSPiInfor(string exe, string xml, string version)
+        {
+            uxspiFile = exe;
+            uxliteFile = xml;
+            uxspiVersion = version;
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + LanguageHelper.ProductRegistryPath))
+            {
+                key.SetValue(UXSPI_FILE_VALUE, exe);
+                key.SetValue(UXSPI_XML_VALUE, xml);
+                key.SetValue(UXSPI_VERSION_VALUE, version);
+            }
+        }
+
+        /// <summary>True once the supported machine type list changed and was not read again.</summary>
+        public static bool GetUpdateUxLiteFileFlag()
+        {
+            return uxliteFileFlag;
+        }
+
+        public static void SetUpdateUxLiteFileFlag(bool flag)
+        {
+            uxliteFileFlag = flag;
+        }
+
+        /// <summary>
+        /// Machine type -> product name, from the descriptor's applicableMachineTypes entries
+        /// "Name [MT]"; empty when the file cannot be read.
+        /// </summary>
+        public static Hashtable GetSUAPSupportList(string xmlFullName)
+        {
+            Hashtable list = new Hashtable();
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.Load(xmlFullName);
+                foreach (XmlNode node in doc.SelectNodes("//PROPERTY.ARRAY[@NAME='applicableMachineTypes']/VALUE.ARRAY/VALUE"))
+                {
+                    string entry = node.InnerText;
+                    int lIndex = entry.LastIndexOf('[');
+                    int rIndex = entry.LastIndexOf(']');
+                    if (lIndex >= 0 && rIndex > lIndex)
+                    {
+                        string machineType = entry.Substring(lIndex + 1, rIndex - lIndex - 1).Trim();
+                        if (!list.ContainsKey(machineType))
+                        {
+                            list.Add(machineType, entry.Substring(0, lIndex).Trim());
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                log.Error("GetSUAPSupportList: cannot read " + xmlFullName + ": " + ex.Message);
+            }
+            return list;
+        }
+
+        /// <summary>1 when version1 is newer, -1 when older, 0 when equal; numeric parts compare as numbers.</summary>
+        public static int CompareVersion(string version1, string version2)
+        {
+            string[] a = (version1 ?? "").Split('.');
+            string[] b = (version2 ?? "").Split('.');
+            for (int i = 0; i < Math.Max(a.Length, b.Length); i++)
+            {
+                string x = i < a.Length ? a[i].Trim() : "0";
+                string y = i < b.Length ? b[i].Trim() : "0";
+                long nx, ny;
+                int result = long.TryParse(x, out nx) && long.TryParse(y, out ny) ? nx.CompareTo(ny) : string.Compare(x, y, StringComparison.OrdinalIgnoreCase);
+                if (result != 0)
+                {
+                    return result > 0 ? 1 : -1;
+                }
+            }
+            return 0;
+        }
+
+        #endregion
+
+        #region Settings
+
+        public static string GetUpdateRepositoryPath()
+        {
+            return RepositoryManagement.RespsitoryPath;
+        }
+
+        public static void SetUpdateRepositoryPath(string path)
+        {
+            RepositoryManagement.RespsitoryPath = path;
+        }
+
+        public static bool GetWsusServerLocalLocation() { return wsusServerLocalLocation; }
+        public static void SetWsusServerLocalLocation(bool local) { wsusServerLocalLocation = local; }
+        public static string GetWsusServerHostAddr() { return wsusServerHostAddr; }
+        public static void SetWsusServerHostAddr(string addr) { wsusServerHostAddr = addr; }
+        /// <summary>0 means no port is set.</summary>
+        public static int GetWsusServerPort() { return wsusServerPort; }
+        public static void SetWsusServerPort(int port) { wsusServerPort = port; }
+        public static bool GetWsusServerSSL() { return wsusServerSSL; }
+        public static void SetWsusServerSSL(bool ssl) { wsusServerSSL = ssl; }
+        public static void SetWsusServerCertPath(string path) { wsusServerCertPath = path; }
+
+        public static int GetnetConnectivityChoose() { return netConnectivityChoose; }
+        public static void SetnetConnectivityChoose(int choose) { netConnectivityChoose = choose; }
+        public static string GetnetConnectivityHostName() { return netConnectivityHostName; }
+        public static void SetnetConnectivityHostName(string host) { netConnectivityHostName = host; }
+        public static int GetnetConnectivityHostPort() { return netConnectivityHostPort; }
+        public static void SetnetConnectivityHostPort(int port) { netConnectivityHostPort = port; }
+        public static bool GetnetConnectivityAuth() { return netConnectivityAuth; }
+        public static void SetnetConnectivityAuth(bool auth) { netConnectivityAuth = auth; }
+        public static string GetnetConnectivityAuthUserName() { return netConnectivityAuthUserName; }
+        public static void SetnetConnectivityAuthUserName(string userName) { netConnectivityAuthUserName = userName; }
+        public static string GetnetConnectivityAuthUserPwd() { return netConnectivityAuthUserPwd; }
+        public static void SetnetConnectivityAuthUserPwd(string password) { netConnectivityAuthUserPwd = password; }
+
+        #endregion
     }
 }
