@@ -16,7 +16,7 @@ namespace IBM.SysMgmt.Tests
             LogManager.SetLogLevel("IBM Systems Management Integrations", LogLevel.Info);
             log.Debug("debug line filtered");
             log.Warn("warning line kept");
-            for (int i = 0; i < 50 && !File.Exists(file); i++)
+            for (int i = 0; i < 100 && !(File.Exists(file) && File.ReadAllText(file).Contains("warning line kept")); i++)
                 Thread.Sleep(100);
             Thread.Sleep(300);
             string text = File.ReadAllText(file);

@@ -94,6 +94,8 @@ namespace IBM.SysMgmt.Common.Log
         /// </summary>
         public static ILog GetLogObject(string name)
         {
+            // Threads that ask for their first logger at the same time build the shared one once.
+            lock (log_objects.SyncRoot)
             if (!log_objects.ContainsKey(single_logger_name))
             {
                 /* Get Logger Level */
