@@ -17,7 +17,6 @@ namespace IBM.SysMgmt.Tests
     /// 006 + 010 (IBM.SysMgmt.SC.SysUpdates): configuration, repository, tools and the WSUS server
     /// (the stand-in, one server per port below TestEnv's WSUS_STANDIN_DIR).
     /// </summary>
-    [Collection("ConfigurationManagement")]
     public class SysUpdatesTests
     {
         private const string UpdateGuid = "5d1c7a53-2b1e-4c55-9a0e-79790000a001";
@@ -244,6 +243,37 @@ namespace IBM.SysMgmt.Tests
             File.WriteAllText(Path.Combine(repo, "7979", "individual", "a.xml"), "a");
             File.WriteAllText(Path.Combine(repo, "7979", "b.txt"), "b");
             return repo;
+        }
+
+        #endregion
+
+        #region Licence
+
+        [Fact]
+        public void PremiumFeaturesFollowTheTrialTheInstallerStarts()
+        {
+            Assert.False(PremiumFeatureInNewDomain());
+            string product = @"IBM\Systems Management Integrations\IBM System Updates";
+            TestEnv.SetRegistryValue(@"SOFTWARE\" + product, "Installed", "1");
+            TestEnv.SetRegistryValue(@"SOFTWARE\" + product + @"\Trial", "Installed", "1");
+            string output;
+            Assert.Equal(0, TestEnv.Run("IBM.SysMgmt.Trial.exe", "\"" + product + "\\Trial\" trial \"" + product + "\"", TestEnv.Root, out output));
+            Assert.True(PremiumFeatureInNewDomain(), output);
+        }
+
+        /// <summary>
+        /// Starts the licence module as the program does, in a new application domain: this
+        /// process's registry keeps the keys it opened before the trial was written.
+        /// </summary>
+        private static bool PremiumFeatureInNewDomain()
+        {
+            AppDomain domain = AppDomain.CreateDomain("licence", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.DoCallBack(() =>
+            {
+                ConfigurationManagement.InitToolLicenseModule();
+                AppDomain.CurrentDomain.SetData("premium", ConfigurationManagement.IfEnablePremiumFeature("Check_WSUS_Updates"));
+            });
+            return (bool)domain.GetData("premium");
         }
 
         #endregion

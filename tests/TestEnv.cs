@@ -4,6 +4,9 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
+// The parts keep process-wide state (log file, settings, registry), so test classes run one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace IBM.SysMgmt.Tests
 {
     /// <summary>
@@ -24,6 +27,11 @@ namespace IBM.SysMgmt.Tests
             SystemDrive = Path.Combine(Root, "drive");
             Directory.CreateDirectory(RegistryPath);
             Directory.CreateDirectory(SystemDrive);
+            // The code names the support folder as ibm_support and as IBM_Support, one folder on
+            // Windows: here one is a link to the other.
+            Directory.CreateDirectory(Path.Combine(SystemDrive, "ibm_support"));
+            if (Path.DirectorySeparatorChar == '/')
+                Process.Start(new ProcessStartInfo("ln", "-s ibm_support \"" + Path.Combine(SystemDrive, "IBM_Support") + "\"") { UseShellExecute = false }).WaitForExit();
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryPath);
             Environment.SetEnvironmentVariable("SystemDrive", SystemDrive);
             Environment.SetEnvironmentVariable("WSUS_STANDIN_DIR", Path.Combine(Root, "wsus"));

@@ -9,6 +9,7 @@ using System.Net;
 using System.Collections;
 using System.Xml;
 using Microsoft.Win32;
+using IBM.SysMgmt.Common.License.EntitlementManager;
 
 namespace IBM.SysMgmt.SC.SysUpdates.Configuration
 {
@@ -583,6 +584,43 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
         private static bool netConnectivityAuth = false;
         private static string netConnectivityAuthUserName = "";
         private static string netConnectivityAuthUserPwd = "";
+
+        #region Licence
+
+        // The trial's registry keys under HKLM\SOFTWARE and its flag seed: the installer starts the
+        // trial with the same ones (IBM.SysMgmt.Trial.exe <flag key> <flag seed> <product key>).
+        private const string TrialProductRegistryPath = @"IBM\Systems Management Integrations\IBM System Updates";
+        private const string TrialFlagRegistryPath = @"IBM\Systems Management Integrations\IBM System Updates\Trial";
+        private const string TrialFlagName = "trial";
+        private const double APP_FEATURE_LEVEL = 1.0;
+        private const double PREMIUM_FEATURE_LEVEL = 2.0;
+        private static readonly string[] PremiumFeatures = { "Check_Remote_Updates", "Check_WSUS_Updates", "Generate_Updates_Comparison", "Retrieve_Updates_Deployment" };
+
+        /// <summary>Whether the product may be used, as the last licence check found.</summary>
+        public static bool globalLicenseFlag = false;
+
+        /// <summary>True when a licence or the running trial enables the premium feature.</summary>
+        public static bool IfEnablePremiumFeature(string featureId)
+        {
+            return LicenseEntitlement.ChechEnablePremiumFeature(featureId);
+        }
+
+        /// <summary>Sets up the licence module: trial keys, application and premium feature levels.</summary>
+        public static void InitToolLicenseModule()
+        {
+            LicenseEntitlement.SetRegPathProduct(TrialProductRegistryPath);
+            LicenseEntitlement.SetRegPathFlag(TrialFlagRegistryPath);
+            LicenseEntitlement.SetFlagName(TrialFlagName);
+            LicenseEntitlement.InitTrialLicense();
+            LicenseEntitlement.SetAppFeatureLevel(APP_FEATURE_LEVEL);
+            foreach (string feature in PremiumFeatures)
+            {
+                LicenseEntitlement.InitFeeFeature(feature, PREMIUM_FEATURE_LEVEL);
+            }
+            LicenseEntitlement.InitLicense();
+        }
+
+        #endregion
 
         #region Install folder and tools
 
