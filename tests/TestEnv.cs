@@ -34,6 +34,7 @@ namespace IBM.SysMgmt.Tests
                 Process.Start(new ProcessStartInfo("ln", "-s ibm_support \"" + Path.Combine(SystemDrive, "IBM_Support") + "\"") { UseShellExecute = false }).WaitForExit();
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", RegistryPath);
             Environment.SetEnvironmentVariable("SystemDrive", SystemDrive);
+            Environment.SetEnvironmentVariable("WSUS_STANDIN_DIR", Path.Combine(Root, "wsus"));
         }
 
         /// <summary>The folder the tests and the programs they start are built into.</summary>
