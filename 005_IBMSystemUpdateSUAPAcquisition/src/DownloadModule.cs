@@ -9,8 +9,7 @@ using System.IO;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using IBM.SysMgmt.Common.Log;
-using IBM.SysMgmt.Common.NLS;
-using LanguageManager = IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper.LanguageManager;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 
 namespace IBM.SystemUpdate.SUAP.Acquisition
@@ -918,47 +917,28 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
             logFile.Info("AcquireEndedMethodByMachine");
             if (e.Success)
             {
-                // SelectedUpdateList is null on the first pass and is built here. In metadata-only
-                // mode every queried package of the current type becomes a selection.
+                // SelectedUpdateList is null on the first pass and is built here. Every queried
+                // package of the current type becomes a selection.
                 if (SelectedUpdateList == null)
                 {
                     SelectedUpdateList = new List<SelectedUpdatePackage>();
                 }
                 List<UpdatePackage> UpdatePackageList = GetUpdatePackageList();
 
-                if (MetaOnly)
+                foreach (UpdatePackage updatePackage in UpdatePackageList)
                 {
-                    foreach (UpdatePackage updatePackage in UpdatePackageList)
+                    updatePackage.DownloadFlag = true;
+                    SelectedUpdatePackage newpTmp = new SelectedUpdatePackage();
+                    newpTmp.RemoteUpdateId = updatePackage.ID;
+                    if (UpdateType == DownloadType.Individual && updatePackage.UpdateType == DownloadType.Individual)
                     {
-                        updatePackage.DownloadFlag = true;
-                        SelectedUpdatePackage newpTmp = new SelectedUpdatePackage();
-                        newpTmp.RemoteUpdateId = updatePackage.ID;
-                        if (UpdateType == DownloadType.Individual && updatePackage.UpdateType == DownloadType.Individual)
-                        {
-                            newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual;
-                            SelectedUpdateList.Add(newpTmp);
-                        }
-                        else if (UpdateType == DownloadType.UXSP && updatePackage.UpdateType == DownloadType.UXSP)
-                        {
-                            newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI;
-                            SelectedUpdateList.Add(newpTmp);
-                        }
+                        newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual;
+                        SelectedUpdateList.Add(newpTmp);
                     }
-                }
-                else
-                {
-                    // For a full download, only packages already in the list are flagged. On the
-                    // first pass the list is empty, so nothing is flagged, and the individual
-                    // download then ends with the Msg_00032 error.
-                    for (int i = 0; i < SelectedUpdateList.Count; i++)
+                    else if (UpdateType == DownloadType.UXSP && updatePackage.UpdateType == DownloadType.UXSP)
                     {
-                        for (int j = 0; j < UpdatePackageList.Count; j++)
-                        {
-                            if (UpdatePackageList[j].ID == SelectedUpdateList[i].RemoteUpdateId)
-                            {
-                                UpdatePackageList[j].DownloadFlag = true;
-                            }
-                        }
+                        newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSPI;
+                        SelectedUpdateList.Add(newpTmp);
                     }
                 }
 
@@ -1803,7 +1783,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                     return false;
                 }
 
-                ProcessStartInfo startInfo = new ProcessStartInfo("\"" + uxspiFullFileNew + "\"");
+                ProcessStartInfo startInfo = new ProcessStartInfo(uxspiFullFileNew);
                 startInfo.UseShellExecute = false;
                 startInfo.CreateNoWindow = true;
                 startInfo.Arguments = " --extract \"" + extractFolder+"\"";
@@ -1817,6 +1797,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 }
                 while (GetCurrentUxspiProcess("uxspi") != null);
 
+                UXSPiProcess.WaitForExit();
                 if (UXSPiProcess.ExitCode != 0)
                 {
                     return false;
@@ -1894,7 +1875,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
 
             LogLevel level = LogLevel.Info;
 
-            string systemInstallDrive = Directory.GetDirectoryRoot(Environment.SystemDirectory);
+            string systemInstallDrive = Environment.GetEnvironmentVariable("SystemDrive") + Path.DirectorySeparatorChar;
             string supportPath = Path.Combine(systemInstallDrive, "IBM_Support");
             string tokenFile = Path.Combine(supportPath, "ac_result.xml");
             string uxspiFile = ConfigurationManagement.GetUXSPiCLIFullName;
@@ -1955,7 +1936,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
 
             LogLevel level = LogLevel.Info;
 
-            string systemInstallDrive = Directory.GetDirectoryRoot(Environment.SystemDirectory);
+            string systemInstallDrive = Environment.GetEnvironmentVariable("SystemDrive") + Path.DirectorySeparatorChar;
             string supportPath = Path.Combine(systemInstallDrive, "IBM_Support");
             string tokenFile = Path.Combine(supportPath, "ac_result.xml");
             string uxspiFile = ConfigurationManagement.GetUXSPiCLIFullName;
@@ -2087,7 +2068,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                     return;
                 }
 
-                ProcessStartInfo startInfo = new ProcessStartInfo("\""+uxspiFile+"\"");
+                ProcessStartInfo startInfo = new ProcessStartInfo(uxspiFile);
                 startInfo.UseShellExecute = false;
                 startInfo.CreateNoWindow = true;
                 if (updateType == DownloadType.Individual)
@@ -2184,7 +2165,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 }
 
 
-                ProcessStartInfo startInfo = new ProcessStartInfo("\"" + uxspiFile + "\"");
+                ProcessStartInfo startInfo = new ProcessStartInfo(uxspiFile);
                 startInfo.UseShellExecute = false;
                 startInfo.CreateNoWindow = true;
                 if (updateType == DownloadType.Individual)
@@ -2327,7 +2308,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
         {
             // This is the same report file that ValidateRequest deletes before each run. A stale
             // report from an earlier run therefore cannot be read here.
-            string systemInstallDrive = Directory.GetDirectoryRoot(Environment.SystemDirectory);
+            string systemInstallDrive = Environment.GetEnvironmentVariable("SystemDrive") + Path.DirectorySeparatorChar;
             string supportPath = Path.Combine(systemInstallDrive, "IBM_Support");
             string tokenFile = Path.Combine(supportPath, "ac_result.xml");
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 namespace IBM.SystemUpdate.SUAP.Acquisition
 {
