@@ -1059,7 +1059,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                             bool Flag = false;
                             foreach (UpdateView UV in updateViewList)
                             {
-                                if (UV.RemoteID == up.ID)
+                                if (UV.LocalID == up.ID)
                                 {
                                     viewList.Add(UV);
                                     Flag = true;
@@ -1082,9 +1082,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                     if (UV.LocalID == SelectedUpdateList[i].RemoteUpdateId)
                                     {
                                         Flag = true;
-                                        // Unlike the by-name path, this registers the package by
-                                        // its RemoteUpdate.ID.
-                                        if (!UpdateManagement.AddLocalUpdateViewPackage(UV.RemoteUpdate.ID, UV.Packagetype, MachineType, FolderName, out msg))
+                                        if (!UpdateManagement.AddLocalUpdateViewPackage(UV.LocalID, UV.Packagetype, MachineType, FolderName, out msg))
                                         {
                                             ErrorMsg += msg + "\r\n";
                                         }
@@ -1854,7 +1852,18 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
             Process[] processList = Process.GetProcesses();
             foreach (Process theProcess in processList)
             {
-                if (theProcess.ProcessName.ToLower().Contains(uxspi))
+                string processName;
+                try
+                {
+                    processName = theProcess.ProcessName;
+                }
+                catch (InvalidOperationException)
+                {
+                    // Under Mono the name is read only now, so a process that has ended since the
+                    // list was taken has none.
+                    continue;
+                }
+                if (processName.ToLower().Contains(uxspi))
                 {
                     logFile.Info("UXSPI.exe is running");
                     return theProcess;

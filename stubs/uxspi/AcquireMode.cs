@@ -2,20 +2,21 @@
 // (005) runs to list and download updates, and "--extract", which unpacks an update of the tool
 // itself. It is not the vendor's tool. The vendor's web site is a local folder, or several joined
 // by the path separator (';' on Windows, ':' here), named by the environment variable UXSPI_SITE;
-// each update there is a descriptor <id>.xml with the files it names beside it. Progress goes to
-// %SystemDrive%\IBM_Support\ac_result.xml. Optional UXSPI_DELAY: milliseconds each download takes.
+// each update there is a descriptor <id>.xml, with the files it names beside it or in another of
+// those folders. Progress goes to %SystemDrive%\IBM_Support\ac_result.xml. Optional UXSPI_DELAY:
+// milliseconds each download takes.
 //
 //   uxspi acquire [-u] [--xml] [-o windows] [--report] [--latest] [--meta-only]
 //                 (-m <machine type> | -i <id,id,...> | --check-update) [-l <folder>]
 //                 [--no-proxy | --proxy-address=<host> --proxy-port=<port> [--proxy-user=<u> [--proxy-password=<p>]]]
-//   --report lists what the site holds for the machine type (--latest: newest of each update only);
-//   otherwise -i downloads those updates, -m the update packs (ibm_utl_uxsp_*) of the machine type,
-//   --meta-only the descriptors alone. --check-update places the newest tool update
+//   -m takes the machine type's update packs (ibm_utl_uxsp_*, which bring the updates they list),
+//   or with --latest the newest of each of its individual updates; -i takes those updates.
+//   --report lists them, else they are downloaded into -l (with --meta-only the descriptors
+//   alone). --check-update places the newest tool update
 //   ibm_utl_uxspi_<ver>_winsrvr_32-64 in -l: its .xml from the site and, as its .exe, this program,
 //   which run as "<that exe> --extract <folder>" puts the tool (this program) into <folder>.
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -36,7 +37,7 @@ namespace Uxspi
         class Package
         {
             public string Id, Name, Category, Date, File;
-            public List<string> Files = new List<string>();
+            public List<string> Files = new List<string>(), Members = new List<string>();
             public List<string> MachineTypes = new List<string>();
             public string Status;
             public long Size;
@@ -100,19 +101,19 @@ namespace Uxspi
                 Console.WriteLine("The web site (UXSPI_SITE) cannot be reached.");
                 return SiteUnreachable;
             }
-            List<Package> site = sites.SelectMany(ReadSite).ToList();
+            List<Package> site = sites.SelectMany(folder => ReadSite(folder, sites)).ToList();
+            // An update pack brings the updates it lists.
+            foreach (Package pack in site.Where(p => IsPack(p.Id)))
+                foreach (Package member in site.Where(p => !IsPack(p.Id) && pack.Members.Contains(p.Id, StringComparer.OrdinalIgnoreCase)))
+                {
+                    pack.Files = pack.Files.Union(new[] { member.File }.Concat(member.Files)).ToList();
+                    pack.Size = new FileInfo(pack.File).Length + pack.Files.Sum(f => new FileInfo(f).Length);
+                }
 
             List<Package> packages;
             if (checkUpdate)
                 packages = site.Where(p => IsTool(p.Id)).OrderBy(p => p.Date).ThenBy(p => p.Id, StringComparer.Ordinal)
                     .Reverse().Take(1).ToList();
-            else if (report)
-            {
-                packages = site.Where(p => !IsTool(p.Id) && p.MachineTypes.Contains(machineType, StringComparer.OrdinalIgnoreCase)).ToList();
-                if (latest)
-                    packages = packages.Where(p => IsPack(p.Id) || !packages.Any(q => !IsPack(q.Id) && q.Name == p.Name
-                        && string.CompareOrdinal(q.Date + q.Id, p.Date + p.Id) > 0)).ToList();
-            }
             else if (ids != null)
             {
                 packages = new List<Package>();
@@ -128,7 +129,13 @@ namespace Uxspi
                 }
             }
             else
-                packages = site.Where(p => IsPack(p.Id) && p.MachineTypes.Contains(machineType, StringComparer.OrdinalIgnoreCase)).ToList();
+            {
+                packages = site.Where(p => !IsTool(p.Id) && IsPack(p.Id) != latest
+                    && p.MachineTypes.Contains(machineType, StringComparer.OrdinalIgnoreCase)).ToList();
+                if (latest)
+                    packages = packages.Where(p => !packages.Any(q => q.Name == p.Name
+                        && string.CompareOrdinal(q.Date + q.Id, p.Date + p.Id) > 0)).ToList();
+            }
 
             string result = Path.Combine(Environment.GetEnvironmentVariable("SystemDrive") + Path.DirectorySeparatorChar, "IBM_Support");
             Directory.CreateDirectory(result);
@@ -224,8 +231,11 @@ namespace Uxspi
             return id.StartsWith("ibm_utl_uxsp_", StringComparison.OrdinalIgnoreCase);
         }
 
-        /// <summary>Each readable descriptor of the folder; the files it names that lie beside it are its payload.</summary>
-        static IEnumerable<Package> ReadSite(string folder)
+        /// <summary>
+        /// Each readable descriptor of the folder (an update pack's id is its IdentifyingNumber); the
+        /// files it names, found beside it or else in another site folder, are its payload.
+        /// </summary>
+        static IEnumerable<Package> ReadSite(string folder, string[] sites)
         {
             foreach (string file in Directory.GetFiles(folder, "*.xml"))
             {
@@ -240,9 +250,11 @@ namespace Uxspi
                 }
                 Func<string, string> value = name => doc.Descendants("PROPERTY").Where(e => (string)e.Attribute("NAME") == name)
                     .Select(e => ((string)e.Element("VALUE") ?? "").Trim()).FirstOrDefault();
-                Package p = new Package { Id = value("identificationCode"), File = file };
+                Package p = new Package { Id = value("IdentifyingNumber") ?? value("identificationCode"), File = file };
                 if (string.IsNullOrEmpty(p.Id))
                     continue;
+                p.Members = doc.Descendants("PROPERTY").Where(e => (string)e.Attribute("NAME") == "identificationCode")
+                    .Select(e => ((string)e.Element("VALUE") ?? "").Trim()).ToList();
                 p.Name = value("Name") ?? p.Id;
                 p.Category = value("category") ?? "";
                 p.Date = value("releaseDate") ?? "";
@@ -255,8 +267,9 @@ namespace Uxspi
                     }
                 foreach (string name in doc.Descendants("VALUE").Select(v => v.Value.Trim()).Distinct())
                 {
-                    string named = name.Length > 0 && name.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 ? Path.Combine(folder, name) : null;
-                    if (named != null && named != file && System.IO.File.Exists(named))
+                    string named = name.Length == 0 || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 ? null
+                        : new[] { folder }.Concat(sites).Select(f => Path.Combine(f, name)).FirstOrDefault(System.IO.File.Exists);
+                    if (named != null && named != file)
                         p.Files.Add(named);
                 }
                 p.Size = new FileInfo(file).Length + p.Files.Sum(f => new FileInfo(f).Length);
