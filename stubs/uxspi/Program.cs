@@ -15,9 +15,14 @@ namespace Uxspi
             string mode = args.Length > 0 ? args[0] : "";
             if (mode == "up")
                 return UpdateMode.Run(args);
+            if (mode == "acquire")
+                return AcquireMode.Run(args);
+            if (mode == "--extract")
+                return AcquireMode.Extract(args);
 
             Console.WriteLine("uxspi (stand-in) usage:");
             Console.WriteLine("  uxspi up --local=<folder> [-u] [--xml] [-i <update id>] [-L] [--select=undetected|all] [--new]");
+            Console.WriteLine("  uxspi acquire [--report] [--latest] [--meta-only] (-m <machine type> | -i <id,...> | --check-update) [-l <folder>]");
             return Failure;
         }
     }
