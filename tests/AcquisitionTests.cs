@@ -13,7 +13,7 @@ namespace IBM.SysMgmt.Tests
     /// <summary>
     /// 005 (IBM.SystemUpdate.SUAP.Acquisition): downloads and metadata checks of machine type 7979
     /// through the UXSPi stand-in's acquire mode, whose web site is tests/data/updates (two
-    /// individual updates), tests/data/uxsp (an update pack) and tests/data/site (a tool update).
+    /// individual updates), tests/data/updatemanager (an update pack) and tests/data/site (a tool update).
     /// </summary>
     [Collection("ConfigurationManagement")]
     public class AcquisitionTests
@@ -39,7 +39,7 @@ namespace IBM.SysMgmt.Tests
             Directory.CreateDirectory(ConfigurationManagement.GetUXSPiExtractPath);
             File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), ConfigurationManagement.GetUXSPiCLIFullName, true);
             Environment.SetEnvironmentVariable("UXSPI_SITE", string.Join(Path.PathSeparator.ToString(),
-                new[] { "updates", "uxsp", "site" }.Select(TestEnv.Data)));
+                new[] { "updates", "updatemanager", "site" }.Select(TestEnv.Data)));
             Environment.SetEnvironmentVariable("UXSPI_DELAY", null);
         }
 
