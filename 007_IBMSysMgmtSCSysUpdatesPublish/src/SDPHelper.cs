@@ -117,6 +117,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                     winver.minor = "2";
                     break;
                 case OperatingSystemType.WindowsVista:
+                case OperatingSystemType.Windows2008:
                     winver.major = "6";
                     winver.minor = "0";
                     break;
