@@ -108,7 +108,7 @@ namespace IBM.SysMgmt.Tests
         public void TheToolIsUpgradedAndTheOldOneKept()
         {
             string install = ConfigurationManagement.GetInstallationPath();
-            foreach (string file in Directory.GetFiles(install, "ibm_utl_uxspi_*"))
+            foreach (string file in Directory.GetFiles(install, "ibm_utl_uxspi_2.00_*"))
                 File.Delete(file);
             RequestEndedEventArgs ended = null;
             DownloadModule.InitDownload();
@@ -125,7 +125,7 @@ namespace IBM.SysMgmt.Tests
             File.WriteAllText(Path.Combine(ConfigurationManagement.GetUXSPiExtractPath, "old.txt"), "old");
             Assert.True(DownloadModule.ExtractUXSPi(tool.ID + ".exe"));
             Assert.True(File.Exists(Path.Combine(install, DownloadModule.UXSPI_Old, "old.txt")));
-            Assert.True(File.Exists(Path.Combine(ConfigurationManagement.GetUXSPiExtractPath, "uxspi430.exe")));
+            Assert.True(File.Exists(Path.Combine(ConfigurationManagement.GetUXSPiExtractPath, ConfigurationManagement.GetUXSPiCLIFileName)));
             Assert.False(Directory.Exists(Path.Combine(install, DownloadModule.UXSPI_New)));
         }
 

@@ -201,7 +201,8 @@ namespace Uxspi
             return rc;
         }
 
-        /// <summary>"--extract &lt;folder&gt;": puts the tool, that is this program, into the folder.</summary>
+        /// <summary>"--extract &lt;folder&gt;": puts the tool, that is this program, into the folder
+        /// under the command-line tool's name, uxspi.exe.</summary>
         public static int Extract(string[] args)
         {
             if (args.Length < 2)
@@ -211,7 +212,7 @@ namespace Uxspi
             {
                 Directory.CreateDirectory(folder);
                 System.IO.File.Copy(Assembly.GetEntryAssembly().Location,
-                    Path.Combine(folder, Assembly.GetEntryAssembly().GetName().Name + ".exe"), true);
+                    Path.Combine(folder, "uxspi.exe"), true);
                 return 0;
             }
             catch (Exception e)
