@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using System.Security.Principal;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility;
 using System.IO;

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.Common
 {

@@ -7,7 +7,6 @@ using IBM.SysMgmt.SC.SysUpdates.UI.Common;
 using IBM.SysMgmt.SC.SysUpdates.UI.Persistence;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.System;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
-using IBM.SysMgmt.SC.SysUpdates.Acquisition;
 using System.Windows.Forms;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.PL

@@ -7,7 +7,6 @@ using IBM.SysMgmt.Common.Log;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using System.Resources;
 using System.Windows.Forms;
-using IBM.SysMgmt.SC.SysUpdates.Acquisition;
 using IBM.SysMgmt.SC.SysUpdates.Language;
 using UIConst = IBM.SysMgmt.SC.SysUpdates.UI.Common.UIConstants;
 
@@ -91,8 +90,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                     // Status row columns are name, ID, version, size in bytes, state; the ID must
                     // stay at index 1 for RemoveUpdateByID.
                     ListViewItem itemForeover = new ListViewItem(new string[] { uv.Name, uv.LocalID, uv.LocalUpdate.Version,
-                        uv.LocalUpdate.SizeByte.ToString(), UpdatePublishState.WAITING.ToString() });
-                    itemForeover.ImageKey = UpdatePublishState.WAITING.ToString();
+                        uv.LocalUpdate.SizeByte.ToString(), UpdatePublishState.queued.ToString() });
+                    itemForeover.ImageKey = UpdatePublishState.queued.ToString();
                     _allPublishListview.Add(itemForeover);
 
                     // Returned row has a different column order: name, version, size, ID.
@@ -105,7 +104,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                     info.updateName = uv.Name;
                     info.UpdateId = uv.LocalID;
                     info.Arch = uv.Arch;
-                    info.State = UpdatePublishState.WAITING;
+                    info.State = UpdatePublishState.queued;
                     _allPublishPack.Add(info);
                 }
                 else
@@ -118,8 +117,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                 if (uv.LocalUpdateExist == true)
                 {
                     ListViewItem itemForeover = new ListViewItem(new string[] { uv.Name, uv.LocalID, uv.LocalUpdate.Version,
-                        uv.LocalUpdate.SizeByte.ToString(), UpdatePublishState.WAITING.ToString() });
-                    itemForeover.ImageKey = UpdatePublishState.WAITING.ToString();
+                        uv.LocalUpdate.SizeByte.ToString(), UpdatePublishState.queued.ToString() });
+                    itemForeover.ImageKey = UpdatePublishState.queued.ToString();
                     _allPublishListview.Add(itemForeover);
 
                     ListViewItem itemPackage = new ListViewItem(new string[] { uv.Name, uv.LocalUpdate.Version,
@@ -131,7 +130,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                     info.updateName = uv.Name;
                     info.UpdateId = uv.LocalID;
                     info.Arch = uv.Arch;
-                    info.State = UpdatePublishState.WAITING;
+                    info.State = UpdatePublishState.queued;
                     _allPublishPack.Add(info);
                 }
                 else
@@ -184,7 +183,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                         sep.updateName = updateview.Name;
                         sep.UpdateId = updateview.LocalID;
                         sep.Arch = updateview.Arch;
-                        sep.State = UpdatePublishState.WAITING;
+                        sep.State = UpdatePublishState.queued;
                         _sepPackage.Add(sep);
                         _sepPackageView.Add(updateview);
                     }
@@ -207,7 +206,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                         sep.updateName = uv.Name;
                         sep.UpdateId = uv.LocalID;
                         sep.Arch = uv.Arch;
-                        sep.State = UpdatePublishState.WAITING;
+                        sep.State = UpdatePublishState.queued;
                         _sepPackage.Add(sep);
                         _sepPackageView.Add(uv);
                     }

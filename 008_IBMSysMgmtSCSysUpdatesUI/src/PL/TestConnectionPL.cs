@@ -4,7 +4,7 @@ using IBM.SysMgmt.Common.Log;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common;
 using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
 {

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.IO;
 using IBM.SysMgmt.Common.Log;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.Update;
 

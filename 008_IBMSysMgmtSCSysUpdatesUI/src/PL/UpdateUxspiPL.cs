@@ -151,7 +151,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                     // are considered.
                     if (updatePackage.ID.ToLower().Contains("ibm_utl_uxspi_"))
                     {
-                        if (updatePackage.Status == UpdateStatus.AVAILABLE_ON_LOCAL_SERVER)
+                        if (updatePackage.Status == UpdateStatus.Success)
                         {
                              // The Version group is whatever lies between the prefix and the
                              // platform suffix; an ID without that suffix is skipped silently.
@@ -183,7 +183,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                                  break;
                             }
                         }
-                        else if (updatePackage.Status == UpdateStatus.IDENTICAL)
+                        else if (updatePackage.Status == UpdateStatus.AlreadyExisted)
                         {
                             resultInfo = LanguageHelper.LanguageManager.GetMessage("Msg_00378");
                             result = UpgradeUxspiResultEnum.AlreadyLatest;
@@ -223,7 +223,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                 // then runs with these settings.
                 DownloadModule.InitDownload();
                 DownloadModule.FolderName = ConfigurationManagement.GetInstallationPath();
-                DownloadModule.UpdateType = DownloadType.UX;
+                DownloadModule.UpdateType = DownloadType.UXSPI;
                 // Replaces any earlier RequestEnded handler on the module with this instance's
                 // handler.
                 DownloadModule.RequestEnded = new EventHandler<RequestEndedEventArgs>(this.RequestEnded);
@@ -271,7 +271,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
             {
                 // A process error is told apart as abort or failure by the module's Result; any
                 // other error type leaves the result unchanged.
-                if (e.Type == RequestEndedEventArgs.ErrorType.Proces)
+                if (e.Type == RequestEndedEventArgs.ErrorType.Process)
                 {
                     logger.Info("RequestEndedEventArgs.ErrorType.Proces");
                     if (DownloadModule.Result == DownloadResult.Aborted)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using System.IO;
 using IBM.SysMgmt.Common.Log;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common;

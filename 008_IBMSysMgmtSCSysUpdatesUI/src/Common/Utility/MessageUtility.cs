@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.Message;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility
 {

@@ -113,8 +113,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL.Rule
                     else
                     {
                         // Polls until the module reports completion or any result other than
-                        // Undefined, which covers abort and failure.
-                        while (!DownloadModule.DownloadComplete && DownloadModule.Result == DownloadResult.Undefined)
+                        // Success (its reset state), which covers abort and failure.
+                        while (!DownloadModule.DownloadComplete && DownloadModule.Result == DownloadResult.Success)
                         {
                             // Picks up the module's list on each pass so the statuses reported
                             // reflect the latest download state.
@@ -125,14 +125,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL.Rule
                                 // marked cancelled; finished ones keep their status.
                                 for (int i = 0; i < selectedUpdatePackageList.Count; i++)
                                 {
-                                    if (selectedUpdatePackageList[i].UpdateDownloadStatus != UpdateStatus.AVAILABLE_ON_LOCAL_SERVER && selectedUpdatePackageList[i].UpdateDownloadStatus != UpdateStatus.IDENTICAL)
+                                    if (selectedUpdatePackageList[i].UpdateDownloadStatus != UpdateStatus.Success && selectedUpdatePackageList[i].UpdateDownloadStatus != UpdateStatus.AlreadyExisted)
                                     {
-                                        selectedUpdatePackageList[i].UpdateDownloadStatus = UpdateStatus.DOWNLOAD_CANCELLATION; //when doing download, some update is not downloaded, status should be download cancellation
+                                        selectedUpdatePackageList[i].UpdateDownloadStatus = UpdateStatus.Aborted; //when doing download, some update is not downloaded, status should be download cancellation
                                     }
                                 }
                                 _backgroundWorker.ReportProgress(100, selectedUpdatePackageList);
                                 // Cancellation is requested of the module, and the loop keeps
-                                // polling until the module leaves the Undefined state or
+                                // polling until the module leaves the Success state or
                                 // completes.
                                 DownloadModule.AbortRequest();
                                 strAbort = LanguageHelper.LanguageManager.GetMessage("Msg_00389");
@@ -154,9 +154,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL.Rule
                         }
                     }
 
-                    // A non-empty abort message or any non-Undefined result turns the outcome into
+                    // A non-empty abort message or any result other than Success turns the outcome into
                     // failure, even if the download completed.
-                    if ((strAbort != "") || DownloadModule.Result != DownloadResult.Undefined)
+                    if ((strAbort != "") || DownloadModule.Result != DownloadResult.Success)
                     {
                         kvp = new KeyValuePair<bool, string>(false, strAbort + DownloadModule.ErrorMsg);
                         logger.Debug("The return value is: false");

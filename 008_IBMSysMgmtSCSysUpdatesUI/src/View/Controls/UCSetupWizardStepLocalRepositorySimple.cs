@@ -1,11 +1,8 @@
 using System;
 using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common;
-using IBM.SysMgmt.Common.NLS;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
-using IBM.SysMgmt.SC.SysUpdates.Repository;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
-using IBM.SysMgmt.SC.SysUpdates.Configuration.UpdateRepository;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using IBM.SysMgmt.SC.SysUpdates.UI.PL;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate;
 
@@ -198,7 +198,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             this.picbWaitIcon.Visible = false;
             // Machine types are fetched only on success; otherwise ReturnMachineTypes keeps its
             // previous value, which is null if no success came.
-            if (UpdateUxspiPL.UpgradeUxspiResultEnum.UpgradeSuccess == this.uxspi.Result)
+            if (UpdateUxspiPL.UpgradeUxspiResultEnum.Success == this.uxspi.Result)
             {
                 this.returnMachineTypes = smtp.GetSupportMachineTypes();
             }

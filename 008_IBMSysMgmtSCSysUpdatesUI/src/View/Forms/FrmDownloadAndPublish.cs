@@ -9,7 +9,7 @@ using IBM.SysMgmt.SC.SysUpdates.UI.PL;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using IBM.SystemUpdate.SUAP.Acquisition;
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 {

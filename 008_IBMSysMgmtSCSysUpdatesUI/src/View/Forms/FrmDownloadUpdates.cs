@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 {

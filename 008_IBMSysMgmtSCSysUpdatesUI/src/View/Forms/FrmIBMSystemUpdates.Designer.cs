@@ -574,18 +574,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 
             if (GetViewColumnNumber() > 1 && !IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility.Validator.IsAuthorized())
             {
-                UIConstants.ShowColumnItemRule = UIConstants.ONLYSHOW_LOCAL;
+                UIConstants.ShowColumnItemRule = UIConstants.ShowLocalColumn;
             }
 
-            if ((UIConstants.ShowColumnItemRule & UIConstants.ONLYSHOW_LOCAL) != 0)
+            if ((UIConstants.ShowColumnItemRule & UIConstants.ShowLocalColumn) != 0)
             {
                 versionInLocalToolStripMenuItem.Checked = true;
             }
-            if ((UIConstants.ShowColumnItemRule & UIConstants.ONLYSHOW_REMOTE) != 0)
+            if ((UIConstants.ShowColumnItemRule & UIConstants.ShowRemoteColumn) != 0)
             {
                 versionOnRemoteToolStripMenuItem.Checked = true;
             }
-            if ((UIConstants.ShowColumnItemRule & UIConstants.ONLYSHOW_WSUS) != 0 && IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility.Validator.IsAuthorized())
+            if ((UIConstants.ShowColumnItemRule & UIConstants.ShowWSUSColumn) != 0 && IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility.Validator.IsAuthorized())
             {
                 versionOnWSUSToolStripMenuItem.Checked = true;
             }
@@ -921,14 +921,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 if (IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility.Validator.IsAuthorized())
                 {
                     this.versionInLocalToolStripMenuItem.Checked = true;
-                    UIConstants.ShowColumnItemRule |= UIConstants.ONLYSHOW_LOCAL;
+                    UIConstants.ShowColumnItemRule |= UIConstants.ShowLocalColumn;
                     ucAvailable.RefreshDynamicTab();
                 }
                 else
                 {
                     this.versionInLocalToolStripMenuItem.Checked = true;
                     this.versionOnRemoteToolStripMenuItem.Checked = false;
-                    UIConstants.ShowColumnItemRule = UIConstants.ONLYSHOW_LOCAL;
+                    UIConstants.ShowColumnItemRule = UIConstants.ShowLocalColumn;
                     ucAvailable.RefreshDynamicTab();
                 }
             }
@@ -937,7 +937,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 if (GetViewColumnNumber() > 1)
                 {
                     this.versionInLocalToolStripMenuItem.Checked = false;
-                    UIConstants.ShowColumnItemRule &= (~UIConstants.ONLYSHOW_LOCAL);
+                    UIConstants.ShowColumnItemRule &= (~UIConstants.ShowLocalColumn);
                     ucAvailable.RefreshDynamicTab();
                 }
             }
@@ -950,14 +950,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 if (IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility.Validator.IsAuthorized())
                 {
                     this.versionOnRemoteToolStripMenuItem.Checked = true;
-                    UIConstants.ShowColumnItemRule |= UIConstants.ONLYSHOW_REMOTE;
+                    UIConstants.ShowColumnItemRule |= UIConstants.ShowRemoteColumn;
                     ucAvailable.RefreshDynamicTab();
                 }
                 else
                 {
                     this.versionInLocalToolStripMenuItem.Checked = false;
                     this.versionOnRemoteToolStripMenuItem.Checked = true;
-                    UIConstants.ShowColumnItemRule = UIConstants.ONLYSHOW_REMOTE;
+                    UIConstants.ShowColumnItemRule = UIConstants.ShowRemoteColumn;
                     ucAvailable.RefreshDynamicTab();
                 }
                 
@@ -967,7 +967,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 if (GetViewColumnNumber() > 1)
                 {
                     this.versionOnRemoteToolStripMenuItem.Checked = false;
-                    UIConstants.ShowColumnItemRule &= (~UIConstants.ONLYSHOW_REMOTE);
+                    UIConstants.ShowColumnItemRule &= (~UIConstants.ShowRemoteColumn);
                     ucAvailable.RefreshDynamicTab();
                 }
             }
@@ -978,7 +978,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             if (!this.versionOnWSUSToolStripMenuItem.Checked)
             {
                 this.versionOnWSUSToolStripMenuItem.Checked = true;
-                UIConstants.ShowColumnItemRule |= UIConstants.ONLYSHOW_WSUS;
+                UIConstants.ShowColumnItemRule |= UIConstants.ShowWSUSColumn;
                 ucAvailable.RefreshDynamicTab();
             }
             else
@@ -986,7 +986,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 if (GetViewColumnNumber() > 1)
                 {
                     this.versionOnWSUSToolStripMenuItem.Checked = false;
-                    UIConstants.ShowColumnItemRule &= (~UIConstants.ONLYSHOW_WSUS);
+                    UIConstants.ShowColumnItemRule &= (~UIConstants.ShowWSUSColumn);
                     ucAvailable.RefreshDynamicTab();
                 }
             }
@@ -996,17 +996,17 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
         {
             int count = 0;
 
-            if ((UIConstants.ShowColumnItemRule & UIConstants.ONLYSHOW_LOCAL) != 0)
+            if ((UIConstants.ShowColumnItemRule & UIConstants.ShowLocalColumn) != 0)
             {
                 count++;
             }
 
-            if ((UIConstants.ShowColumnItemRule & UIConstants.ONLYSHOW_REMOTE) != 0)
+            if ((UIConstants.ShowColumnItemRule & UIConstants.ShowRemoteColumn) != 0)
             {
                 count++;
             }
 
-            if ((UIConstants.ShowColumnItemRule & UIConstants.ONLYSHOW_WSUS) != 0 && IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility.Validator.IsAuthorized())
+            if ((UIConstants.ShowColumnItemRule & UIConstants.ShowWSUSColumn) != 0 && IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility.Validator.IsAuthorized())
             {
                 count++;
             }
@@ -1092,7 +1092,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 if (GetViewColumnNumber() > 1)
                 {
                     this.versionOnWSUSToolStripMenuItem.Checked = false;
-                    UIConstants.ShowColumnItemRule &= (~UIConstants.ONLYSHOW_WSUS);
+                    UIConstants.ShowColumnItemRule &= (~UIConstants.ShowWSUSColumn);
                 }
                     
             }
@@ -1102,7 +1102,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 if (GetViewColumnNumber() > 1)
                 {
                     this.versionOnRemoteToolStripMenuItem.Checked = false;
-                    UIConstants.ShowColumnItemRule &= (~UIConstants.ONLYSHOW_REMOTE);
+                    UIConstants.ShowColumnItemRule &= (~UIConstants.ShowRemoteColumn);
                 }
                     
             }

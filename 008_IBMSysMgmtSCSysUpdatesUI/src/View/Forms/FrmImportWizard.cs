@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate;

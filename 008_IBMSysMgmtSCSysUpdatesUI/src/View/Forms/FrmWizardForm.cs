@@ -7,10 +7,9 @@ using System.Runtime.InteropServices;
 
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Helper;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
-using IBM.SysMgmt.SC.SysUpdates.UI.ViewInterface;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility;
-using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common;
 using IBM.SysMgmt.Common.License;

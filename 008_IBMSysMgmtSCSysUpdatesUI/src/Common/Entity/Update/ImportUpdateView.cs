@@ -2,7 +2,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.Update
 {
     using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
     using IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.System;
-    using IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
+    using static IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper;
 
     public class ImportUpdateView
     {
