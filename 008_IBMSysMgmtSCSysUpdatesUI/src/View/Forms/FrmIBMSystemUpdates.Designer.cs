@@ -783,7 +783,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 
         private void webToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Process.Start("http://www.vendor.example/systems/management/director/partners/microsoft/", "");
+            Process.Start("IEXPLORE.EXE", "http://www.vendor.example/systems/management/director/partners/microsoft/");
         }
 
         private void aboutToolStripMenuItem_Click(object sender, EventArgs e)
