@@ -162,11 +162,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                                  string uxspiFileName = updatePackage.ID + ".exe";
                                  string uxspiXmlFileName = updatePackage.ID + ".xml";
                                  string uxspiVersionAvailable = match.Groups["Version"].Value;
-                                 // Versions are compared as strings by culture ordering, not
-                                 // numerically, and only a greater version is extracted. The
-                                 // configuration is updated and Success reported whether or not
-                                 // extraction ran.
-                                 if (uxspiVersionAvailable.CompareTo(uxspiVersionCurrent) > 0)
+                                 // Only a greater version is extracted. The configuration is
+                                 // updated and Success reported whether or not extraction ran.
+                                 if (ConfigurationManagement.CompareVersion(uxspiVersionAvailable, uxspiVersionCurrent) > 0)
                                  {
                                      logger.Info("UpdateUxLite(DownloadModule.ExtractUXSPi(" + uxspiFileName + "))");
                                      DownloadModule.ExtractUXSPi(uxspiFileName);
@@ -192,6 +190,13 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                             ChangeResultNotice(resultInfo);
                         }
                     }
+                }
+                if (result == UpgradeUxspiResultEnum.Processing)
+                {
+                    logger.Error("UpdateUxLite  failed with error message: No uxspi was downloaded. ");
+                    resultInfo = LanguageHelper.LanguageManager.GetMessage("Msg_00375");
+                    result = UpgradeUxspiResultEnum.Failed;
+                    ChangeResultNotice(resultInfo);
                 }
            }
             catch (Exception e)

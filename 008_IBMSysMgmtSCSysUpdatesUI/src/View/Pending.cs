@@ -128,13 +128,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
     {
     }
 
-    public class UCUpdatesMyMachines : UserControl
-    {
-        public delegate void refreshEventHandler();
-        public event refreshEventHandler refreshTreeView;
-        public UCUpdatesMyMachines(FrmIBMSystemUpdates owner) { }
-    }
-
     public class UCUpdatesUnavailable : UserControl
     {
         public delegate List<ActionRule.ActionItem> GetActionListEventHandle();
@@ -185,10 +178,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 {
     public class FrmPreferences : Form
-    {
-    }
-
-    public class FrmUpgradeUXSPI : Form
     {
     }
 

@@ -187,8 +187,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             uxspi = new UpdateUxspiPL(this);
             uxspi.ChangeResultNotice += new UpdateUxspiPL.ChangeResultDelegate(changeUpgradeMessage);
             uxspi.AcquireUxspi();
-            picbWaitIcon.Visible = true;
-            btnOk.Text = LanguageManager.GetMessage("Common_Button_&Cancel");
+            // A request that failed at once has already reported its end inside AcquireUxspi.
+            if (UpdateUxspiPL.UpgradeUxspiResultEnum.Processing == uxspi.Result)
+            {
+                picbWaitIcon.Visible = true;
+                btnOk.Text = LanguageManager.GetMessage("Common_Button_&Cancel");
+            }
         }
 
         private void changeUpgradeMessage(string e)
