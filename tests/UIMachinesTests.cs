@@ -61,6 +61,8 @@ namespace IBM.SysMgmt.Tests
             using (MainWindow main = new MainWindow())
             {
                 File.WriteAllText(Path.Combine(ConfigurationManagement.GetUXSPiExtractPath, "old.txt"), "old");
+                TreeView tree = main.Find<TreeView>("treeViewMain");
+                tree.SelectedNode = tree.Nodes["MyMachines"];
                 ToolStripItem upgrade = main.Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>()
                     .Select(m => m.DropDownItems["upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem"]).Single(i => i != null);
                 string version = null, result = null;
@@ -88,12 +90,13 @@ namespace IBM.SysMgmt.Tests
                 using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ToolKey))
                     Assert.Equal("2.00", key.GetValue("UXSPiVersion"));
 
-                // The same version again, from the My Machines pane: the tool is the latest.
-                TreeView tree = main.Find<TreeView>("treeViewMain");
+                // The My Machines pane shown again lists the new supported types; checking the
+                // same version again from it finds the tool the latest.
+                tree.SelectedNode = tree.Nodes["Node0Home"];
                 tree.SelectedNode = tree.Nodes["MyMachines"];
+                Assert.Equal(new[] { "7979" }, Types(main.Find<ListView>("lvSupported")));
                 WhileModal(main.Find<Button>("btnCheckLatest").PerformClick, () => (result = Ended()) != null);
                 Assert.Equal(Message("Msg_00378"), result);
-                Assert.Equal(new[] { "7979" }, Types(main.Find<ListView>("lvSupported")));
             }
         }
 

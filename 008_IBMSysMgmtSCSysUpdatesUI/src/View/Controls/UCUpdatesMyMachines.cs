@@ -92,7 +92,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             // 
             this.btnRemove.Location = new Point(490, 45);
             this.btnRemove.Name = "btnRemove";
-            this.btnRemove.Size = new Size(180, 25);
+            this.btnRemove.Size = new Size(200, 25);
             this.btnRemove.TabIndex = 1;
             this.btnRemove.Text = "&Remove";
             this.btnRemove.UseVisualStyleBackColor = true;
@@ -125,7 +125,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             // 
             this.btnAdd.Location = new Point(490, 340);
             this.btnAdd.Name = "btnAdd";
-            this.btnAdd.Size = new Size(180, 25);
+            this.btnAdd.Size = new Size(200, 25);
             this.btnAdd.TabIndex = 3;
             this.btnAdd.Text = "&Add";
             this.btnAdd.UseVisualStyleBackColor = true;
@@ -135,7 +135,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             // 
             this.btnCheckLatest.Location = new Point(490, 375);
             this.btnCheckLatest.Name = "btnCheckLatest";
-            this.btnCheckLatest.Size = new Size(180, 25);
+            this.btnCheckLatest.Size = new Size(200, 25);
             this.btnCheckLatest.TabIndex = 4;
             this.btnCheckLatest.Text = "&Check latest machine types";
             this.btnCheckLatest.UseVisualStyleBackColor = true;

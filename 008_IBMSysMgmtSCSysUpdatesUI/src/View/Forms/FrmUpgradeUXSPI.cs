@@ -65,7 +65,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             // 
             // lvMachineTypes
             // 
-            this.colName.Text = "Product family";
             this.colName.Width = 300;
             this.colType.Width = 120;
             this.lvMachineTypes.Columns.AddRange(new ColumnHeader[] { this.colName, this.colType });
@@ -121,6 +120,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
         private void InitUILanguage()
         {
             this.Text = LanguageManager.GetMessage("Msg_00193");
+            this.colName.Text = LanguageManager.GetMessage("Common_ColHeader_MachineName");
             this.colType.Text = LanguageManager.GetMessage("Common_ColHeader_MachineType");
             this.btnOk.Text = LanguageManager.GetMessage("Common_Button_&OK");
         }
