@@ -5078,7 +5078,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             #region UXSP
 
             ///add uxsp to list
-            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.UXSP, out buildPath, out msg);
+            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.UXSP, out buildPath, out tmpMsg);
+            msg = msg + tmpMsg;
             if (!ret)
             {
                 return ret;
@@ -5094,13 +5095,13 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 {
                     if (updateTmp.Packagetype == PackageType.UXSP)
                     {
-                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out msg);
+                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
 
                         msg = msg + tmpMsg;
                     }
                     else if (true == UpdateManagement.IsSep(updateTmp.LocalID))
                     {
-                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out msg);
+                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
 
                         msg = msg + tmpMsg;
                     }
@@ -5110,7 +5111,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
             #region sequence
 
-            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.SeqPackage, out buildPath, out msg);
+            ret = BuildUpdateRepositoryMachineTypePath(machineType, PackageType.SeqPackage, out buildPath, out tmpMsg);
+            msg = msg + tmpMsg;
 
             if (!ret)
             {
@@ -5127,7 +5129,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     if (updateTmp.Packagetype == PackageType.SeqPackage)
                     {
 
-                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out msg);
+                        ret = UpdateManagement.AddLocalUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
 
                         msg = msg + tmpMsg;
                     }
@@ -5224,36 +5226,5 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         }
         #endregion
     }
-
-#region Updates Sort class
-
-    /// <summary>
-    /// This class is used to store the updates that have the same update name.
-    /// </summary>
-    struct SameNameUpdates
-    {
-        //update name
-        public string updateName;
-
-        //update process arch
-        public UpdateArch arch;
-
-        //multi local updates
-        public List<UpdateBase> localUpdateList;        
-        public bool localUpdateExisted;
-
-
-        //one remote update
-        public UpdateBase remoteUpdate;
-        public bool remoteUpdateExisted;
-
-        //multi WSUS updates, sorted by version, the biggest version first
-        public List<WsusUpdate> wsusUpdateList;
-        public bool wsusUpdateExisted;
-             
-
-    }
-
-#endregion
 
 }
