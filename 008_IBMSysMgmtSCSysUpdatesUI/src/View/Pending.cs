@@ -14,17 +14,6 @@ using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
 {
-    public class UCStepupWizardBase : UserControl
-    {
-        public delegate void DataChangeEvent();
-        public event DataChangeEvent DataChangeNotice;
-        public string TitleName { get; set; }
-        public string TitleSpecific { get; set; }
-        public virtual void ValidateInput() { }
-        public virtual void SetPageDescription() { }
-        public virtual void SetSelfFocus() { }
-    }
-
     public class UCSetupWizardStepWSUSServerSetting : UCStepupWizardBase
     {
         private WSUSSetting setting = new WSUSSetting();
@@ -151,34 +140,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
         public void RefreshDynamicTab() { }
         public void CheckUpdatesFromWebSite() { }
         public void ReloadFromLocal() { }
-    }
-}
-
-namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate
-{
-    public class WizardHeader : UserControl
-    {
-        public string Title { get; set; }
-        public string Description { get; set; }
-        public Image Image { get; set; }
-    }
-
-    public class WizardInfoPage : Controls.UCStepupWizardBase
-    {
-        public string Title { get; set; }
-        public string Description { get; set; }
-        public string WelcomeText { get; set; }
-        public void setWelcomeText(string text) { WelcomeText = text; }
-        public void SetAccessibleName(string name, string description) { }
-    }
-
-    public class WizardFinish : WizardInfoPage
-    {
-        public PictureBox ResultPicture = new PictureBox();
-        public string Result { get; set; }
-        public void setResultHeader(bool success) { }
-        public void setTitle(string title) { }
-        public void SetResultAccessble(string name, string description) { }
     }
 }
 

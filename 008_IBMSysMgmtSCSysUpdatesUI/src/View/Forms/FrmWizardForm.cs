@@ -312,7 +312,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             // Handle is created by Load, so the system menu can be edited here. The keyboard hook
             // started next is cleared in OnClosing, so it lives exactly as long as the form is
             // open.
-            this.RemoveXButton(this.Handle.ToInt32());
+            try
+            {
+                this.RemoveXButton(this.Handle.ToInt32());
+            }
+            catch (Exception ex) when (ex is DllNotFoundException || ex is EntryPointNotFoundException)
+            {
+                // Without USER32 (Mono) the close button stays; the rest of Load still runs.
+            }
             this.control.Hook_Start();
             // The wizard starts in its normal button set; VisibleButtonOkOnly(true) swaps these
             // for a single OK button.
