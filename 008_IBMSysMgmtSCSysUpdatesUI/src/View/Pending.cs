@@ -14,37 +14,6 @@ using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
 {
-    public class UCSetupWizardStepWSUSServerSetting : UCStepupWizardBase
-    {
-        private WSUSSetting setting = new WSUSSetting();
-        public void Set(WSUSSetting s) { setting = s; }
-        public WSUSSetting Get() { return setting; }
-    }
-
-    public class UCSetupWizardStepWSUSServerCertificate : UCStepupWizardBase
-    {
-        private string path = "";
-        public void Set(string p) { path = p; }
-        public string Get() { return path; }
-        public void InitWsusSettings(WSUSSetting s) { }
-    }
-
-    public class UCSetupWizardStepOutboundConnectivity : UCStepupWizardBase
-    {
-        private OutBoundConnectivity connectivity = new OutBoundConnectivity();
-        public void Set(OutBoundConnectivity c) { connectivity = c; }
-        public OutBoundConnectivity Get() { return connectivity; }
-    }
-
-    public class UCSetupWizardStepConfirm : UCStepupWizardBase
-    {
-        public void Set(List<ListViewItem> items) { }
-    }
-
-    public class UCSetupWizardFinish : UCStepupWizardBase
-    {
-    }
-
     public class UCPublishWizardLicense : UCStepupWizardBase
     {
         public delegate void licenseHandler();
@@ -145,10 +114,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 {
-    public class FrmPreferences : Form
-    {
-    }
-
     public class FrmUpgradeUXSPI : Form
     {
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
 {
@@ -59,6 +60,24 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
         public virtual void SetSelfFocus()
         {
             this.SelectNextControl(null, true, true, true, true);
+        }
+
+        /// <summary>
+        /// Validates the page and shows the message of a failure; false when the input cannot be
+        /// used.
+        /// </summary>
+        protected bool ValidateInputShowingMessage()
+        {
+            try
+            {
+                ValidateInput();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                MessageUtility.Singleton.ShowMessage(MessageUtility.Singleton.GetMessageByID(ex.Message));
+                return false;
+            }
         }
 
         protected void OnDataChange()

@@ -114,6 +114,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
         }
         private void saveSetupConfig()
         {
+            saveSetupConfig(ucWizardStepWSUSServerSetting, ucWizardStepWSUSServerCertificate, ucWizardStepOutboundConnectivity, ucWizardStepLocalRepository);
+        }
+
+        /// <summary>
+        /// Saves the four settings pages into the Preference and the configuration; FrmPreferences
+        /// saves its pages the same way.
+        /// </summary>
+        internal static void saveSetupConfig(View.Controls.UCSetupWizardStepWSUSServerSetting ucWizardStepWSUSServerSetting,
+            View.Controls.UCSetupWizardStepWSUSServerCertificate ucWizardStepWSUSServerCertificate,
+            View.Controls.UCSetupWizardStepOutboundConnectivity ucWizardStepOutboundConnectivity,
+            View.Controls.UCSetupWizardStepLocalRepositorySimple ucWizardStepLocalRepository)
+        {
             Common.Entity.Configuration.Preference pre = null;
             Common.Entity.IPersistence pre_temp = Persistence.PersistenceManager.Singleton.GetPersistenceObject(typeof(Common.Entity.Configuration.Preference));
             if (pre_temp == null || (pre_temp as Common.Entity.Configuration.Preference).IsEmpty())
