@@ -222,17 +222,21 @@ namespace IBM.SysMgmt.Tests
         [Fact]
         public void MachineTypesAreMarkedByWhetherTheRepositoryHoldsUpdates()
         {
-            string source = TestEnv.NewFolder("ui-source");
-            foreach (string file in Directory.GetFiles(TestEnv.Data("updates")).Concat(Directory.GetFiles(TestEnv.Data("updatemanager"))))
-                File.Copy(file, Path.Combine(source, Path.GetFileName(file)));
-            ConfigurationManagement.SetUpdateRepositoryPath(TestEnv.NewFolder("ui-repo"));
-            string msg;
-            Assert.True(UpdateManagement.AddLocalUpdateViewPackage("ibm_utl_uxsp_test_1.00_windows_32-64", PackageType.UXSP, "7979", source, out msg), msg);
+            // In a domain of its own, so that the repository's table of this process stays as it is.
+            RunInNewDomain(() =>
+            {
+                string source = TestEnv.NewFolder("ui-source");
+                foreach (string file in Directory.GetFiles(TestEnv.Data("updates")).Concat(Directory.GetFiles(TestEnv.Data("updatemanager"))))
+                    File.Copy(file, Path.Combine(source, Path.GetFileName(file)));
+                ConfigurationManagement.SetUpdateRepositoryPath(TestEnv.NewFolder("ui-repo"));
+                string msg;
+                Assert.True(UpdateManagement.AddLocalUpdateViewPackage("ibm_utl_uxsp_test_1.00_windows_32-64", PackageType.UXSP, "7979", source, out msg), msg);
 
-            Hashtable types = new Hashtable { { "7979", "x3650" }, { "8837", "x3850 M2" } };
-            var views = new ShowMachineTypePL().MakeMachineTypesViewList(types).ToDictionary(v => v.MachineType);
-            Assert.True(views["7979"].HasUpdates);
-            Assert.False(views["8837"].HasUpdates);
+                Hashtable types = new Hashtable { { "7979", "x3650" }, { "8837", "x3850 M2" } };
+                var views = new ShowMachineTypePL().MakeMachineTypesViewList(types).ToDictionary(v => v.MachineType);
+                Assert.True(views["7979"].HasUpdates);
+                Assert.False(views["8837"].HasUpdates);
+            });
         }
     }
 }
