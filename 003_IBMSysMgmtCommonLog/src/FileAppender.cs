@@ -17,9 +17,9 @@ namespace IBM.SysMgmt.Common.Log
 
         public bool DoAppend(Queue e)
         {
-            // Only a backslash counts as a separator; a bare file name is created in the current
-            // directory.
-            int last_slash_pos = LogGlobalConfig.log_file_name.LastIndexOf('\\');
+            // A backslash or the system's own separator ends the folder part; a bare file name is
+            // created in the current directory.
+            int last_slash_pos = LogGlobalConfig.log_file_name.LastIndexOfAny(new char[] { '\\', Path.DirectorySeparatorChar });
             if (-1 != last_slash_pos)
             {
                 string dir_name = LogGlobalConfig.log_file_name.Substring(0, last_slash_pos);
