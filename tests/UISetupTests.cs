@@ -62,22 +62,22 @@ namespace IBM.SysMgmt.Tests
             Assert.Equal(new[] { Text("SCCM1007E"), Text("SCCM1004E"), Text("Msg_00385"), "failed", Text("SCCM1005E"), Text("Msg_00385") },
                 Array.ConvertAll(shown, s => s.StartsWith(Text("Msg_00386").Replace("{0}", "")) ? "failed" : s));
             Assert.Contains(requests, r => r.StartsWith("GET http://www.vendor.example/"));
-            string issuer, date;
-            Assert.True(UpdateManagement.GetWsusServerCertificateInfo("127.0.0.1", 8530, false, out issuer, out date));
 
             string saved = File.ReadAllText(PreferenceFile);
             Assert.Contains("bLocalUpdateServer=\"false\" bUseSSL=\"false\" Name=\"127.0.0.1\" Port=\"8530\"", saved);
             Assert.Contains("InternetStatus=\"3\" HostName=\"127.0.0.1\" Port=\"" + proxyPort + "\"", saved);
 
-            // The new start: Preferences shows the settings, and they are in the configuration.
+            // The new start: Preferences shows the settings, they are in the configuration, and the
+            // server has the certificate.
             string[] values = Run(() => Drive(() => new FrmPreferences(),
                 f => Result(Find<TextBox>(f, "tbHost").Text),
                 f => { Tab(f, 2); Result(Find<TextBox>(f, "tbPort").Text); },
                 f => { Tab(f, 3); Result(Find<TextBox>(f, "tbCurrentPosition").Text); },
                 f => Result(ConfigurationManagement.GetWsusServerHostAddr() + ":" + ConfigurationManagement.GetWsusServerPort() + " "
                     + ConfigurationManagement.GetnetConnectivityChoose() + " " + ConfigurationManagement.GetUpdateRepositoryPath()),
+                f => { string issuer, date; Result("certificate " + UpdateManagement.GetWsusServerCertificateInfo("127.0.0.1", 8530, false, out issuer, out date)); },
                 f => Click(f, "btnCancel")));
-            Assert.Equal(new[] { "127.0.0.1", proxyPort, repository, "127.0.0.1:8530 3 " + repository }, values);
+            Assert.Equal(new[] { "127.0.0.1", proxyPort, repository, "127.0.0.1:8530 3 " + repository, "certificate True" }, values);
         }
 
         [Fact]
