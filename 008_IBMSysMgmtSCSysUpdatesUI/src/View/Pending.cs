@@ -14,48 +14,6 @@ using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
 {
-    public class UCStepupWizardBase : UserControl
-    {
-        public delegate void DataChangeEvent();
-        public event DataChangeEvent DataChangeNotice;
-        public string TitleName { get; set; }
-        public string TitleSpecific { get; set; }
-        public virtual void ValidateInput() { }
-        public virtual void SetPageDescription() { }
-        public virtual void SetSelfFocus() { }
-    }
-
-    public class UCSetupWizardStepWSUSServerSetting : UCStepupWizardBase
-    {
-        private WSUSSetting setting = new WSUSSetting();
-        public void Set(WSUSSetting s) { setting = s; }
-        public WSUSSetting Get() { return setting; }
-    }
-
-    public class UCSetupWizardStepWSUSServerCertificate : UCStepupWizardBase
-    {
-        private string path = "";
-        public void Set(string p) { path = p; }
-        public string Get() { return path; }
-        public void InitWsusSettings(WSUSSetting s) { }
-    }
-
-    public class UCSetupWizardStepOutboundConnectivity : UCStepupWizardBase
-    {
-        private OutBoundConnectivity connectivity = new OutBoundConnectivity();
-        public void Set(OutBoundConnectivity c) { connectivity = c; }
-        public OutBoundConnectivity Get() { return connectivity; }
-    }
-
-    public class UCSetupWizardStepConfirm : UCStepupWizardBase
-    {
-        public void Set(List<ListViewItem> items) { }
-    }
-
-    public class UCSetupWizardFinish : UCStepupWizardBase
-    {
-    }
-
     public class UCPublishWizardLicense : UCStepupWizardBase
     {
         public delegate void licenseHandler();
@@ -147,40 +105,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
     }
 }
 
-namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate
-{
-    public class WizardHeader : UserControl
-    {
-        public string Title { get; set; }
-        public string Description { get; set; }
-        public Image Image { get; set; }
-    }
-
-    public class WizardInfoPage : Controls.UCStepupWizardBase
-    {
-        public string Title { get; set; }
-        public string Description { get; set; }
-        public string WelcomeText { get; set; }
-        public void setWelcomeText(string text) { WelcomeText = text; }
-        public void SetAccessibleName(string name, string description) { }
-    }
-
-    public class WizardFinish : WizardInfoPage
-    {
-        public PictureBox ResultPicture = new PictureBox();
-        public string Result { get; set; }
-        public void setResultHeader(bool success) { }
-        public void setTitle(string title) { }
-        public void SetResultAccessble(string name, string description) { }
-    }
-}
-
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 {
-    public class FrmPreferences : Form
-    {
-    }
-
     public class FrmReportUpdatesWizard : FrmWizardForm
     {
         public FrmReportUpdatesWizard(object owner) { }
