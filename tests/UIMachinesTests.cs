@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
+using System.Resources;
 using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
-using IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.System;
-using IBM.SysMgmt.SC.SysUpdates.UI.Persistence;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
 using IBM.SystemUpdate.SUAP.Acquisition;
 using Microsoft.Win32;
@@ -16,115 +14,149 @@ namespace IBM.SysMgmt.Tests
 {
     /// <summary>
     /// 008 My Machines pane, Action > Upgrade UXSPi and Check Latest Machines, and the check of the
-    /// latest tool, driven through the main window. The shipped tool descriptor (1.00) lists 7979,
-    /// 8871, 7100 and 7200; the stand-in's site (tests/data/site) offers 2.00, listing 7979 only.
+    /// latest tool, driven through the main window. Each program run is an application domain of
+    /// its own (as in UITests); unloading it writes ManagedSystemList.xml, which the next run reads.
+    /// The shipped tool descriptor (1.00) lists 7979, 8871, 7100 and 7200; the stand-in's site
+    /// (tests/data/site) offers 2.00, listing 7979 only.
     /// </summary>
-    [Collection("ConfigurationManagement")]
     public class UIMachinesTests
     {
         private const string ToolKey = @"SOFTWARE\IBM\Systems Management Integrations\IBM System Updates";
         private static readonly string[] ToolValues = { "UXSPiFile", "UXSPiXml", "UXSPiVersion" };
+        private static readonly string MachinesFile = Path.Combine(TestEnv.Bin, "ManagedSystemList.xml");
 
         [Fact]
         public void MachineTypesAreAddedAndRemovedAndTheRestIsThereAtTheNextStart()
         {
-            using (MainWindow main = new MainWindow())
+            File.Delete(MachinesFile);
+            string[] seen = Run(() =>
             {
-                TreeView tree = main.Find<TreeView>("treeViewMain");
+                FrmIBMSystemUpdates main = Start();
+                TreeView tree = Find<TreeView>(main, "treeViewMain");
                 tree.SelectedNode = tree.Nodes["MyMachines"];
-                ListView supported = main.Find<ListView>("lvSupported");
-                ListView managed = main.Find<ListView>("lvManaged");
-                Assert.Equal(new[] { "7100", "7200", "7979", "8871" }, Types(supported).OrderBy(t => t));
+                ListView supported = Find<ListView>(main, "lvSupported");
+                ListView managed = Find<ListView>(main, "lvManaged");
+                Result(string.Join(",", Types(supported).OrderBy(t => t)));
 
                 Select(supported, "7979", "8871");
-                main.Find<Button>("btnAdd").PerformClick();
-                Assert.Equal(new[] { "7979", "8871" }, Children(tree).OrderBy(t => t));
-                Assert.Equal(new[] { "7100", "7200" }, Types(supported).OrderBy(t => t));
+                Find<Button>(main, "btnAdd").PerformClick();
+                Result(string.Join(",", Children(tree).OrderBy(t => t)) + " " + string.Join(",", Types(supported).OrderBy(t => t)));
 
                 Select(managed, "7979");
-                main.Find<Button>("btnRemove").PerformClick();
-                Assert.Equal(new[] { "8871" }, Types(managed));
-                Assert.Equal(new[] { "8871" }, Children(tree));
-                Assert.Contains("7979", Types(supported));
+                Find<Button>(main, "btnRemove").PerformClick();
+                Result(string.Join(",", Types(managed)) + " " + string.Join(",", Children(tree)) + " " + string.Join(",", Types(supported).OrderBy(t => t)));
+                main.Dispose();
+            });
+            Assert.Equal(new[] { "7100,7200,7979,8871", "7979,8871 7100,7200", "8871 8871 7100,7200,7979" }, seen);
 
-                main.Restart();
-                Assert.Contains("\"8871\"", File.ReadAllText(Path.Combine(TestEnv.Bin, "ManagedSystemList.xml")));
-                Assert.Equal(new[] { "8871" }, Children(main.Find<TreeView>("treeViewMain")));
-            }
+            // The next start reads what the program wrote when it ended.
+            Assert.Contains("\"8871\"", File.ReadAllText(MachinesFile));
+            seen = Run(() =>
+            {
+                FrmIBMSystemUpdates main = Start();
+                Result(string.Join(",", Children(Find<TreeView>(main, "treeViewMain"))));
+                main.Dispose();
+            });
+            Assert.Equal(new[] { "8871" }, seen);
+            File.Delete(MachinesFile);
         }
 
         [Fact]
         public void TheToolIsUpgradedThenFoundTheLatest()
         {
-            string install = ConfigurationManagement.GetInstallationPath();
-            using (new SavedTool())
-            using (MainWindow main = new MainWindow())
+            File.Delete(MachinesFile);
+            string[] seen = Run(() =>
             {
-                File.WriteAllText(Path.Combine(ConfigurationManagement.GetUXSPiExtractPath, "old.txt"), "old");
-                TreeView tree = main.Find<TreeView>("treeViewMain");
-                tree.SelectedNode = tree.Nodes["MyMachines"];
-                ToolStripItem upgrade = main.Form.MainMenuStrip.Items.OfType<ToolStripMenuItem>()
-                    .Select(m => m.DropDownItems["upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem"]).Single(i => i != null);
-                string version = null, result = null;
-                List<string> types = null, typesAfter = null;
-                WhileModal(upgrade.PerformClick,
-                    () => Open<FrmUpgradeUXSPI>(f =>
-                    {
-                        version = Find<Label>(f, "labelVersion").Text;
-                        types = Types(Find<ListView>(f, "lvMachineTypes"));
-                        Find<Button>(f, "btnUpgrade").PerformClick();
-                    }),
-                    () => (result = Ended()) != null,
-                    () => Open<FrmUpgradeUXSPI>(f =>
-                    {
-                        version += " " + Find<Label>(f, "labelVersion").Text;
-                        typesAfter = Types(Find<ListView>(f, "lvMachineTypes"));
-                        Find<Button>(f, "btnOk").PerformClick();
-                    }));
-                Assert.Equal(Message("Msg_00377"), result);
-                Assert.Equal("1.00 2.00", version);
-                Assert.Equal(new[] { "7100", "7200", "7979", "8871" }, types.OrderBy(t => t));
-                Assert.Equal(new[] { "7979" }, typesAfter);
-                Assert.True(File.Exists(Path.Combine(install, DownloadModule.UXSPI_Old, "old.txt")));
-                Assert.True(File.Exists(ConfigurationManagement.GetUXSPiCLIFullName));
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ToolKey))
-                    Assert.Equal("2.00", key.GetValue("UXSPiVersion"));
+                using (new SavedTool())
+                {
+                    string install = ConfigurationManagement.GetInstallationPath();
+                    File.WriteAllText(Path.Combine(ConfigurationManagement.GetUXSPiExtractPath, "old.txt"), "old");
+                    FrmIBMSystemUpdates main = Start();
+                    TreeView tree = Find<TreeView>(main, "treeViewMain");
+                    ToolStripItem upgrade = main.MainMenuStrip.Items.OfType<ToolStripMenuItem>()
+                        .Select(m => m.DropDownItems["upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem"]).Single(i => i != null);
+                    WhileModal(upgrade.PerformClick,
+                        () => Open<FrmUpgradeUXSPI>(f =>
+                        {
+                            Result(Find<Label>(f, "labelVersion").Text + " " + string.Join(",", Types(Find<ListView>(f, "lvMachineTypes")).OrderBy(t => t)));
+                            Find<Button>(f, "btnUpgrade").PerformClick();
+                        }),
+                        Ended,
+                        () => Open<FrmUpgradeUXSPI>(f =>
+                        {
+                            Result(Find<Label>(f, "labelVersion").Text + " " + string.Join(",", Types(Find<ListView>(f, "lvMachineTypes"))));
+                            Find<Button>(f, "btnOk").PerformClick();
+                        }));
+                    Result(File.Exists(Path.Combine(install, DownloadModule.UXSPI_Old, "old.txt")) + " " + File.Exists(ConfigurationManagement.GetUXSPiCLIFullName));
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(ToolKey))
+                        Result((string)key.GetValue("UXSPiVersion"));
 
-                // The My Machines pane shown again lists the new supported types; checking the
-                // same version again from it finds the tool the latest.
-                tree.SelectedNode = tree.Nodes["Node0Home"];
-                tree.SelectedNode = tree.Nodes["MyMachines"];
-                Assert.Equal(new[] { "7979" }, Types(main.Find<ListView>("lvSupported")));
-                WhileModal(main.Find<Button>("btnCheckLatest").PerformClick, () => (result = Ended()) != null);
-                Assert.Equal(Message("Msg_00378"), result);
-            }
+                    // The My Machines pane shown again lists the new supported types; checking the
+                    // same version again from it finds the tool the latest.
+                    tree.SelectedNode = tree.Nodes["MyMachines"];
+                    Result(string.Join(",", Types(Find<ListView>(main, "lvSupported"))));
+                    WhileModal(Find<Button>(main, "btnCheckLatest").PerformClick, Ended);
+                    main.Dispose();
+                }
+            });
+            Assert.Equal(new[] { "1.00 7100,7200,7979,8871", Message("Msg_00377"), "2.00 7979", "True True", "2.00", "7979", Message("Msg_00378") }, seen);
+            File.Delete(MachinesFile);
         }
 
         [Fact]
         public void AFailingToolRunShowsItsMessageAndTheDialogCloses()
         {
-            using (new SavedTool())
-            using (MainWindow main = new MainWindow())
+            File.Delete(MachinesFile);
+            string[] seen = Run(() =>
             {
-                // The stand-in ends with 30 when the web site cannot be reached.
-                Environment.SetEnvironmentVariable("UXSPI_SITE", TestEnv.NewFolder("none") + "-missing");
-                TreeView tree = main.Find<TreeView>("treeViewMain");
-                tree.SelectedNode = tree.Nodes["MyMachines"];
-                string result = null;
-                WhileModal(main.Find<Button>("btnCheckLatest").PerformClick, () => (result = Ended()) != null);
-                Assert.Contains(ErrorMessage.ErrMsg[30], result);
-                Assert.StartsWith(Message("Msg_00383").Split('{')[0], result);
-                Assert.Equal("1.00", ConfigurationManagement.GetUXSPIVersion());
-            }
+                using (new SavedTool())
+                {
+                    // The stand-in ends with 30 when the web site cannot be reached.
+                    Environment.SetEnvironmentVariable("UXSPI_SITE", TestEnv.NewFolder("none") + "-missing");
+                    FrmIBMSystemUpdates main = Start();
+                    TreeView tree = Find<TreeView>(main, "treeViewMain");
+                    tree.SelectedNode = tree.Nodes["MyMachines"];
+                    WhileModal(Find<Button>(main, "btnCheckLatest").PerformClick, Ended);
+                    Result(ConfigurationManagement.GetUXSPIVersion());
+                    main.Dispose();
+                }
+            });
+            Assert.Equal(2, seen.Length);
+            Assert.StartsWith(Message("Msg_00383").Split('{')[0], seen[0]);
+            Assert.Contains(ErrorMessage.ErrMsg[30], seen[0]);
+            Assert.Equal("1.00", seen[1]);
+            File.Delete(MachinesFile);
         }
 
         #region Helpers
 
+        /// <summary>Runs a program run in a new application domain, unloads it and returns its results.</summary>
+        private static string[] Run(CrossAppDomainDelegate job)
+        {
+            AppDomain domain = AppDomain.CreateDomain("ui", null, AppDomain.CurrentDomain.SetupInformation);
+            domain.SetData("results", new List<string>());
+            domain.DoCallBack(job);
+            string[] results = ((List<string>)domain.GetData("results")).ToArray();
+            AppDomain.Unload(domain);
+            return results;
+        }
+
+        private static void Result(string text)
+        {
+            ((List<string>)AppDomain.CurrentDomain.GetData("results")).Add(text);
+        }
+
+        private static FrmIBMSystemUpdates Start()
+        {
+            FrmIBMSystemUpdates main = new FrmIBMSystemUpdates();
+            main.Show();
+            Application.DoEvents();
+            return main;
+        }
+
         private static string Message(string id)
         {
-            Type helper = typeof(FrmIBMSystemUpdates).Assembly.GetType("IBM.SysMgmt.SC.SysUpdates.Language.LanguageHelper");
-            object manager = helper.GetField("LanguageManager").GetValue(null);
-            return (string)manager.GetType().GetMethod("GetMessage", new[] { typeof(string) }).Invoke(manager, new object[] { id });
+            return new ResourceManager("IBM.SysMgmt.SC.SysUpdates.UI.Languages.1033", typeof(FrmIBMSystemUpdates).Assembly).GetString(id);
         }
 
         private static T Find<T>(Control parent, string name) where T : Control
@@ -159,19 +191,20 @@ namespace IBM.SysMgmt.Tests
         }
 
         /// <summary>
-        /// Null while the open check dialog still waits; once it offers OK (the run has ended),
-        /// its message, and the dialog is closed with OK.
+        /// False while the open check dialog still waits; once it offers OK (the run has ended),
+        /// its message is a result and the dialog is closed with OK.
         /// </summary>
-        private static string Ended()
+        private static bool Ended()
         {
             FrmCheckLatestMachinetypes form = Application.OpenForms.OfType<FrmCheckLatestMachinetypes>().FirstOrDefault();
             if (form == null)
-                return null;
+                return false;
             Button ok = Find<Button>(form, "btnOk");
             if (!ok.Enabled || ok.Text != Message("Common_Button_&OK"))
-                return null;
+                return false;
+            Result(Find<TextBox>(form, "labelMessage").Text);
             form.BeginInvoke(new Action(ok.PerformClick));
-            return Find<TextBox>(form, "labelMessage").Text;
+            return true;
         }
 
         /// <summary>
@@ -206,64 +239,8 @@ namespace IBM.SysMgmt.Tests
                 timer.Start();
                 open();
             }
-            Assert.True(failure == null && next == steps.Length, failure ?? "the dialog closed early");
-        }
-
-        /// <summary>
-        /// The main window as the program starts it, and its exit: the persistence manager's
-        /// finalizer writes the lists, and the single-instance mutex goes with the process. The
-        /// lists beside the program are put back as they were.
-        /// </summary>
-        private sealed class MainWindow : IDisposable
-        {
-            private static readonly string[] Files = { "ManagedSystemList.xml", "Preference.xml" };
-            private readonly string[] saved;
-            public FrmIBMSystemUpdates Form;
-
-            public MainWindow()
-            {
-                saved = Files.Select(f => Path.Combine(TestEnv.Bin, f)).Select(f => File.Exists(f) ? File.ReadAllText(f) : null).ToArray();
-                PersistenceManager.Singleton.UpdatePersistenceData(new ManagedSystemList());
-                Start();
-            }
-
-            private void Start()
-            {
-                Form = new FrmIBMSystemUpdates();
-                Form.Show();
-                Application.DoEvents();
-            }
-
-            private void Exit()
-            {
-                Form.Dispose();
-                typeof(PersistenceManager).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance)
-                    .Invoke(PersistenceManager.Singleton, null);
-                FieldInfo mutex = typeof(FrmIBMSystemUpdates).GetField("SYSUPDATES_RUN", BindingFlags.NonPublic | BindingFlags.Static);
-                ((IDisposable)mutex.GetValue(null)).Dispose();
-                mutex.SetValue(null, null);
-            }
-
-            public void Restart()
-            {
-                Exit();
-                Start();
-            }
-
-            public T Find<T>(string name) where T : Control
-            {
-                return UIMachinesTests.Find<T>(Form, name);
-            }
-
-            public void Dispose()
-            {
-                Exit();
-                for (int i = 0; i < Files.Length; i++)
-                    if (saved[i] == null)
-                        File.Delete(Path.Combine(TestEnv.Bin, Files[i]));
-                    else
-                        File.WriteAllText(Path.Combine(TestEnv.Bin, Files[i]), saved[i]);
-            }
+            if (failure != null || next < steps.Length)
+                Result(failure ?? "the dialog closed early");
         }
 
         /// <summary>
