@@ -117,9 +117,4 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
     public class FrmUpgradeUXSPI : Form
     {
     }
-
-    public class FrmReportUpdatesWizard : FrmWizardForm
-    {
-        public FrmReportUpdatesWizard(object owner) { }
-    }
 }
