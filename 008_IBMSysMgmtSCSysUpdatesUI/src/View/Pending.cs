@@ -105,10 +105,3 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
     }
 }
 
-namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
-{
-    public class FrmReportUpdatesWizard : FrmWizardForm
-    {
-        public FrmReportUpdatesWizard(object owner) { }
-    }
-}
