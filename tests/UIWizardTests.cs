@@ -130,6 +130,9 @@ namespace IBM.SysMgmt.Tests
                 Assert.Contains("The download was cancelled.", ((WizardFinish)wizard.dictionaryStep[1]).Result);
                 wizard.ButtonFinish.PerformClick();
             }
+            // The tool is stopped before it has copied the update.
+            WaitFor(() => DownloadModule.ErrorMsg != "" && ToolEnded());
+            Assert.False(File.Exists(Path.Combine(repo, MT, "individual", Firmware + ".exe")));
         }
 
         [Fact]
@@ -226,8 +229,14 @@ namespace IBM.SysMgmt.Tests
         {
             string msg;
             Assert.True(DownloadModule.SynRemoteUpdateByMachine(MT, out msg), msg);
-            WaitFor(() => DownloadModule.DownloadComplete || DownloadModule.Result != DownloadResult.Success);
+            WaitFor(() => (DownloadModule.DownloadComplete || DownloadModule.Result != DownloadResult.Success) && ToolEnded());
             return UpdateManagement.GetUpdateViewListByMachineType(MT).Single(v => v.RemoteUpdateExist && v.RemoteID == id);
+        }
+
+        /// <summary>The module allows one run of the tool at a time.</summary>
+        private static bool ToolEnded()
+        {
+            return DownloadModule.GetCurrentUxspiProcess(ConfigurationManagement.GetUXSPiCLIFileName) == null;
         }
 
         private static void Open(Form wizard)
