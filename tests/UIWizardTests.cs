@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
 using IBM.SysMgmt.SC.SysUpdates.WSUSManager;
+using IBM.SysMgmt.SC.SysUpdates.UI.Common;
 using IBM.SysMgmt.SC.SysUpdates.UI.PL;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
@@ -159,9 +160,7 @@ namespace IBM.SysMgmt.Tests
             string msg;
             Assert.True(WSUSManagement.GetIBMUpdatesByMachineType(MT, out updates, out msg), msg);
             Assert.Equal(2, updates.Count);
-            Assert.True(UpdateManagement.SynWSUSupdateByMachine(MT, out msg), msg);
-            foreach (UpdateView view in new[] { Firmware, Nic }.Select(LocalView))
-                Assert.Equal(view.LocalUpdate.Version, Assert.Single(view.WSUSUpdateList).Version);
+            Assert.Equal(new[] { "1.00", "2.1.0.a" }, WsusColumn());
 
             using (FrmPublishWizard wizard = new FrmPublishWizard(new List<UpdateView> { LocalView(Firmware) }, MT, true))
             {
@@ -171,9 +170,9 @@ namespace IBM.SysMgmt.Tests
                 Next(wizard);
                 RunPublishPages(wizard);
             }
-            Assert.True(UpdateManagement.SynWSUSupdateByMachine(MT, out msg), msg);
-            Assert.Equal(Expired.YES, Assert.Single(LocalView(Firmware).WSUSUpdateList).IsExpired);
-            Assert.Equal(Expired.NO, Assert.Single(LocalView(Nic).WSUSUpdateList).IsExpired);
+            string[] column = WsusColumn();
+            Assert.Equal("1.00_" + UIConstants.WSUSExpire, column[0]);
+            Assert.Equal("2.1.0.a", column[1]);
         }
 
         [Fact]
@@ -210,6 +209,24 @@ namespace IBM.SysMgmt.Tests
             Assert.Empty(PublishManagerPL.AllPublishPackage);
             if (wizard is FrmPublishWizard)
                 wizard.ButtonFinish.PerformClick();
+        }
+
+        /// <summary>The browser's WSUS version column after checking WSUS, ordered.</summary>
+        private static string[] WsusColumn()
+        {
+            string msg;
+            Assert.True(UpdateManagement.SynWSUSupdateByMachine(MT, out msg), msg);
+            UpdateMainFramePL pl = new UpdateMainFramePL();
+            int rule = UIConstants.ShowColumnItemRule;
+            UIConstants.ShowColumnItemRule = 4;
+            try
+            {
+                return pl.GetUpdateListByMachineType(MT).Select(i => pl.CreateUpdateInfoItem(i).SubItems[3].Text).OrderBy(v => v).ToArray();
+            }
+            finally
+            {
+                UIConstants.ShowColumnItemRule = rule;
+            }
         }
 
         private void ImportIntoRepository(params string[] ids)
