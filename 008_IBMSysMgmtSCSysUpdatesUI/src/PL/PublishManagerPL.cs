@@ -7,7 +7,6 @@ using IBM.SysMgmt.Common.Log;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using System.Resources;
 using System.Windows.Forms;
-using IBM.SysMgmt.SC.SysUpdates.Acquisition;
 using IBM.SysMgmt.SC.SysUpdates.Language;
 using UIConst = IBM.SysMgmt.SC.SysUpdates.UI.Common.UIConstants;
 
