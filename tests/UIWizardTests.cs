@@ -258,6 +258,8 @@ namespace IBM.SysMgmt.Tests
 
         private static void Open(Form wizard)
         {
+            // The workers report to this thread's context: a live one, whatever an earlier test left here.
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             wizard.Show();
             Application.DoEvents();
         }
