@@ -38,6 +38,11 @@ namespace IBM.SysMgmt.Tests
             ConfigurationManagement.SetnetConnectivityChoose(1);
             string msg;
             Assert.True(UpdateManagement.ReLoadUpdateFromRepository(MT, out msg), msg);
+
+            // The table is static: a sync with a new, empty WSUS server drops the WSUS copies
+            // that earlier tests left.
+            UseNewWsusServer();
+            Assert.True(UpdateManagement.SynWSUSupdateByMachine(MT, out msg), msg);
             Assert.Empty(UpdateManagement.GetUpdateViewListByMachineType(MT));
         }
 
@@ -209,7 +214,7 @@ namespace IBM.SysMgmt.Tests
             }
         }
 
-        private static void PublishToWsus()
+        private static void UseNewWsusServer()
         {
             int port = Interlocked.Increment(ref nextPort);
             ConfigurationManagement.SetWsusServerLocalLocation(false);
@@ -218,6 +223,12 @@ namespace IBM.SysMgmt.Tests
             ConfigurationManagement.SetWsusServerSSL(false);
             string msg;
             Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
+        }
+
+        private static void PublishToWsus()
+        {
+            UseNewWsusServer();
+            string msg;
             Assert.True(WSUSManagement.PublishUpdateToWSUS(new DirectoryInfo(TestEnv.Data("updates")), TestEnv.Data(Path.Combine("updatemanager", "ibm_fw_test.sdp")), false, out msg), msg);
         }
 
