@@ -61,7 +61,7 @@ namespace IBM.SysMgmt.Tests
             File.Delete(MachinesFile);
         }
 
-        [Fact(Skip = "The tool run fails on this machine since the last merges; to be mended with issue 11")]
+        [Fact]
         public void TheToolIsUpgradedThenFoundTheLatest()
         {
             File.Delete(MachinesFile);
@@ -103,7 +103,7 @@ namespace IBM.SysMgmt.Tests
             File.Delete(MachinesFile);
         }
 
-        [Fact(Skip = "The tool run fails on this machine since the last merges; to be mended with issue 11")]
+        [Fact]
         public void AFailingToolRunShowsItsMessageAndTheDialogCloses()
         {
             File.Delete(MachinesFile);
@@ -257,6 +257,8 @@ namespace IBM.SysMgmt.Tests
                 File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), ConfigurationManagement.GetUXSPiCLIFullName, true);
                 Environment.SetEnvironmentVariable("UXSPI_SITE", TestEnv.Data("site"));
                 Environment.SetEnvironmentVariable("UXSPI_DELAY", null);
+                // The program's default preferences (a direct connection), not what another test saved.
+                File.Delete(Path.Combine(TestEnv.Bin, "Preference.xml"));
                 using (RegistryKey key = Registry.LocalMachine.CreateSubKey(ToolKey))
                     for (int i = 0; i < values.Length; i++)
                         values[i] = key.GetValue(ToolValues[i]);
