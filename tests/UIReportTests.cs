@@ -52,7 +52,8 @@ namespace IBM.SysMgmt.Tests
                     Assert.True(UpdateManagement.AddLocalUpdateViewPackage(FwId, fw.Packagetype, mt, site, out msg), msg);
                     Environment.SetEnvironmentVariable("UXSPI_SITE", site);
                     Assert.True(DownloadModule.SynRemoteUpdateByMachine(mt, out msg), msg);
-                    Wait(() => DownloadModule.DownloadComplete || DownloadModule.Result != DownloadResult.Success);
+                    // The module keeps the state of the last request until this one has started.
+                    Wait(() => DownloadModule.DownloadComplete && UpdateManagement.GetUpdateViewListByMachineType(mt).Count(v => v.RemoteUpdateExist) == 2);
                     Assert.True(WSUSManagement.PublishUpdateToWSUS(new DirectoryInfo(site), Path.Combine(site, "fw.sdp"), false, out msg), msg);
                     Assert.True(UpdateManagement.SynWSUSupdateByMachine(mt, out msg), msg);
                     list.AddMachineSystem(mt, "Test Server " + mt);
