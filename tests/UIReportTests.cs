@@ -191,6 +191,11 @@ namespace IBM.SysMgmt.Tests
                         UseTrial(true);
                         ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("job"))();
                     }
+                    catch (Exception ex)
+                    {
+                        // xunit's exceptions do not cross application domains.
+                        throw new Exception(ex.ToString());
+                    }
                     finally
                     {
                         main.Dispose();
