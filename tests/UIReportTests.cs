@@ -52,7 +52,8 @@ namespace IBM.SysMgmt.Tests
                     Assert.True(UpdateManagement.AddLocalUpdateViewPackage(FwId, fw.Packagetype, mt, site, out msg), msg);
                     Environment.SetEnvironmentVariable("UXSPI_SITE", site);
                     Assert.True(DownloadModule.SynRemoteUpdateByMachine(mt, out msg), msg);
-                    Wait(() => DownloadModule.DownloadComplete || DownloadModule.Result != DownloadResult.Success);
+                    // The module keeps the state of the last request until this one has started.
+                    Wait(() => DownloadModule.DownloadComplete && UpdateManagement.GetUpdateViewListByMachineType(mt).Count(v => v.RemoteUpdateExist) == 2);
                     Assert.True(WSUSManagement.PublishUpdateToWSUS(new DirectoryInfo(site), Path.Combine(site, "fw.sdp"), false, out msg), msg);
                     Assert.True(UpdateManagement.SynWSUSupdateByMachine(mt, out msg), msg);
                     list.AddMachineSystem(mt, "Test Server " + mt);
@@ -189,6 +190,11 @@ namespace IBM.SysMgmt.Tests
                         ConfigurationManagement.SetnetConnectivityChoose(1);
                         UseTrial(true);
                         ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("job"))();
+                    }
+                    catch (Exception ex)
+                    {
+                        // xunit's exceptions do not cross application domains.
+                        throw new Exception(ex.ToString());
                     }
                     finally
                     {
