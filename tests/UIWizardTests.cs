@@ -23,7 +23,7 @@ namespace IBM.SysMgmt.Tests
     /// buttons in-process under xvfb: repository, UXSPi stand-in site (tests/data/updates) and a
     /// fresh WSUS stand-in server per test.
     /// </summary>
-    public class UIWizardTests
+    public class UIWizardTests : IDisposable
     {
         private const string MT = "7979";
         private const string Firmware = "ibm_fw_test_1.00_windows_32-64";
@@ -49,6 +49,18 @@ namespace IBM.SysMgmt.Tests
             File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), ConfigurationManagement.GetUXSPiCLIFullName, true);
             Environment.SetEnvironmentVariable("UXSPI_SITE", TestEnv.Data("updates"));
             Environment.SetEnvironmentVariable("UXSPI_DELAY", null);
+        }
+
+        /// <summary>
+        /// The site's and the server's entries stay in 009's table across repositories: they are
+        /// dropped (an empty server is checked) for the tests that follow.
+        /// </summary>
+        public void Dispose()
+        {
+            string msg;
+            UpdateManagement.RemoveRemoteUpdatePackageByMachine(MT, out msg);
+            ConfigurationManagement.SetWsusServerPort(Interlocked.Increment(ref nextPort));
+            UpdateManagement.SynWSUSupdateByMachine(MT, out msg);
         }
 
         [Fact]
