@@ -14,13 +14,6 @@ using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
 {
-    public class UCUpdatesMyMachines : UserControl
-    {
-        public delegate void refreshEventHandler();
-        public event refreshEventHandler refreshTreeView;
-        public UCUpdatesMyMachines(FrmIBMSystemUpdates owner) { }
-    }
-
     public class UCUpdatesUnavailable : UserControl
     {
         public delegate List<ActionRule.ActionItem> GetActionListEventHandle();
@@ -40,14 +33,3 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
     }
 }
 
-namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
-{
-    public class FrmUpgradeUXSPI : Form
-    {
-    }
-
-    public class FrmReportUpdatesWizard : FrmWizardForm
-    {
-        public FrmReportUpdatesWizard(object owner) { }
-    }
-}
