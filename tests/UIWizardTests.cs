@@ -259,7 +259,28 @@ namespace IBM.SysMgmt.Tests
             string msg;
             Assert.True(DownloadModule.SynRemoteUpdateByMachine(MT, out msg), msg);
             WaitFor(() => (DownloadModule.DownloadComplete || DownloadModule.Result != DownloadResult.Success) && ToolEnded());
+            Assert.True(DownloadModule.Result == DownloadResult.Success, DownloadModule.ErrorMsg);
             return UpdateManagement.GetUpdateViewListByMachineType(MT).Single(v => v.RemoteUpdateExist && v.RemoteID == id);
+        }
+
+        private static readonly QueueContext Events = new QueueContext();
+
+        /// <summary>A context that keeps what is posted to it until the test thread runs it.</summary>
+        private class QueueContext : SynchronizationContext
+        {
+            private readonly System.Collections.Concurrent.ConcurrentQueue<Action> posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                posted.Enqueue(() => d(state));
+            }
+
+            public void Run()
+            {
+                Action action;
+                while (posted.TryDequeue(out action))
+                    action();
+            }
         }
 
         /// <summary>The module allows one run of the tool at a time.</summary>
@@ -270,8 +291,9 @@ namespace IBM.SysMgmt.Tests
 
         private static void Open(Form wizard)
         {
-            // The workers report to this thread's context: a live one, whatever an earlier test left here.
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            // The workers report to this thread's context, which WaitFor runs, whatever message
+            // loop an earlier test left on this thread.
+            SynchronizationContext.SetSynchronizationContext(Events);
             wizard.Show();
             Application.DoEvents();
         }
@@ -295,6 +317,7 @@ namespace IBM.SysMgmt.Tests
             while (!done())
             {
                 Assert.True(DateTime.Now < end, "timed out");
+                Events.Run();
                 Application.DoEvents();
                 Thread.Sleep(50);
             }
