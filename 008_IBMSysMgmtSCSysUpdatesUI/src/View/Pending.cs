@@ -85,24 +85,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
     public class UCWizardResultInfo : UCStepupWizardBase
     {
     }
-
-    public class UCUpdatesUnavailable : UserControl
-    {
-        public delegate List<ActionRule.ActionItem> GetActionListEventHandle();
-        public event GetActionListEventHandle getActionList;
-        public void init(MachineTypeView mtv) { }
-    }
-
-    public class UCUpdatesAvailable : UserControl
-    {
-        public delegate void RefreshMachineTypeTreeEventHandle();
-        public event RefreshMachineTypeTreeEventHandle refreshTreeView;
-        public List<ActionRule.ActionItem> GetActionList() { return new List<ActionRule.ActionItem>(); }
-        public void init(string displayName, int index) { }
-        public void RefreshDynamicTab() { }
-        public void CheckUpdatesFromWebSite() { }
-        public void ReloadFromLocal() { }
-    }
 }
 
 namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
