@@ -38,11 +38,9 @@ namespace IBM.SysMgmt.Common.Log
             Queue ret_e_queue;
             int element_count;
 
-            // Only the Add is locked, not the check before it, so two threads adding the same new
-            // logger at once could make Add throw.
-            if (log_event_buffer.ContainsKey(logger) == false)
+            lock (log_event_buffer.SyncRoot)
             {
-                lock (log_event_buffer.SyncRoot)
+                if (log_event_buffer.ContainsKey(logger) == false)
                 {
                     log_event_buffer.Add(logger, new Queue());
                 }
@@ -70,9 +68,9 @@ namespace IBM.SysMgmt.Common.Log
         {
             Queue e_queue;
 
-            if (log_event_buffer.ContainsKey(logger) == false)
+            lock (log_event_buffer.SyncRoot)
             {
-                lock (log_event_buffer.SyncRoot)
+                if (log_event_buffer.ContainsKey(logger) == false)
                 {
                     log_event_buffer.Add(logger, new Queue());
                 }

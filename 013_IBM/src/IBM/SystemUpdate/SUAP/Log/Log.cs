@@ -378,9 +378,9 @@ namespace IBM.SystemUpdate.SUAP.Log
 		/// </summary>
 		public Queue Pop( string logger, int max_count )
 		{
-			if( !log_event_buffer.ContainsKey( logger ) )
+			lock( log_event_buffer.SyncRoot )
 			{
-				lock( log_event_buffer.SyncRoot )
+				if( !log_event_buffer.ContainsKey( logger ) )
 				{
 					log_event_buffer.Add( logger, new Queue () );
 				}			
@@ -404,9 +404,9 @@ namespace IBM.SystemUpdate.SUAP.Log
 
 		public void Push( LogEvent log ,string logger)
 		{
-			if( ! log_event_buffer.ContainsKey( logger ) )
+			lock( log_event_buffer.SyncRoot )
 			{
-				lock( log_event_buffer.SyncRoot )
+				if( ! log_event_buffer.ContainsKey( logger ) )
 				{
 					log_event_buffer.Add( logger, new Queue () );
 				}
