@@ -7,7 +7,9 @@ using System.Threading;
 using System.Windows.Forms;
 using IBM.SysMgmt.Common.License.EntitlementManager;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
+using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
+using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
 using IBM.SysMgmt.SC.SysUpdates.WSUSManager;
 using Xunit;
@@ -103,18 +105,31 @@ namespace IBM.SysMgmt.Tests
         }
 
         [Fact]
-        public void ATypeWithoutUpdatesShowsTheUnavailablePaneAndItsSiteCheckShowsTheList()
+        public void ATypeWithoutUpdatesShowsTheUnavailablePaneThenTheSiteCheckAndTheImportFillTheList()
         {
             string[] seen = Run(false, main =>
             {
                 UseTrial();
                 ConfigurationManagement.SetnetConnectivityChoose(2);
+                Field<ToolStripMenuItem>(main, "versionOnRemoteToolStripMenuItem").PerformClick();
                 Select(main, "7979");
                 Result(Visible(main) + " " + string.Join(",", Field<Control>(main, "ucUnavailable").Controls.Find("panelActions", false).Single().Controls.Cast<Control>().Select(c => c.Name)));
                 Act(main, "check_all_updates_IBM", "ucUnavailable");
-                Result(Visible(main) + " " + string.Join(",", Column(Find<ListView>(main, "listViewUpdates"), 0).OrderBy(s => s)));
+                ListView list = Find<ListView>(main, "listViewUpdates");
+                Result(Visible(main) + " " + Rows(list));
+
+                // Import opens the import wizard (which takes both updates of tests/data/updates),
+                // then the list is reloaded.
+                Act(main, "import_update_Local");
+                Result(Rows(list));
             });
-            Assert.Equal(new[] { "UCUpdatesUnavailable check_all_updates_IBM,import_update_Local", "UCUpdatesAvailable " + Fw + "," + Nic }, seen);
+            Assert.Equal(new[]
+            {
+                "UCUpdatesUnavailable check_all_updates_IBM,import_update_Local",
+                "UCUpdatesAvailable " + Fw + ",,1.00;" + Nic + ",,2.1.0.a",
+                "import 2 of 2 selected updates were imported.",
+                Fw + ",1.00,1.00;" + Nic + ",2.1.0.a,2.1.0.a",
+            }, seen);
         }
 
         #region Helpers
@@ -176,6 +191,11 @@ namespace IBM.SysMgmt.Tests
                 {
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != main && f.Visible).ToList())
                     {
+                        if (f is FrmImportWizard)
+                        {
+                            ImportStep((FrmImportWizard)f);
+                            continue;
+                        }
                         Control name = f.Controls.Find("textBoxName", true).FirstOrDefault();
                         if (name != null)
                             name.Text = "Test Sequence";
@@ -188,6 +208,26 @@ namespace IBM.SysMgmt.Tests
                 ((Action<FrmIBMSystemUpdates>)domain.GetData("job"))(main);
             }
             main.Dispose();
+        }
+
+        /// <summary>
+        /// One step of the import wizard at each tick: the folder tests/data/updates, every update
+        /// of it checked, and Finish once the import has ended.
+        /// </summary>
+        private static void ImportStep(FrmImportWizard wizard)
+        {
+            if (wizard.currentStep == 1)
+                wizard.Controls.Find("tbFolder", true).Single().Text = TestEnv.Data("updates");
+            if (wizard.currentStep == 2)
+                foreach (ListViewItem item in ((UCWizardListSelect)wizard.dictionaryStep[2]).LvList.Items)
+                    item.Checked = true;
+            if (wizard.currentStep == wizard.dictionaryStep.Count - 1)
+            {
+                Result("import " + ((WizardFinish)wizard.dictionaryStep[wizard.currentStep]).Description);
+                wizard.ButtonFinish.PerformClick();
+            }
+            else if (wizard.ButtonNext.Enabled)
+                wizard.ButtonNext.PerformClick();
         }
 
         private static void Result(string text)
