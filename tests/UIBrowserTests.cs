@@ -25,7 +25,6 @@ namespace IBM.SysMgmt.Tests
     public class UIBrowserTests
     {
         private const string FwId = "ibm_fw_test_1.00_windows_32-64";
-        private const string NicId = "brcm_dd_nic_2.1.0_windows_32-64";
         private const string Fw = "Test Firmware Update";
         private const string Nic = "Test NIC Driver";
         private static readonly string MachinesFile = Path.Combine(TestEnv.Bin, "ManagedSystemList.xml");
