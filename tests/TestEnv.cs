@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Threading;
+using IBM.SysMgmt.Common.License.EntitlementManager;
+using Xunit;
 
 // The parts keep process-wide state (log file, settings, registry), so test classes run one at a time.
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -91,6 +93,25 @@ namespace IBM.SysMgmt.Tests
                 key.SetValue(name, value);
                 key.Flush();
             }
+        }
+
+        /// <summary>
+        /// Points the licence module, after the program set it up, at fresh trial keys, and has
+        /// 011 start the trial there when asked, as the installer does.
+        /// </summary>
+        public static void UseTrial(bool started)
+        {
+            string product = @"IBM\TrialTest" + Guid.NewGuid().ToString("N").Substring(0, 6), output;
+            if (started)
+            {
+                SetRegistryValue(@"SOFTWARE\" + product, "Installed", "1");
+                SetRegistryValue(@"SOFTWARE\" + product + @"\Flag", "Installed", "1");
+                Assert.Equal(0, Run("IBM.SysMgmt.Trial.exe", product + @"\Flag seed " + product, Root, out output));
+            }
+            LicenseEntitlement.SetRegPathProduct(product);
+            LicenseEntitlement.SetRegPathFlag(product + @"\Flag");
+            LicenseEntitlement.SetFlagName("seed");
+            LicenseEntitlement.InitTrialLicense();
         }
 
         /// <summary>Runs a program of the build under mono and returns its exit code.</summary>

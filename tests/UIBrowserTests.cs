@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
-using IBM.SysMgmt.Common.License.EntitlementManager;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
@@ -50,7 +49,7 @@ namespace IBM.SysMgmt.Tests
                 Result(Find<ListView>(main, "listViewLocal").Items.Count + " " + Find<TextBox>(main, "textBoxReadme").Text.Length + " " + Find<TextBox>(main, "textBoxChangeHistory").Text.Length);
                 Result(Actions(main));
 
-                UseTrial();
+                TestEnv.UseTrial(true);
                 SelectRows(list, Fw, Nic);
                 Result(Actions(main));
             });
@@ -71,7 +70,7 @@ namespace IBM.SysMgmt.Tests
             string[] seen = Run(true, main =>
             {
                 Select(main, "7979");
-                UseTrial();
+                TestEnv.UseTrial(true);
                 ConfigurationManagement.SetnetConnectivityChoose(2);
                 Field<ToolStripMenuItem>(main, "versionOnRemoteToolStripMenuItem").PerformClick();
                 Field<ToolStripMenuItem>(main, "versionOnWSUSToolStripMenuItem").PerformClick();
@@ -108,7 +107,7 @@ namespace IBM.SysMgmt.Tests
         {
             string[] seen = Run(false, main =>
             {
-                UseTrial();
+                TestEnv.UseTrial(true);
                 ConfigurationManagement.SetnetConnectivityChoose(2);
                 Field<ToolStripMenuItem>(main, "versionOnRemoteToolStripMenuItem").PerformClick();
                 Select(main, "7979");
@@ -305,19 +304,6 @@ namespace IBM.SysMgmt.Tests
         {
             string msg;
             Assert.True(WSUSManagement.PublishUpdateToWSUS(new DirectoryInfo(TestEnv.Data("updates")), TestEnv.Data(Path.Combine("updatemanager", "ibm_fw_test.sdp")), false, out msg), msg);
-        }
-
-        /// <summary>A started trial, as in UpdateManagerTests: 011 starts it on fresh keys.</summary>
-        private static void UseTrial()
-        {
-            string product = @"IBM\BrowserTest" + Guid.NewGuid().ToString("N").Substring(0, 6), output;
-            TestEnv.SetRegistryValue(@"SOFTWARE\" + product, "Installed", "1");
-            TestEnv.SetRegistryValue(@"SOFTWARE\" + product + @"\Flag", "Installed", "1");
-            Assert.Equal(0, TestEnv.Run("IBM.SysMgmt.Trial.exe", product + @"\Flag seed " + product, TestEnv.Root, out output));
-            LicenseEntitlement.SetRegPathProduct(product);
-            LicenseEntitlement.SetRegPathFlag(product + @"\Flag");
-            LicenseEntitlement.SetFlagName("seed");
-            LicenseEntitlement.InitTrialLicense();
         }
 
         #endregion

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using IBM.SysMgmt.Common.License.EntitlementManager;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.System;
 using IBM.SysMgmt.SC.SysUpdates.UI.Persistence;
@@ -147,12 +146,12 @@ namespace IBM.SysMgmt.Tests
 
             string[] states = Run(() =>
             {
-                UseTrial(false);
+                TestEnv.UseTrial(false);
                 ToolStripMenuItem action = ActionMenu();
                 action.PerformClick();
                 foreach (string name in new[] { "reportUpdatesToolStripMenuItem", "retrieveRemoteDeploymentResultToolStripMenuItem" })
                     Result(action.DropDownItems[name].Enabled + " " + (action.DropDownItems[name].ToolTipText != ""));
-                UseTrial(true);
+                TestEnv.UseTrial(true);
                 action.PerformClick();
                 foreach (string name in new[] { "reportUpdatesToolStripMenuItem", "retrieveRemoteDeploymentResultToolStripMenuItem" })
                     Result(action.DropDownItems[name].Enabled.ToString());
@@ -188,7 +187,7 @@ namespace IBM.SysMgmt.Tests
                         AppDomain.CurrentDomain.SetData("main", main);
                         ConfigurationManagement.SetUpdateRepositoryPath(TestEnv.NewFolder("repo"));
                         ConfigurationManagement.SetnetConnectivityChoose(1);
-                        UseTrial(true);
+                        TestEnv.UseTrial(true);
                         ((CrossAppDomainDelegate)AppDomain.CurrentDomain.GetData("job"))();
                     }
                     catch (Exception ex)
@@ -283,25 +282,6 @@ namespace IBM.SysMgmt.Tests
                 foreach (Control child in Controls(c))
                     yield return child;
             }
-        }
-
-        /// <summary>
-        /// Points the licence module, after the program set it up, at fresh trial keys, and has
-        /// 011 start the trial there when asked, as the installer does.
-        /// </summary>
-        static void UseTrial(bool started)
-        {
-            string product = @"IBM\UIReportTest" + Guid.NewGuid().ToString("N").Substring(0, 6), output;
-            if (started)
-            {
-                TestEnv.SetRegistryValue(@"SOFTWARE\" + product, "Installed", "1");
-                TestEnv.SetRegistryValue(@"SOFTWARE\" + product + @"\Flag", "Installed", "1");
-                Assert.Equal(0, TestEnv.Run("IBM.SysMgmt.Trial.exe", product + @"\Flag seed " + product, TestEnv.Root, out output));
-            }
-            LicenseEntitlement.SetRegPathProduct(product);
-            LicenseEntitlement.SetRegPathFlag(product + @"\Flag");
-            LicenseEntitlement.SetFlagName("seed");
-            LicenseEntitlement.InitTrialLicense();
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using IBM.SysMgmt.Common.License.EntitlementManager;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
 using IBM.SysMgmt.SC.SysUpdates.UpdateManager;
 using IBM.SysMgmt.SC.SysUpdates.WSUSManager;
@@ -162,7 +161,8 @@ namespace IBM.SysMgmt.Tests
             List<UpdateIdentity> fw = new List<UpdateIdentity> { Identity(FwId, "Test Firmware Update") };
             List<UpdateIdentity> both = new List<UpdateIdentity> { fw[0], Identity(NicId, "Test NIC Driver") };
 
-            UseTrial(false);
+            ConfigurationManagement.InitToolLicenseModule();
+            TestEnv.UseTrial(false);
             List<ActionRule.ActionItem> actions = ActionRule.GetActionList(MT, fw);
             Assert.Equal(new[] { "reload", "download_updates_from_IBM", "import_update_Local", "publish_selected_updates_WSUS", "delete_selected_updates", "create_sequence", "expire_local_updates_to_WSUS" }, actions.Select(a => a.id));
             Assert.Equal("Refresh", actions[0].name);
@@ -178,7 +178,8 @@ namespace IBM.SysMgmt.Tests
             ConfigurationManagement.SetnetConnectivityChoose(2);
             Assert.True(Action(ActionRule.GetActionList(MT, fw), "download_updates_from_IBM").enable);
 
-            UseTrial(true);
+            ConfigurationManagement.InitToolLicenseModule();
+            TestEnv.UseTrial(true);
             actions = ActionRule.GetActionList(MT, fw);
             Assert.Equal(12, actions.Count);
             Assert.True(Action(actions, "check_all_updates_IBM").enable);
@@ -230,26 +231,6 @@ namespace IBM.SysMgmt.Tests
             UseNewWsusServer();
             string msg;
             Assert.True(WSUSManagement.PublishUpdateToWSUS(new DirectoryInfo(TestEnv.Data("updates")), TestEnv.Data(Path.Combine("updatemanager", "ibm_fw_test.sdp")), false, out msg), msg);
-        }
-
-        /// <summary>
-        /// Sets the licence module up as the program does, then points the entitlement at fresh
-        /// trial keys, and has 011 start the trial there when asked, as the installer does.
-        /// </summary>
-        private static void UseTrial(bool started)
-        {
-            ConfigurationManagement.InitToolLicenseModule();
-            string product = @"IBM\UpdateManagerTest" + Guid.NewGuid().ToString("N").Substring(0, 6), output;
-            if (started)
-            {
-                TestEnv.SetRegistryValue(@"SOFTWARE\" + product, "Installed", "1");
-                TestEnv.SetRegistryValue(@"SOFTWARE\" + product + @"\Flag", "Installed", "1");
-                Assert.Equal(0, TestEnv.Run("IBM.SysMgmt.Trial.exe", product + @"\Flag seed " + product, TestEnv.Root, out output));
-            }
-            LicenseEntitlement.SetRegPathProduct(product);
-            LicenseEntitlement.SetRegPathFlag(product + @"\Flag");
-            LicenseEntitlement.SetFlagName("seed");
-            LicenseEntitlement.InitTrialLicense();
         }
 
         private static ActionRule.ActionItem Action(List<ActionRule.ActionItem> actions, string id)
