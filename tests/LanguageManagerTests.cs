@@ -8,6 +8,8 @@ namespace IBM.SysMgmt.Tests
     {
         private static LanguageManager Load(Assembly assembly)
         {
+            // The test registry is set up before Load reads the first registry value.
+            Assert.NotNull(TestEnv.Root);
             LanguageManager manager = new LanguageManager();
             manager.ResourceAssembly = assembly;
             manager.ProductRegistryPath = @"IBM\Systems Management Integrations\IBM System Updates";

@@ -34,6 +34,7 @@ namespace IBM.SysMgmt.Tests
         {
             string[] seen = Run(true, main =>
             {
+                TestEnv.UseTrial(false);
                 Select(main, "7979");
                 ListView list = Find<ListView>(main, "listViewUpdates");
                 Result(Visible(main) + " " + string.Join(",", Column(list, 0).OrderBy(s => s)));
@@ -43,7 +44,7 @@ namespace IBM.SysMgmt.Tests
                 Field<ToolStripMenuItem>(main, "versionOnWSUSToolStripMenuItem").PerformClick();
                 Result(string.Join(",", list.Columns.Cast<ColumnHeader>().Skip(3).Select(c => c.Text)) + " " + string.Join(",", Find<TabControl>(main, "tabControlDetail").TabPages.Cast<TabPage>().Select(p => p.Name)));
 
-                // No trial: the actions of the rules; a selected update fills the detail tabs.
+                // No licence or trial: the actions of the rules; a selected update fills the detail tabs.
                 Result(Actions(main));
                 SelectRows(list, Fw);
                 Result(Find<ListView>(main, "listViewLocal").Items.Count + " " + Find<TextBox>(main, "textBoxReadme").Text.Length + " " + Find<TextBox>(main, "textBoxChangeHistory").Text.Length);
