@@ -6,6 +6,8 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
+using IBM.SysMgmt.SC.SysUpdates.UI.Common.Entity.Configuration;
+using IBM.SysMgmt.SC.SysUpdates.UI.Persistence;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Controls;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms;
 using IBM.SysMgmt.SC.SysUpdates.UI.View.Forms.WizardTemplate;
@@ -169,11 +171,12 @@ namespace IBM.SysMgmt.Tests
         private static void RunInDomain()
         {
             AppDomain domain = AppDomain.CurrentDomain;
+            // The repository and the server, as the setup wizard leaves them: the program loads
+            // the repository's updates when it starts.
+            PersistenceManager.Singleton.UpdatePersistenceData(new Preference { LocalRepository = (string)domain.GetData("repo"), OutBoundConnect = new OutBoundConnectivity { InternetStatus = 2 }, WSUSSetting = new WSUSSetting() });
             FrmIBMSystemUpdates main = new FrmIBMSystemUpdates();
             main.Show();
             Application.DoEvents();
-            // The repository, the server and the tree, as the setup wizard leaves them.
-            ConfigurationManagement.SetUpdateRepositoryPath((string)domain.GetData("repo"));
             int port = (int)domain.GetData("port");
             ConfigurationManagement.SetWsusServerLocalLocation(false);
             ConfigurationManagement.SetWsusServerHostAddr("127.0.0.1");
@@ -181,8 +184,6 @@ namespace IBM.SysMgmt.Tests
             ConfigurationManagement.SetWsusServerSSL(false);
             string msg;
             Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
-            Assert.True(UpdateManagement.ReLoadUpdateFromRepository("7979", out msg), msg);
-            main.updateTreeViewNodes();
 
             using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 })
             {

@@ -19,6 +19,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
     {
         private static List<MachineTypeView> currentMachineTypeViews = new List<MachineTypeView>();
         private ILog logger = LogManager.GetLogObject(UIConstants.LogName.ShowMachineTypePL);
+        private UpdateMainFramePL updateMainFramePL = new UpdateMainFramePL();
+        private List<string> loadedMachineTypes = new List<string>();
 
         /// <summary>
         /// The machine types shown under All Updates, in the order of their tree nodes.
@@ -51,7 +53,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
         }
 
         /// <summary>
-        /// Rebuilds CurrentMachineTypeViews from the managed system list.
+        /// Rebuilds CurrentMachineTypeViews from the managed system list. A managed type's updates
+        /// are loaded from the repository once, at start or when the type is added.
         /// </summary>
         public void GetMachineTypesViewListByAddedMachine()
         {
@@ -61,6 +64,11 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
             {
                 foreach (ManagedSystemList.ManagedSystem system in systemList.ManagedSystemArray)
                 {
+                    if (!loadedMachineTypes.Contains(system.MachineType))
+                    {
+                        updateMainFramePL.ReLoadUpdateFromRepository(system.MachineType);
+                        loadedMachineTypes.Add(system.MachineType);
+                    }
                     views.Add(MakeMachineTypeView(system.MachineType, system.ProductFamily));
                 }
             }
