@@ -67,17 +67,17 @@ namespace IBM.SysMgmt.Tests
             Assert.Contains("bLocalUpdateServer=\"false\" bUseSSL=\"false\" Name=\"127.0.0.1\" Port=\"8530\"", saved);
             Assert.Contains("InternetStatus=\"3\" HostName=\"127.0.0.1\" Port=\"" + proxyPort + "\"", saved);
 
-            // The new start: Preferences shows the settings, they are in the configuration, and the
-            // server has the certificate.
+            // The new start: Preferences shows the settings (the remote server's editable), they are
+            // in the configuration, and the server has the certificate.
             string[] values = Run(() => Drive(() => new FrmPreferences(),
-                f => Result(Find<TextBox>(f, "tbHost").Text),
+                f => Result(Find<TextBox>(f, "tbHost").Text + " " + Find<TextBox>(f, "tbHost").Enabled),
                 f => { Tab(f, 2); Result(Find<TextBox>(f, "tbPort").Text); },
                 f => { Tab(f, 3); Result(Find<TextBox>(f, "tbCurrentPosition").Text); },
                 f => Result(ConfigurationManagement.GetWsusServerHostAddr() + ":" + ConfigurationManagement.GetWsusServerPort() + " "
                     + ConfigurationManagement.GetnetConnectivityChoose() + " " + ConfigurationManagement.GetUpdateRepositoryPath()),
                 f => { string issuer, date; Result("certificate " + UpdateManagement.GetWsusServerCertificateInfo("127.0.0.1", 8530, false, out issuer, out date)); },
                 f => Click(f, "btnCancel")));
-            Assert.Equal(new[] { "127.0.0.1", proxyPort, repository, "127.0.0.1:8530 3 " + repository, "certificate True" }, values);
+            Assert.Equal(new[] { "127.0.0.1 True", proxyPort, repository, "127.0.0.1:8530 3 " + repository, "certificate True" }, values);
         }
 
         [Fact]

@@ -167,6 +167,7 @@ namespace IBM.SysMgmt.Tests
                 Next(wizard);
                 Assert.Equal(2, Find<ListView>(wizard, "listView1").Items.Count);
                 RunPublishPages(wizard);
+                Assert.Equal("The updates were published successfully.", ((WizardFinish)wizard.dictionaryStep[4]).Description);
             }
             List<IUpdate> updates;
             string msg;

@@ -61,14 +61,22 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
         }
 
         /// <summary>
-        /// Lists the rows of the publishing queue.
+        /// Lists the rows of the publishing queue, as new rows of their texts (Mono does not draw
+        /// the sub-items of a cloned row).
         /// </summary>
         public void InitListView()
         {
             this.lvProcess.Items.Clear();
             foreach (ListViewItem item in PublishManagerPL.AllPublishListview)
             {
-                this.lvProcess.Items.Add((ListViewItem)item.Clone());
+                string[] texts = new string[item.SubItems.Count];
+                for (int i = 0; i < texts.Length; i++)
+                {
+                    texts[i] = item.SubItems[i].Text;
+                }
+                ListViewItem row = new ListViewItem(texts);
+                row.ImageKey = item.ImageKey;
+                this.lvProcess.Items.Add(row);
             }
         }
 

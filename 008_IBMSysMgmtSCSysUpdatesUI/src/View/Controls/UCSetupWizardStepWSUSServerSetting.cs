@@ -144,6 +144,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             }
             this.rbLocal.Checked = setting.bLocalUpdateServer;
             this.rbRemote.Checked = !setting.bLocalUpdateServer;
+            setRemoteEnabled();
             this.tbHost.Text = setting.Name;
             this.tbPort.Text = setting.Port;
             this.cbSSL.Checked = setting.bUseSSL;

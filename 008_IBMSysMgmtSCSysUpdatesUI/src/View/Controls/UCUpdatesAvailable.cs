@@ -468,7 +468,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             button.Tag = action.id;
             button.Enabled = action.enable;
             button.FlatStyle = FlatStyle.System;
-            button.Size = new Size(210, 26);
+            // As high as the label needs when it wraps within the button's width.
+            Size label = TextRenderer.MeasureText(button.Text, button.Font, new Size(196, 0), TextFormatFlags.WordBreak);
+            button.Size = new Size(210, Math.Max(26, label.Height + 10));
             button.TextAlign = ContentAlignment.MiddleLeft;
             toolTip.SetToolTip(button, action.tip == null ? "" : action.tip.Replace("|", Environment.NewLine));
             button.Click += click;
