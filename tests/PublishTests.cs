@@ -27,13 +27,7 @@ namespace IBM.SysMgmt.Tests
         public PublishTests()
         {
             Assert.NotNull(TestEnv.Root);
-            int port = Interlocked.Increment(ref nextPort);
-            ConfigurationManagement.SetWsusServerLocalLocation(false);
-            ConfigurationManagement.SetWsusServerHostAddr("127.0.0.1");
-            ConfigurationManagement.SetWsusServerPort(port);
-            ConfigurationManagement.SetWsusServerSSL(false);
-            string msg;
-            Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
+            TestEnv.UseWsusServer(Interlocked.Increment(ref nextPort));
 
             // A repository holding the two individual updates and the UXSP of the test data.
             string source = TestEnv.NewFolder("publish-source");
@@ -42,6 +36,7 @@ namespace IBM.SysMgmt.Tests
                 File.Copy(file, Path.Combine(source, Path.GetFileName(file)));
             }
             ConfigurationManagement.SetUpdateRepositoryPath(TestEnv.NewFolder("publish-repo"));
+            string msg;
             foreach (string id in new[] { Firmware, Nic })
             {
                 Assert.True(UpdateManagement.AddLocalUpdateViewPackage(id, PackageType.Individual, MT, source, out msg), msg);

@@ -4,6 +4,8 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using IBM.SysMgmt.Common.License.EntitlementManager;
+using IBM.SysMgmt.SC.SysUpdates.Configuration;
+using IBM.SysMgmt.SC.SysUpdates.WSUSManager;
 using Xunit;
 
 // The parts keep process-wide state (log file, settings, registry), so test classes run one at a time.
@@ -112,6 +114,20 @@ namespace IBM.SysMgmt.Tests
             LicenseEntitlement.SetRegPathFlag(product + @"\Flag");
             LicenseEntitlement.SetFlagName("seed");
             LicenseEntitlement.InitTrialLicense();
+        }
+
+        /// <summary>
+        /// Points the WSUS settings at a new stand-in server on this machine (one per port), which
+        /// gets its signing certificate as the setup wizard makes it.
+        /// </summary>
+        public static void UseWsusServer(int port)
+        {
+            ConfigurationManagement.SetWsusServerLocalLocation(false);
+            ConfigurationManagement.SetWsusServerHostAddr("127.0.0.1");
+            ConfigurationManagement.SetWsusServerPort(port);
+            ConfigurationManagement.SetWsusServerSSL(false);
+            string msg;
+            Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
         }
 
         /// <summary>Runs a program of the build under mono and returns its exit code.</summary>

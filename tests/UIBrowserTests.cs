@@ -177,13 +177,7 @@ namespace IBM.SysMgmt.Tests
             FrmIBMSystemUpdates main = new FrmIBMSystemUpdates();
             main.Show();
             Application.DoEvents();
-            int port = (int)domain.GetData("port");
-            ConfigurationManagement.SetWsusServerLocalLocation(false);
-            ConfigurationManagement.SetWsusServerHostAddr("127.0.0.1");
-            ConfigurationManagement.SetWsusServerPort(port);
-            ConfigurationManagement.SetWsusServerSSL(false);
-            string msg;
-            Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
+            TestEnv.UseWsusServer((int)domain.GetData("port"));
 
             using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 200 })
             {

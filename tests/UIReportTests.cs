@@ -37,12 +37,7 @@ namespace IBM.SysMgmt.Tests
                 ManagedSystemList list = new ManagedSystemList();
                 Directory.CreateDirectory(ConfigurationManagement.GetUXSPiExtractPath);
                 File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), ConfigurationManagement.GetUXSPiCLIFullName, true);
-                int port = 19700 + new Random().Next(200);
-                ConfigurationManagement.SetWsusServerLocalLocation(false);
-                ConfigurationManagement.SetWsusServerHostAddr("127.0.0.1");
-                ConfigurationManagement.SetWsusServerPort(port);
-                ConfigurationManagement.SetWsusServerSSL(false);
-                Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
+                TestEnv.UseWsusServer(19700 + new Random().Next(200));
                 foreach (string mt in new[] { "7979", "7980" })
                 {
                     string site = SiteOf(mt);

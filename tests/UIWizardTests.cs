@@ -39,12 +39,7 @@ namespace IBM.SysMgmt.Tests
             ConfigurationManagement.SetnetConnectivityChoose(1);
             string msg;
             Assert.True(UpdateManagement.ReLoadUpdateFromRepository(MT, out msg), msg);
-            int port = Interlocked.Increment(ref nextPort);
-            ConfigurationManagement.SetWsusServerLocalLocation(false);
-            ConfigurationManagement.SetWsusServerHostAddr("127.0.0.1");
-            ConfigurationManagement.SetWsusServerPort(port);
-            ConfigurationManagement.SetWsusServerSSL(false);
-            Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
+            TestEnv.UseWsusServer(Interlocked.Increment(ref nextPort));
             Directory.CreateDirectory(ConfigurationManagement.GetUXSPiExtractPath);
             File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), ConfigurationManagement.GetUXSPiCLIFullName, true);
             Environment.SetEnvironmentVariable("UXSPI_SITE", TestEnv.Data("updates"));

@@ -217,13 +217,7 @@ namespace IBM.SysMgmt.Tests
 
         private static void UseNewWsusServer()
         {
-            int port = Interlocked.Increment(ref nextPort);
-            ConfigurationManagement.SetWsusServerLocalLocation(false);
-            ConfigurationManagement.SetWsusServerHostAddr("127.0.0.1");
-            ConfigurationManagement.SetWsusServerPort(port);
-            ConfigurationManagement.SetWsusServerSSL(false);
-            string msg;
-            Assert.True(WSUSManagement.CreateWSUSCertificate("127.0.0.1", port, false, true, null, null, out msg), msg);
+            TestEnv.UseWsusServer(Interlocked.Increment(ref nextPort));
         }
 
         private static void PublishToWsus()
