@@ -67,7 +67,10 @@ namespace IBM.SysMgmt.Tests
         [Fact]
         public void ImportedUpdatesLandInTheRepositoryAndReloadRebuildsTheTable()
         {
-            Import(ImportFolder(), FwId, NicId, UxspId);
+            // An empty property does not end the reading of the properties after it.
+            string folder = ImportFolder(), fwXml = Path.Combine(folder, FwId + ".xml");
+            File.WriteAllText(fwXml, File.ReadAllText(fwXml).Replace("<PROPERTY NAME=\"Name\">", "<PROPERTY NAME=\"installDirectory\"></PROPERTY><PROPERTY NAME=\"Name\">"));
+            Import(folder, FwId, NicId, UxspId);
             string individual = Path.Combine(repo, MT, "individual"), uxsp = Path.Combine(repo, MT, "uxsp");
             foreach (string file in new[] { ".xml", ".exe", ".txt", ".chg" })
                 Assert.True(File.Exists(Path.Combine(individual, FwId + file)), file);
@@ -110,18 +113,25 @@ namespace IBM.SysMgmt.Tests
         [Fact]
         public void SequenceOfLocalIndividualUpdatesIsWrittenAndReloaded()
         {
-            Import(ImportFolder(), FwId, NicId, UxspId);
+            // The NIC driver is for another system: the sequence is for both, each member stays as it is.
+            string folder = ImportFolder(), nicXml = Path.Combine(folder, NicId + ".xml");
+            File.WriteAllText(nicXml, File.ReadAllText(nicXml).Replace("Windows2008", "Windows2003"));
+            Import(folder, FwId, NicId, UxspId);
             List<UpdateView> views = UpdateManagement.GetUpdateViewListByMachineType(MT);
             List<UpdateView> members = views.Where(v => v.Packagetype == PackageType.Individual).ToList();
             string id = UpdateManagement.SequenceNameToID("Test sequence"), msg;
             Assert.StartsWith("sequence_Test_sequence_", id);
             Assert.True(UpdateManagement.CreateLocalSequenceUpdate("Test sequence", MT, id, id + ".xml", members, out msg), msg);
             Assert.True(File.Exists(Path.Combine(repo, MT, "sequence", id + ".xml")));
+            Assert.All(UpdateManagement.GetUpdateViewListByMachineType(MT).Where(v => v.Packagetype == PackageType.Individual), v => Assert.Equal(2, v.LocalUpdate.OrderedInfoList.Count));
 
             Assert.True(UpdateManagement.ReLoadUpdateFromRepository(MT, out msg), msg);
             UpdateView seq = UpdateManagement.GetUpdateViewListByMachineType(MT).Single(v => v.Packagetype == PackageType.SeqPackage);
             Assert.Equal(id, seq.LocalID);
             Assert.Equal(new[] { FwId, NicId }.OrderBy(s => s), seq.LocalUpdate.UpdateList.Select(u => u.ID).OrderBy(s => s));
+            Assert.Equal(4, seq.LocalUpdate.OrderedInfoList.Count);
+            Assert.True(UpdateManagement.SaveLocalSequenceUpdateInFile(seq, Path.Combine(repo, MT, "sequence", id + ".xml")));
+            Assert.Same(seq, UpdateManagement.GetLastestLocalSEP(new List<UpdateView> { seq }));
 
             Assert.False(UpdateManagement.CreateLocalSequenceUpdate("x", MT, "x", "x.xml", new List<UpdateView>(), out msg));
             Assert.Equal("No update is selected for the sequence package.", msg);

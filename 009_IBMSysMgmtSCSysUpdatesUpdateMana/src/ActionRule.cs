@@ -187,7 +187,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     XmlReader reader = XmlReader.Create(fileName, readerSettings);
                     
                     XPathDocument doc = new XPathDocument(reader);
-                   
+                    reader.Close();
                     XPathNavigator nav = doc.CreateNavigator();
                     XPathNavigator node = null;
 
@@ -247,10 +247,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
                             item.id = node.GetAttribute("id", string.Empty);
                             item.name = node.GetAttribute("name", string.Empty);
-                            // This is not guarded: one bad tab condition throws to the outer
-                            // catch, which leaves the tab list partial, and the reader is not
-                            // closed on that path.
-                            item.condition = int.Parse(node.GetAttribute("condition", string.Empty));
+                            try { item.condition = int.Parse(node.GetAttribute("condition", string.Empty)); }
+                            catch (Exception e)
+                            {
+                                log.Error("Error to retrieve condition from xml, tab xml: " + node.OuterXml + "\r\n", e);
+                                item.condition = 0;
+                            }
                             item.enable = true;
 
                             tabList.Add(item);
@@ -261,7 +263,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     {
                         log.Error("No Tabs node found in xml file.");
                     }
-                    reader.Close();
                 }
                 else
                 {

@@ -16,6 +16,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         #region Private fields
 
         const string XMLSuffix = ".xml";
+        // Update files may carry a DTD; entities declared there may not expand beyond this.
+        const long MaxCharactersFromEntities = 1024 * 1024;
 
         const string MESSAGENode = "MESSAGE";
         const string MULTIREQNode = "MULTIREQ";
@@ -120,8 +122,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     settings.XmlResolver = null;
                     settings.ValidationType = ValidationType.None;
                     settings.ProhibitDtd = false;
+                    settings.MaxCharactersFromEntities = MaxCharactersFromEntities;
                     XmlReader myreader = XmlReader.Create(xmlName, settings);
                     XPathDocument myDoc = new XPathDocument(myreader);
+                    myreader.Close();
                     XPathNavigator myNavigator = myDoc.CreateNavigator();
                     // The file is opened here only to check the machine type. The Get*InfoFromXML
                     // calls below open and parse it again.
@@ -178,8 +182,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     settings.XmlResolver = null;
                     settings.ValidationType = ValidationType.None;
                     settings.ProhibitDtd = false;
+                    settings.MaxCharactersFromEntities = MaxCharactersFromEntities;
                     XmlReader myreader = XmlReader.Create(xmlName, settings);
                     XPathDocument myDoc = new XPathDocument(myreader);
+                    myreader.Close();
                     XPathNavigator myNavigator = myDoc.CreateNavigator();
                     XPathNodeIterator mIter = null;
 
@@ -376,8 +382,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
                 settings.ProhibitDtd = false;
+                settings.MaxCharactersFromEntities = MaxCharactersFromEntities;
                 XmlReader myreader = XmlReader.Create(xmlName, settings);
                 XPathDocument myDoc = new XPathDocument(myreader);
+                myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
                 uxspInfo = GetPropertiesOfUXSP(myNavigator);
@@ -401,8 +409,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
                 settings.ProhibitDtd = false;
+                settings.MaxCharactersFromEntities = MaxCharactersFromEntities;
                 XmlReader myreader = XmlReader.Create(xmlName, settings);
                 XPathDocument myDoc = new XPathDocument(myreader);
+                myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
                 packageList = GetPackageListOfUXSP(myNavigator);
@@ -707,8 +717,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
                 settings.ProhibitDtd = false;
+                settings.MaxCharactersFromEntities = MaxCharactersFromEntities;
                 XmlReader myreader = XmlReader.Create(xmlName, settings);
                 XPathDocument myDoc = new XPathDocument(myreader);
+                myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
                 individual = GetPropertiesOfIndividual(myNavigator);
@@ -731,8 +743,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
                 settings.ProhibitDtd = false;
+                settings.MaxCharactersFromEntities = MaxCharactersFromEntities;
                 XmlReader myreader = XmlReader.Create(xmlName, settings);
                 XPathDocument myDoc = new XPathDocument(myreader);
+                myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
                 XPathNavigator orderedListNavigator = myNavigator.SelectSingleNode("//" +
@@ -1376,11 +1390,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             string valueText = string.Empty;
             // If there is no VALUE child, MoveToChild fails and Value is taken from the property
             // node itself.
-            navigator.MoveToChild(VALUENode, String.Empty);
+            bool onValue = navigator.MoveToChild(VALUENode, String.Empty);
             valueText = navigator.Value;
             // Returns the caller's navigator to the property, so the caller's MoveToNext keeps
             // walking the sibling properties.
-            navigator.MoveToParent();//back to the before node.
+            if (onValue)
+                navigator.MoveToParent();//back to the before node.
             return valueText;
         }
 
@@ -1760,8 +1775,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     settings.XmlResolver = null;
                     settings.ValidationType = ValidationType.None;
                     settings.ProhibitDtd = false;
+                    settings.MaxCharactersFromEntities = MaxCharactersFromEntities;
                     XmlReader myreader = XmlReader.Create(xmlName, settings);
                     XPathDocument myDoc = new XPathDocument(myreader);
+                    myreader.Close();
                     XPathNavigator myNavigator = myDoc.CreateNavigator();
                     // MULTIREQ is checked first, so a file that has it counts as a bundle even if
                     // it also has SIMPLEREQ directly under MESSAGE.

@@ -626,7 +626,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 if (GetUpdatesFromHashtable(seqPackage.Name, seqPackage.MachineType, seqPackage.Arch, Locations.LOCAL, seqPackage.LocalID, out objGetFromHash))
                 {
-                    SeqSerializer((SeqPackageInfo)objGetFromHash, path);
+                    ret = SeqSerializer((SeqPackageInfo)objGetFromHash, path);
                 }
             }
             
@@ -1648,14 +1648,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
         private static string ConvertDateTimeToString(DateTime datetime)
         {
-            string year = string.Format("{0:D4}", datetime.Year.ToString());
-            string month = string.Format("{0:D2}", datetime.Month.ToString());
-            string day = string.Format("{0:D2}", datetime.Day.ToString());
+            string year = string.Format("{0:D4}", datetime.Year);
+            string month = string.Format("{0:D2}", datetime.Month);
+            string day = string.Format("{0:D2}", datetime.Day);
             string date = year + "-" + month + "-" + day;
 
-            string hour = string.Format("{0:D2}", datetime.Hour.ToString());
-            string minute = string.Format("{0:D2}", datetime.Minute.ToString());
-            string second = string.Format("{0:D2}", datetime.Second.ToString());
+            string hour = string.Format("{0:D2}", datetime.Hour);
+            string minute = string.Format("{0:D2}", datetime.Minute);
+            string second = string.Format("{0:D2}", datetime.Second);
             string time = hour + ":" + minute + ":" + second;
 
             string dateTime = date + "T" + time;
@@ -2066,6 +2066,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     process.StartInfo.UseShellExecute = false;
                     process.StartInfo.RedirectStandardOutput = true;
                     process.Start();
+                    process.StandardOutput.ReadToEnd();
                     process.WaitForExit();
                     ret = process.ExitCode;
                 }
@@ -2073,6 +2074,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             catch (Exception ex)
             {
                 log.Warn("Fail to invoke the sep tool: " + ex.Message);
+            }
+            finally
+            {
+                process.Dispose();
             }
             return ret;
         }
@@ -2098,7 +2103,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             // Status of the compare: 0 is consistent, 1 means cataloguing is needed, -1 means the
             // tool failed or the sep is not newer.
             string uxspiPath = ConfigurationManagement.GetUXSPiExtractPath;
-            int CatIsianResult = 0;//0: catalog is consistent; -1: tool exec faild; 1, need be catalog;
+            int CatIsianResult = -1;//0: catalog is consistent; -1: tool exec faild; 1, need be catalog;
 
             ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
 
@@ -2191,7 +2196,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             string arch2 = "x86";
             string sarch = "x86";
             int Result = -1;
-            int CatIsianResult = 0;//0: catalog is consistent; -1: tool exec faild; 1, need be catalog;
+            int CatIsianResult = -1;//0: catalog is consistent; -1: tool exec faild; 1, need be catalog;
 
             ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
 
@@ -2306,7 +2311,11 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             int index = 1;
             int result = 0;
 
-            if (sepList.Count > 1)
+            if (sepList.Count == 1)
+            {
+                lastestSep = sepList[0];
+            }
+            else if (sepList.Count > 1)
             {
                 lastestSep = currentSep = sepList[0];
                 do
@@ -2512,7 +2521,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 listOri = indPackage.OrderedInfoList;
                 if (listOrdered == null || listOrdered.Count == 0)
                 {
-                    listOrdered = listOri;
+                    listOrdered = new List<OrderedInfo>(listOri);
                     continue;
                 }
                 else
@@ -2541,8 +2550,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             return orderedList;
         }
         /// <summary>
-        /// Same merge as above for IndividualInfo items, with the same aliasing of the first
-        /// package's list.
+        /// Same merge as above for IndividualInfo items.
         /// </summary>
         static internal List<OrderedInfo> GetOrderedListBySeqIndividualList(List<IndividualInfo> individualList)
         {
@@ -2555,7 +2563,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 listOri = indPackage.OrderedInfoList;
                 if (listOrdered == null || listOrdered.Count == 0)
                 {
-                    listOrdered = listOri;
+                    listOrdered = new List<OrderedInfo>(listOri);
                     continue;
                 }
                 else
@@ -2741,7 +2749,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 {
                     if (listOrdered == null || listOrdered.Count == 0)
                     {
-                        listOrdered = package.OrderedInfoList;
+                        listOrdered = new List<OrderedInfo>(package.OrderedInfoList);
                         continue;
                     }
                     else
@@ -3921,9 +3929,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                         sourceDir = seq.PackageList[i].FolderPath;
                     }
                     ret = UpdateManagement.CopyIndividualUpdateToRepository(seq.PackageList[i], sourceDir, targetDir, out msg);
-                    // sourceDir was set to this FolderPath just above, so this condition is false
-                    // at this point and FolderPath is not rewritten.
-                    if (!sourceDir.Equals(seq.PackageList[i].FolderPath))
+                    // The package now lives in the repository copy.
+                    if (!targetDir.Equals(seq.PackageList[i].FolderPath))
                     {
                         seq.PackageList[i].FolderPath = targetDir;
                     }
@@ -5183,11 +5190,11 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 {
                     if (updateTmp.Packagetype == PackageType.UXSP)
                     {
-                        ret = AddRemoteUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
+                        ret = AddRemoteUpdateViewPackage(updateTmp.RemoteID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
                     }
-                    else if (IsSep(updateTmp.LocalID))
+                    else if (IsSep(updateTmp.RemoteID))
                     {
-                        ret = AddRemoteUpdateViewPackage(updateTmp.LocalID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
+                        ret = AddRemoteUpdateViewPackage(updateTmp.RemoteID, updateTmp.Packagetype, machineType, buildPath, out tmpMsg);
                     }
                 }
             }
