@@ -185,6 +185,11 @@ namespace IBM.SysMgmt.Tests
         {
             string file = System.IO.Path.Combine(TestEnv.NewFolder("trace"), "trace.log");
             Assert.Equal(file, new TraceLog(LOG_LEVEL_e.Trace, "FILE:" + file).LogFileName);
+            Assert.Equal("TestSource", new TraceLog(LOG_LEVEL_e.Trace, "EVENTLOG:TestSource").LogFileName);
+            // A TraceLog whose event log could not be set up can still switch to a file.
+            TraceLog failed = new TraceLog(LOG_LEVEL_e.Trace, "", "", null, -1);
+            failed.ChangeLogger("FILE:" + file);
+            Assert.Equal(file, failed.LogFileName);
             Assert.Null(TraceLog.Global.LogMsg(LOG_LEVEL_e.Fatal, "the global log is silent"));
         }
     }

@@ -210,9 +210,8 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             String sLoggerName = null, sLogFileNameOut = null;
             LoggerCfg newLoggerCfg = LoggerCfg.LocateLogger(sLogFileName, out sLoggerName, out sLogFileNameOut);
 
-            // Throws into the catch block when the current config is null, for example after a
-            // failed construction.
-            if (newLoggerCfg.LoggerType != m_currLoggerCfg.LoggerType)
+            // A null current config, for example after a failed construction, counts as another type.
+            if (null == m_currLoggerCfg || newLoggerCfg.LoggerType != m_currLoggerCfg.LoggerType)
                disposeCurrLogger();
 
             if (null == m_currLoggerObj)
@@ -748,6 +747,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             {
                impersonatedUser = m_logUser.Impersonate();
             }
+            ptMe.Dispose();
 
             // Creates the file if it is missing, and each entry gets a CRLF.
             File.AppendAllText(m_logFileName, sLogEntry + "\r\n");
@@ -834,9 +834,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          {
             try
             {
-               EventLog eventLog =
-                  new EventLog(this.m_logName, ".", this.m_sourceName);
-               eventLog.RegisterDisplayName(this.m_logMsgFile, this.m_logDisplayNameMsgid);
+               using (EventLog eventLog =
+                  new EventLog(this.m_logName, ".", this.m_sourceName))
+                  eventLog.RegisterDisplayName(this.m_logMsgFile, this.m_logDisplayNameMsgid);
 
             }
             catch (Exception ex2)
@@ -893,8 +893,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          set
          {
             // Changing the source name re-runs the whole initialisation, including source
-            // creation, and resets EventId to 1000.
-            if (m_sourceName.Equals(value, StringComparison.OrdinalIgnoreCase))
+            // creation, and resets EventId to 1000. The base constructor sets it before there is
+            // a source, and runs initializeLogger itself.
+            if (null == m_sourceName || m_sourceName.Equals(value, StringComparison.OrdinalIgnoreCase))
                return;
 
             this.initializeLogger(value);
@@ -940,6 +941,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             {
                impersonatedUser = m_logUser.Impersonate();
             }
+            ptMe.Dispose();
 
             // The static overload is used, so the source must already be registered.
             EventLog.WriteEntry(m_sourceName, sLogEntry,

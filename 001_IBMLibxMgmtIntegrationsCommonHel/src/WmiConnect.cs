@@ -9,7 +9,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
     /// Wraps a WMI scope on a local or remote host; local connections can impersonate the given
     /// user.
     /// </summary>
-    public class WmiConnect
+    public class WmiConnect : IDisposable
     {
 
         private static LocalHostNames m_localHostNames = new LocalHostNames();
@@ -74,10 +74,20 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             }
         }
 
-        // destructor
+        // destructor: an impersonation can be undone only on its own thread (Dispose), so only
+        // the logon is released here.
         ~WmiConnect()
         {
+            if (null != m_localWmiOp.LogonAs) m_localWmiOp.LogonAs.Dispose();
+        }
+
+        /// <summary>
+        /// Undoes the impersonation of a local connection; call it on the thread that connected.
+        /// </summary>
+        public void Dispose()
+        {
             m_localWmiOp.Dispose();
+            GC.SuppressFinalize(this);
         }
 
         private void localWmiConnect(String sUserName, String sPassword, String sWmiNamespace)
@@ -94,9 +104,8 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                 TraceLog.LogMsg(LOG_LEVEL_e.Vital, "localWmiConnect: Impersonating as '" + sUserName + "'...", 2);
                 LogonAs.ValidateUserDomainForLocalOps(SecurityHelper.DomainOfUserName(sUserName), m_localHostNames);
                 m_localWmiOp.LogonAs = new LogonAs(sUserName, sPassword, WinNativeAPIs.LOGON_TYPE_e.Interactive);
-                // Impersonation stays active on the calling thread until m_localWmiOp is disposed,
-                // which here happens only in the finalizer or on a later call with an empty user
-                // name.
+                // Impersonation stays active on the calling thread until Dispose, or a later call
+                // with an empty user name.
                 m_localWmiOp.Impersonated = m_localWmiOp.LogonAs.Impersonate();
                 TraceLog.LogMsg(LOG_LEVEL_e.Trace, "localWmiConnect: Impersonated as '" + sUserName + "'", 2);
             }
