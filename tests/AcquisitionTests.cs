@@ -83,6 +83,11 @@ namespace IBM.SysMgmt.Tests
             Assert.Equal(new[] { NicId }, RemoteIds());
             Assert.False(File.Exists(Path.Combine(repo, MT, "individual", "SynTemp", NicId + ".exe")));
 
+            // A list with a support package is refused, and the entries before it keep their records.
+            selected.Add(new SelectedUpdatePackage("Test SEP", UpdateArch.both, "ibm_utl_sep_test_1.00_windows_32-64", PackageType.Individual, 5));
+            Assert.False(DownloadModule.SynRemoteUpdateByNameMachineList(selected, MT, out msg));
+            Assert.Equal(new[] { NicId }, RemoteIds());
+
             Assert.True(DownloadModule.SynRemoteUpdateByMachine(MT, out msg), msg);
             WaitForEnd();
             Assert.Equal(new[] { FwId, NicId, UxspId }.OrderBy(s => s), RemoteIds());
@@ -127,6 +132,13 @@ namespace IBM.SysMgmt.Tests
             Assert.True(File.Exists(Path.Combine(install, DownloadModule.UXSPI_Old, "old.txt")));
             Assert.True(File.Exists(Path.Combine(ConfigurationManagement.GetUXSPiExtractPath, ConfigurationManagement.GetUXSPiCLIFileName)));
             Assert.False(Directory.Exists(Path.Combine(install, DownloadModule.UXSPI_New)));
+
+            // When the current tool cannot be put aside, the new one cannot take its place.
+            string old = Path.Combine(install, DownloadModule.UXSPI_Old);
+            Directory.Delete(old, true);
+            File.WriteAllText(old, "");
+            Assert.False(DownloadModule.ExtractUXSPi(tool.ID + ".exe"));
+            File.Delete(old);
         }
 
         [Fact]

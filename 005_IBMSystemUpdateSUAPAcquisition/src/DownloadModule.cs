@@ -200,6 +200,9 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                     {
                         individualDownType = true;
                     }
+                }
+                foreach (SelectedUpdatePackage updateID in updatesList)
+                {
                     if (removeRemoteUpdate)
                     {
                         logFile.Debug("GetRemoteUpdateByNameMachineList:UpdateManagement.RemoveRemoteUpdatePackageByNameMachine()");
@@ -426,15 +429,14 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                         // guarantee.
                         tmplist = new ArrayList(tmpInd.Values);
                         tmplist.Sort();
-                        // For each sort key, every selected index with that key is appended. When
-                        // a value occurs more than once in the values list, the same entries are
-                        // appended again for each occurrence.
+                        // For each sort key, every selected index with that key is appended once,
+                        // also when the value occurs more than once in the values list.
                         foreach (int index in tmplist)
                         {
                             foreach (int key in tmpInd.Keys)
                             {
                                 int id = (int)tmpInd[key];
-                                if (index == id)
+                                if (index == id && !ListTmp.Contains(SelectedUpdateList[key]))
                                 {
                                     ListTmp.Add(SelectedUpdateList[key]);
                                 }
@@ -446,7 +448,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                             foreach (int key in tmpUxspi.Keys)
                             {
                                 int id = (int)tmpUxspi[key];
-                                if (index == id)
+                                if (index == id && !ListTmp.Contains(SelectedUpdateList[key]))
                                 {
                                     ListTmp.Add(SelectedUpdateList[key]);
                                 }
@@ -461,7 +463,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                             foreach (int key in tmpInd.Keys)
                             {
                                 int id = (int)tmpInd[key];
-                                if (index == id)
+                                if (index == id && !ListTmp.Contains(SelectedUpdateList[key]))
                                 {
                                     ListTmp.Add(SelectedUpdateList[key]);
                                 }
@@ -475,7 +477,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                             foreach (int key in tmpUxspi.Keys)
                             {
                                 int id = (int)tmpUxspi[key];
-                                if (index == id)
+                                if (index == id && !ListTmp.Contains(SelectedUpdateList[key]))
                                 {
                                     ListTmp.Add(SelectedUpdateList[key]);
                                 }
@@ -1818,7 +1820,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                     {
                         // The current tool folder is kept as the old copy before the new one takes
                         // its place. If that move fails, the move of the new folder below also
-                        // fails and the method still returns true.
+                        // fails and the method returns false.
                         Directory.Move(uxspiFolder, oldUxspiFolder);
                     }
                     catch (IOException error)
@@ -1835,7 +1837,10 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                         Directory.Move(extractFolder, uxspiFolder);
                     }
                 }
-                catch { }
+                catch
+                {
+                    return false;
+                }
                 
 
                 return true;
