@@ -32,6 +32,17 @@ namespace IBM.SysMgmt.Tests
         [Fact]
         public void OutboundConnectionThroughALocalProxySucceeds()
         {
+            string msg;
+            Assert.True(TestConnectionThroughProxy("200 OK", out msg), msg);
+            Assert.Equal("The outbound connection works.", msg);
+            // A proxy that refuses the credentials lets nothing through.
+            Assert.False(TestConnectionThroughProxy("407 Proxy Authentication Required", out msg));
+            Assert.StartsWith("The outbound connection failed: ", msg);
+        }
+
+        /// <summary>Tests the connection through a proxy on this machine that answers once with the status.</summary>
+        private static bool TestConnectionThroughProxy(string status, out string msg)
+        {
             TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
             proxy.Start();
             Thread answer = new Thread(() =>
@@ -44,7 +55,7 @@ namespace IBM.SysMgmt.Tests
                     string request = "";
                     while (!request.Contains("\r\n\r\n"))
                         request += Encoding.ASCII.GetString(buffer, 0, stream.Read(buffer, 0, buffer.Length));
-                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
+                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nContent-Length: 2\r\nConnection: close\r\n\r\nok");
                     stream.Write(reply, 0, reply.Length);
                 }
             });
@@ -52,10 +63,8 @@ namespace IBM.SysMgmt.Tests
             answer.Start();
             try
             {
-                string msg;
                 SetProxy("127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port);
-                Assert.True(InternetConnection.TestConnection(out msg), msg);
-                Assert.Equal("The outbound connection works.", msg);
+                return InternetConnection.TestConnection(out msg);
             }
             finally
             {
@@ -225,10 +234,12 @@ namespace IBM.SysMgmt.Tests
             Assert.True(RepositoryManagement.ChangePosition(copy, 1, out msg), msg);
             Assert.True(File.Exists(Path.Combine(copy, "7979", "individual", "a.xml")));
             Assert.True(File.Exists(Path.Combine(repo, "7979", "individual", "a.xml")));
+            Assert.Equal(copy, ConfigurationManagement.GetUpdateRepositoryPath());
 
             Assert.True(RepositoryManagement.ChangePosition(moved, 2, out msg), msg);
             Assert.True(File.Exists(Path.Combine(moved, "7979", "individual", "a.xml")));
-            Assert.False(File.Exists(Path.Combine(repo, "7979", "individual", "a.xml")));
+            Assert.False(File.Exists(Path.Combine(copy, "7979", "individual", "a.xml")));
+            Assert.Equal(moved, ConfigurationManagement.GetUpdateRepositoryPath());
 
             Assert.True(RepositoryManagement.ChangePosition(other, 0, out msg));
             Assert.Equal(other, ConfigurationManagement.GetUpdateRepositoryPath());

@@ -91,7 +91,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
                 request.Proxy = proxy;
                 // Timeout is in milliseconds, so the request gives up after 25 seconds.
                 request.Timeout = 25000;
-                request.GetResponse();
+                request.GetResponse().Close();
                 msg = LanguageHelper.LanguageManager.GetMessage("CONFIGURATION_INTERNET_CONN_1");
                 result = true;
             }
@@ -108,9 +108,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
                 {
                     // Any other web error that still carries a response with a known length counts
                     // as success, since the request got through the proxy and a server answered,
-                    // for example with an HTTP error status.
-                    WebResponse response = ex.Response;
-                    if (response == null || response.ContentLength < 0)
+                    // for example with an HTTP error status; the proxy refusing the credentials
+                    // does not.
+                    HttpWebResponse response = ex.Response as HttpWebResponse;
+                    if (response == null || response.ContentLength < 0 || response.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
                     {
                         msg = LanguageHelper.LanguageManager.GetMessage("CONFIGURATION_INTERNET_CONN_2", ex.Message);
                         result = false;
@@ -120,6 +121,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
                         msg = LanguageHelper.LanguageManager.GetMessage("CONFIGURATION_INTERNET_CONN_1");
                         result = true;
                     }
+                    if (response != null)
+                        response.Close();
                 }
             }
             catch (Exception ex)
@@ -247,8 +250,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
                 {
                     result = true;
                     DirectoryInfo newPositionFolderInfo = new DirectoryInfo(newPosition);
-                    // Only the no-copy branch updates RespsitoryPath; after a copy or move the
-                    // stored path stays at the old location.
+                    // After a successful copy or move the stored path follows to the new location.
                     if (copyFiles == 0)
                     {
                         RespsitoryPath = newPosition;
@@ -265,6 +267,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
                     {
                         result = false;
                     }
+                    if (result)
+                        RespsitoryPath = newPosition;
                 }
                 else
                 {
@@ -438,10 +442,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             if (Directory.Exists(curRepPosition))
             {
                 DriveInfo defDir = new DriveInfo(curRepPosition);
-                // Whole gigabytes, then the leftover megabytes modulo 1024, joined with a dot; 1.5
-                // GB free gives "1.512GB", and 1 GB plus 5 MB gives "1.5GB", so the part after the
-                // dot is a megabyte count rather than a decimal fraction.
-                freeSpace = Convert.ToString(defDir.TotalFreeSpace / (1073741824)) + "." + Convert.ToString(defDir.TotalFreeSpace / (1048576) % 1024) + "GB";
+                // Whole gigabytes, then the hundredths of the rest, joined with a dot; 1.5 GB free
+                // gives "1.50GB", and 1 GB plus 5 MB gives "1.00GB".
+                freeSpace = Convert.ToString(defDir.TotalFreeSpace / (1073741824)) + "." + (defDir.TotalFreeSpace % 1073741824 * 100 / 1073741824).ToString("00") + "GB";
             }
             return freeSpace;
         }
@@ -485,6 +488,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             try
             {
                 proc.Start();
+                proc.StandardOutput.ReadToEnd();
 
                 // Blocks the calling thread until the program exits, which is why AppCmd runs this
                 // on its own thread.
@@ -499,6 +503,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             catch (Exception ex)
             {
                 log.Info("CmdLaunch: Fail to execute: " + proc.StartInfo.FileName + ", arguments: " + proc.StartInfo.Arguments + "error:" + ex.Message);
+            }
+            finally
+            {
+                proc.Close();
             }
             return return_code;
         }
