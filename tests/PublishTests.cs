@@ -76,6 +76,20 @@ namespace IBM.SysMgmt.Tests
         }
 
         [Fact]
+        public void UpdateForWindows7IsPublishedForItsVersion()
+        {
+            // The firmware update again, under another id and for Windows 7 (version 6.1).
+            string source = TestEnv.NewFolder("publish-win7"), id = "ibm_fw_win7_1.00_windows_32-64", msg;
+            foreach (string file in Directory.GetFiles(TestEnv.Data("updates"), Firmware + ".*"))
+                File.WriteAllText(Path.Combine(source, Path.GetFileName(file).Replace(Firmware, id)), File.ReadAllText(file)
+                    .Replace(Firmware, id).Replace("Test Firmware Update", "Test Windows 7 Firmware").Replace("Windows2008", "Windows7"));
+            Assert.True(UpdateManagement.AddLocalUpdateViewPackage(id, PackageType.Individual, MT, source, out msg), msg);
+            Publish(false, id);
+            Assert.True(UpdateManagement.SynWSUSupdateByMachine(MT, out msg), msg);
+            Assert.Contains("<bar:WindowsVersion Comparison=\"EqualTo\" MajorVersion=\"6\" MinorVersion=\"1\"/>", Metadata(Assert.Single(View(id).WSUSUpdateList)));
+        }
+
+        [Fact]
         public void ForcedDowngradeIsMarkedInTitleAndRules()
         {
             PublishManager.ForceDowngrade = true;

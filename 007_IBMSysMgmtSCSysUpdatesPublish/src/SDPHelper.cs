@@ -127,11 +127,11 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                     break;
                 case OperatingSystemType.Windows7:
                     winver.major = "6";
-                    winver.minor = "2";
+                    winver.minor = "1";
                     break;
                 case OperatingSystemType.Win2k12:
                     winver.major = "6";
-                    winver.minor = "3";
+                    winver.minor = "2";
                     break;
                 case OperatingSystemType.ALL_OS:
                     winver.major = winver.major = "4";
@@ -671,13 +671,13 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             // Sometimes the DeviceId attribute node is persent in the Message.XML files. However we have to
             //// enable the XMLProhibitDTD in order to select the data by XPath.
             xmlSettings.ProhibitDtd = false;
+            // Entities declared in the DTD may not expand beyond this.
+            xmlSettings.MaxCharactersFromEntities = 1024 * 1024;
 
 
             // The whole document is loaded into the XPathDocument, so the reader can be closed
             // right after the query.
-            System.Xml.XmlReader xmlReader = System.Xml.XmlReader.Create(xmlFile, xmlSettings);
-            System.Xml.XPath.XPathDocument docMessage = new System.Xml.XPath.XPathDocument(xmlReader);
-            System.Xml.XPath.XPathNavigator naviMessage = docMessage.CreateNavigator();
+            System.Xml.XmlReader xmlReader = null;
             System.Xml.XPath.XPathNodeIterator naviNodeIterator = null;
             List<string> devicesIdArray = new List<string>();
 
@@ -685,6 +685,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             // content the * wildcard in XPath
             try
             {
+                xmlReader = System.Xml.XmlReader.Create(xmlFile, xmlSettings);
+                System.Xml.XPath.XPathDocument docMessage = new System.Xml.XPath.XPathDocument(xmlReader);
+                System.Xml.XPath.XPathNavigator naviMessage = docMessage.CreateNavigator();
                 // The element names have no namespace prefix, so only documents whose elements are
                 // in no namespace match. The CLASSNAME and NAME filters restrict the result to the
                 // applicable device id array of the update element.
