@@ -24,6 +24,7 @@ namespace IBM.SysMgmt.Tests
             Assert.Equal("1033", manager.GetProductLanguageId());
             Assert.Equal("Update 2 of 5", manager.GetMessage("Msg_00001", "2", "5"));
             Assert.Null(manager.GetMessage("Msg_99999"));
+            Assert.Null(manager.GetMessage("Msg_99999", "2"));
         }
 
         [Fact]

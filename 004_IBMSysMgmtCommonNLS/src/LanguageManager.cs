@@ -148,10 +148,10 @@ namespace IBM.SysMgmt.Common.NLS
             string localMsg;
             string msg = GetMessage(key);
 
-            // Formatting is skipped when no arguments are passed, so a message holding literal
-            // braces is returned unchanged. With arguments, each brace in the message must be a
-            // valid placeholder or doubled, or string.Format throws.
-            if (args.Length > 0)
+            // Formatting is skipped when no arguments are passed or the key is not found (null), so
+            // a message holding literal braces is returned unchanged. With arguments, each brace in
+            // the message must be a valid placeholder or doubled, or string.Format throws.
+            if (args.Length > 0 && msg != null)
             {
                 localMsg = string.Format(msg, args);
             }
@@ -236,7 +236,9 @@ namespace IBM.SysMgmt.Common.NLS
 
             if (underWow6432Node)
             {
-                localSoftwareRegistryKey = localSoftwareRegistryKey.OpenSubKey("Wow6432Node");
+                RegistryKey wow6432NodeRegistryKey = localSoftwareRegistryKey.OpenSubKey("Wow6432Node");
+                localSoftwareRegistryKey.Close();
+                localSoftwareRegistryKey = wow6432NodeRegistryKey;
                 if (localSoftwareRegistryKey == null)
                 {
                     return false;
@@ -244,10 +246,12 @@ namespace IBM.SysMgmt.Common.NLS
             }
 
             RegistryKey product8003RegistryKey = localSoftwareRegistryKey.OpenSubKey(regPath);
+            localSoftwareRegistryKey.Close();
 
             if (product8003RegistryKey != null)
             {
                 object valueObjectGuess = product8003RegistryKey.GetValue(regkeyName);
+                product8003RegistryKey.Close();
                 if (valueObjectGuess != null)
                 {
                     regkeyValue = valueObjectGuess;
