@@ -31,16 +31,22 @@ namespace IBM.SysMgmt.Common.Log
 
 
             fs = new StreamWriter(LogGlobalConfig.log_file_name, true,System.Text.Encoding.Default);
-            lock (e.SyncRoot)
+            try
             {
-                while (e.Count > 0)
+                lock (e.SyncRoot)
                 {
-                    // SetLayout must be called before this; the daemon does so before each call.
-                    string append_msg = this.layout.FormatLogMessage((LogEvent)e.Dequeue());
-                    fs.WriteLine(append_msg);
+                    while (e.Count > 0)
+                    {
+                        // SetLayout must be called before this; the daemon does so before each call.
+                        string append_msg = this.layout.FormatLogMessage((LogEvent)e.Dequeue());
+                        fs.WriteLine(append_msg);
+                    }
                 }
             }
-            fs.Close();
+            finally
+            {
+                fs.Close();
+            }
             return true;
         }
 

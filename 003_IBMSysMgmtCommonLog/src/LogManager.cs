@@ -4,6 +4,7 @@ using Microsoft.Win32;
 using System.Diagnostics;
 using System.Collections;
 using System.Threading;
+using System.Runtime.CompilerServices;
 
 namespace IBM.SysMgmt.Common.Log
 {
@@ -90,8 +91,10 @@ namespace IBM.SysMgmt.Common.Log
 
         /// <summary>
         /// The first call builds the shared logger from the registry level and starts its daemon;
-        /// later calls only add a wrapper for name.
+        /// later calls only add a wrapper for name. Calls run one at a time, so two first calls
+        /// cannot both build the logger.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ILog GetLogObject(string name)
         {
             if (!log_objects.ContainsKey(single_logger_name))

@@ -13,6 +13,8 @@ namespace IBM.SysMgmt.Common.Log
         {
             string subkey_path = path;
             // Creates the key under HKLM, or opens it for writing if it already exists.
+            if (null != reg_key)
+                reg_key.Close();
             reg_key = Registry.LocalMachine.CreateSubKey(subkey_path);
             return reg_key;
         }
@@ -21,6 +23,8 @@ namespace IBM.SysMgmt.Common.Log
             string subkey_path = path;
             // Returns null when the key does not exist; callers test for that to decide whether to
             // create it.
+            if (null != reg_key)
+                reg_key.Close();
             reg_key = Registry.LocalMachine.OpenSubKey(subkey_path, true);
             return reg_key;
         }
