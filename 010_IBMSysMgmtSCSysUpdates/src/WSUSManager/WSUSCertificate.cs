@@ -92,6 +92,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
                         // Formatted with the current culture, so the text depends on the machine's
                         // locale settings.
                         CertInfoDate = certificate.NotAfter.ToString();
+                        certificate.Dispose();
                         isSuccess = true;
                     }
                     else

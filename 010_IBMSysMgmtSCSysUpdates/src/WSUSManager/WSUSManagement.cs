@@ -525,13 +525,16 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
 
                 if (ibm_subcateogries != null)
                 {
+                    List<string> doneTypes = new List<string>();
                     for (int i = 0; i < ibm_subcateogries.Count; i++)
                     {
                         string mtType = ibm_subcateogries[i].Title;
 
-                        // Each pass looks up its own title again across all subcategories. When
-                        // two subcategories share a title, their updates are therefore added once
-                        // per duplicate.
+                        // Each pass looks up its own title again across all subcategories, which
+                        // takes in every subcategory of that title, so a title is looked up once.
+                        if (doneTypes.Contains(mtType))
+                            continue;
+                        doneTypes.Add(mtType);
                         ibm_updates_by_type = FindUpdatesByMachineType(ibm_subcateogries, mtType, out msg);
 
                         ibmUpdates.AddRange(ibm_updates_by_type);
@@ -682,6 +685,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
                     catch (Exception e)
                     {
                         logger.Error("export Package Metadat failed", e);
+                        retMsg = LanguageHelper.LanguageManager.GetMessage("WSUS_MANAGER_UPDATE_METADATA_1", e.Message);
                         return false;
                     }
                 }
