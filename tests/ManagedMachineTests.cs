@@ -208,9 +208,12 @@ namespace IBM.SysMgmt.Tests
         [InlineData("1", "<STATUS>Install did not succeed</STATUS><RCODE>60</RCODE>", 14)]
         [InlineData("1", null, 30)]
         [InlineData("1", "<STATUS>Successfully Installed</STATUS><RCODE>x</RCODE>", 30)]
+        [InlineData("1", "<RCODE>0</RCODE></PACKAGE><PACKAGE><UPDATEID>t_1.0</UPDATEID><RCODE>0</RCODE>", 30)]
         public void CheckerTurnsResultFilesIntoCodes(string selected, string upPackage, int code)
         {
-            string cwd = TestEnv.NewFolder("checker");
+            string cwd = TestEnv.NewFolder("checker"), results = Support(Path.Combine("SUAP", "t_1.0"));
+            if (Directory.Exists(results))
+                Directory.Delete(results, true);
             File.WriteAllText(Path.Combine(cwd, "co_result.xml"), "<COMPARISON><CONTENT><PACKAGE><NAME>T</NAME><UPDATEID>t_1.0</UPDATEID>" +
                 "<NEWVERSION>1.0</NEWVERSION><SELECTED>" + selected + "</SELECTED></PACKAGE></CONTENT></COMPARISON>");
             string copies = "cp co_result.xml \"" + Support("") + "\"\n";
@@ -227,6 +230,7 @@ namespace IBM.SysMgmt.Tests
                 TestEnv.SetRegistryValue(Suap + @"\UXSPi", "path", tool);
                 string output;
                 Assert.Equal(code, TestEnv.Run("update_container.exe", "-i t_1.0", cwd, out output));
+                Assert.NotEmpty(Directory.GetFiles(results, "suap_t_1.0_*.log"));
             }
         }
     }

@@ -58,6 +58,7 @@ namespace IBM.SystemUpdate.SUAP.Common
 				xSettings.ProhibitDtd = false;
 				System.Xml.XmlReader reader = System.Xml.XmlReader.Create(xmlName, xSettings);
 				System.Xml.XPath.XPathDocument xPathDocument = new System.Xml.XPath.XPathDocument(reader);
+				reader.Close();
 				System.Xml.XPath.XPathNavigator navigator=xPathDocument.CreateNavigator();
                 // A MULTIREQ request is checked first, so a file holding both request forms is
                 // parsed as an update pack.
@@ -304,9 +305,10 @@ namespace IBM.SystemUpdate.SUAP.Common
         private static string GetValueProperty(System.Xml.XPath.XPathNavigator navigator)
         {
             string result = string.Empty;
-            navigator.MoveToChild(VALUENode, string.Empty);
+            bool on_value = navigator.MoveToChild(VALUENode, string.Empty);
             result = navigator.Value;
-            navigator.MoveToParent();
+            if (on_value)
+                navigator.MoveToParent();
             return result;
         }
     }

@@ -130,6 +130,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                     Console.WriteLine("UXSPi probably has some problem, its return code is " + proc.ExitCode);
                     break;
             }
+            proc.Dispose();
             logger.Info("Command execution finished.");
             Console.WriteLine("Command execution finished.");
             return result;

@@ -32,7 +32,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                 emergency_path = Environment.ExpandEnvironmentVariables("%SystemDrive%") + @"\IBM_Support\SUAP\" + args[1];
                 // The file name holds the package name and local date and time, for example
                 // suap_X_09-15-2008_09-24-46.log; runs in the same second share a name.
-                log_file = Environment.ExpandEnvironmentVariables("%SystemDrive%") + @"\ibm_support\SUAP\suap_" + args[1] + "_" + DateTime.Now.ToString("MM'-'dd'-'yyyy") + @"_" + DateTime.Now.ToString("HH'-'mm'-'ss") + ".log";
+                log_file = Environment.ExpandEnvironmentVariables("%SystemDrive%") + @"\ibm_support\SUAP\suap_" + Path.GetFileName(args[1]) + "_" + DateTime.Now.ToString("MM'-'dd'-'yyyy") + @"_" + DateTime.Now.ToString("HH'-'mm'-'ss") + ".log";
                 emergency_path = Environment.ExpandEnvironmentVariables("%SystemDrive%") + @"\IBM_Support\SUAP\" + args[1];
                 LogGlobalConfig.InitLogModule(log_file);
             }

@@ -170,7 +170,20 @@ namespace IBM.SystemUpdate.SUAP.Container
                 up_result_xml_path = sys_path + "\\IBM_Support\\up_result.xml";
             }
             //up_result.xml will not be created if all updates have selected=0
-            if(LoadUpResult(up_result_xml_path))
+            bool up_loaded;
+            try
+            {
+                // A malformed up_result.xml (no UPDATE root, a non-numeric RCODE, a duplicate
+                // UPDATEID) is a UXSPi error, as a malformed co_result.xml is.
+                up_loaded = LoadUpResult(up_result_xml_path);
+            }
+            catch (Exception e)
+            {
+                log.Error(e.ToString());
+                log.Warn("Now return UXSPI_ERROR: " + 30);
+                return 30;
+            }
+            if(up_loaded)
             {
                 foreach (DictionaryEntry n in up_package_table)
                 {
@@ -694,6 +707,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                         // If the UXSPi key or its version value is missing, this throws, and the
                         // whole new record is lost because Save is never reached.
                         uxspiversiontag.InnerText = rk.GetValue("version").ToString();
+                        rk.Close();
 
                         XmlElement updatecontainertag = xDoc.CreateElement("UpdateContainer"); depupdatetag.AppendChild(updatecontainertag);
 
@@ -733,10 +747,12 @@ namespace IBM.SystemUpdate.SUAP.Container
                     XmlElement uxspiversiontag = xDoc.CreateElement("UXSPIVersion"); depupdatetag.AppendChild(uxspiversiontag);
                     RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IBM\SystemUpdate\SUAP\UXSPi");
                     uxspiversiontag.InnerText = rk.GetValue("version").ToString();
+                    rk.Close();
 
                     XmlElement updatecontainertag = xDoc.CreateElement("UpdateContainer"); depupdatetag.AppendChild(updatecontainertag);
                     rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IBM\SystemUpdate\SUAP\CONTAINER");
                     updatecontainertag.InnerText = rk.GetValue("version").ToString();
+                    rk.Close();
 
                     XmlElement HistoryContainerVersiontag = xDoc.CreateElement("HistoryContainerVersion"); depupdatetag.AppendChild(HistoryContainerVersiontag);
 

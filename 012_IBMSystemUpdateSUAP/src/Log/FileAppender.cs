@@ -41,8 +41,7 @@ namespace IBM.SystemUpdate.SUAP.Log
             }
 
             // Encoding.Default writes with the system ANSI code page.
-            fs = new StreamWriter(LogGlobalConfig.log_file_name, true, System.Text.Encoding.Default);
-
+            using (fs = new StreamWriter(LogGlobalConfig.log_file_name, true, System.Text.Encoding.Default))
 			// The queue is locked while it is drained, so events pushed during the write wait for
 			// the next call.
 			lock(queue.SyncRoot)

@@ -93,10 +93,12 @@ namespace IBM.SystemUpdate.SUAP.Log
 
         /// <summary>
         /// The first call reads LogLevel from the registry, creates the single SUAP logger and
-        /// starts its daemon; later calls reuse it.
+        /// starts its daemon; later calls reuse it. The check and the add are locked together, so
+        /// two first calls make one logger.
         /// </summary>
         public static ILog GetLogObject(string name)
         {
+            lock (log_objects.SyncRoot)
             if (!log_objects.ContainsKey(single_logger_name))
             {
                 //get log level
