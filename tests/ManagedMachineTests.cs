@@ -53,6 +53,14 @@ namespace IBM.SysMgmt.Tests
                 TestEnv.SetRegistryValue(@"SOFTWARE\IBM\SystemUpdate\SUAP\CONTAINER", "path", Path.Combine(TestEnv.Bin, "update_container.exe"));
                 Assert.Equal(0, TestEnv.Run("Update_Container_Invoker.exe", "-t " + TestEnv.Data("updates"), cwd, out output));
                 Assert.True(File.Exists(Path.Combine(cwd, "xml_parse_compare.txt")), output);
+
+                // A container that writes more than a pipe holds and gets each argument whole.
+                string container = Path.Combine(cwd, "container.sh");
+                File.WriteAllText(container, "#!/bin/sh\nprintf '%s\\n' \"$@\" > args.txt\nhead -c 200000 /dev/zero\nexit 12\n");
+                Process.Start(new ProcessStartInfo("chmod", "+x \"" + container + "\"") { UseShellExecute = false }).WaitForExit();
+                TestEnv.SetRegistryValue(@"SOFTWARE\IBM\SystemUpdate\SUAP\CONTAINER", "path", container);
+                Assert.Equal(12, TestEnv.Run("Update_Container_Invoker.exe", "-i \"a b\" true false", cwd, out output));
+                Assert.Equal(new[] { "-i", "a b", "true", "false" }, File.ReadAllLines(Path.Combine(cwd, "args.txt")));
             }
         }
 

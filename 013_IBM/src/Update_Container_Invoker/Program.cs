@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Text.RegularExpressions;
 using IBM.SystemUpdate.SUAP.Log;
 
 namespace Update_Container_Invoker
@@ -52,31 +53,34 @@ namespace Update_Container_Invoker
                 }
                 
                 Process updateContainerProcess = new Process();
-                // Arguments are joined with single spaces and no quoting, so a value containing
-                // spaces reaches the tool split; a sixth argument onward is dropped.
-                string updateContainerCmd = args[0] + " " + args[1];
+                // Each argument is quoted, so a value containing spaces reaches the container
+                // whole; a sixth argument onward is not passed on. Backslashes before a quote or at
+                // the end are doubled and a quote is escaped, as the command line is split back.
+                Func<string, string> quote = arg => "\"" + Regex.Replace(Regex.Replace(arg, @"(\\*)""", @"$1$1\"""), @"(\\+)$", "$1$1") + "\"";
+                string updateContainerCmd = quote(args[0]) + " " + quote(args[1]);
 
                 if (args.Length >= 4)
                 {
-                    updateContainerCmd = updateContainerCmd + " " + args[2] + " " + args[3];
+                    updateContainerCmd = updateContainerCmd + " " + quote(args[2]) + " " + quote(args[3]);
                 }
 
                 if (args.Length >= 5)
                 {
-                    updateContainerCmd = updateContainerCmd + " " + args[4];
+                    updateContainerCmd = updateContainerCmd + " " + quote(args[4]);
                 }
                 updateContainerProcess.StartInfo.FileName = container_path;
                 updateContainerProcess.StartInfo.Arguments = updateContainerCmd;
                 updateContainerProcess.StartInfo.CreateNoWindow = true;
                 updateContainerProcess.StartInfo.UseShellExecute = false;
-                // Standard output is redirected but never read, so a tool that writes a lot of
-                // output can block while this waits for it to exit.
+                // Standard output is redirected and read to its end before waiting, so a tool that
+                // writes a lot of output cannot block on a full pipe.
                 updateContainerProcess.StartInfo.RedirectStandardOutput = true;
 
                 Console.WriteLine("Start to execute: " + updateContainerProcess.StartInfo.FileName + " " + updateContainerProcess.StartInfo.Arguments + "\r\n");
                 updateContainerProcess.Start();
 
                 Console.WriteLine(" waiting for return\r\n");
+                updateContainerProcess.StandardOutput.ReadToEnd();
                 updateContainerProcess.WaitForExit();
 
                 return_code = updateContainerProcess.ExitCode;

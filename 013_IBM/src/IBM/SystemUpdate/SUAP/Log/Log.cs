@@ -146,7 +146,8 @@ namespace IBM.SystemUpdate.SUAP.Log
 		{
 			// Only the first call reads the registry level and starts the daemon; later calls
 			// reuse the shared DefaultLogImpl and only add a wrapper carrying the new component
-			// name.
+			// name. The check and the add are locked together, so two first calls make one logger.
+			lock( log_objects.SyncRoot )
 			if( !log_objects.ContainsKey( single_logger_name ) )
 			{
 				RegistryEdit.SetTargetPath( @"SOFTWARE\IBM\SystemUpdate\SUAP" );
@@ -356,7 +357,7 @@ namespace IBM.SystemUpdate.SUAP.Log
 
 	internal class LogEventBuffer
 	{
-		private static LogEventBuffer instance;
+		private static LogEventBuffer instance = new LogEventBuffer();
 		Hashtable log_event_buffer = new Hashtable();
 
 		object lock_object =new object();
@@ -391,9 +392,10 @@ namespace IBM.SystemUpdate.SUAP.Log
 				Queue ret = new Queue();
 				int i = 0;
 
-				// The bound is recomputed each pass; with 80 requested and 30 queued, 30 events
-				// come out and the queue is left empty.
-				while( i < (max_count > log_buffer.Count ? log_buffer.Count : max_count) )
+				// The bound is taken once; with 80 requested and 30 queued, 30 events come out
+				// and the queue is left empty.
+				int count = max_count > log_buffer.Count ? log_buffer.Count : max_count;
+				while( i < count )
 				{
 					ret.Enqueue( log_buffer.Dequeue() );
 					i ++;
@@ -530,7 +532,7 @@ namespace IBM.SystemUpdate.SUAP.Log
 			}
 
 			// The file is reopened in append mode for every batch and closed afterwards.
-			fs = new StreamWriter( LogGlobalConfig.log_file_name ,true , System.Text.Encoding.Default );
+			using( fs = new StreamWriter( LogGlobalConfig.log_file_name ,true , System.Text.Encoding.Default ) )
 			lock( log_event_queue.SyncRoot )
 			{
 				while( log_event_queue.Count > 0 )
