@@ -102,9 +102,12 @@ namespace IBM.SysMgmt.Tests
         [Fact]
         public void InstallerCopiesAndRegistersTheToolAndTheContainer()
         {
-            string cwd = TestEnv.NewFolder("install");
-            File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), Path.Combine(cwd, "uxspi430.exe"));
-            string output;
+            string cwd = TestEnv.NewFolder("install"), output;
+            File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), Path.Combine(cwd, "uxspi.exe"));
+            Assert.Equal(0, TestEnv.Run("UXSPi_Container.exe", "", cwd, out output));
+            Assert.Equal("0.0.0.0", TestEnv.RegistryValue(Suap + @"\UXSPi", "version"));
+
+            File.Move(Path.Combine(cwd, "uxspi.exe"), Path.Combine(cwd, "uxspi430.exe"));
             Assert.Equal(0, TestEnv.Run("UXSPi_Container.exe", "", cwd, out output));
             Assert.Equal("4.30.0.0", TestEnv.RegistryValue(Suap + @"\UXSPi", "version"));
             Assert.True(File.Exists(Path.Combine(TestEnv.SystemDrive, "Program Files", "IBM", "SUAP", "uxspi430.exe")));

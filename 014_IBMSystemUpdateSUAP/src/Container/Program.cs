@@ -46,7 +46,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                     source_filename = Path.Combine(Environment.CurrentDirectory, Path.GetFileName(GetUXSPiFullName()));
                     target_index_filename = Path.Combine(sum_local_path, Path.GetFileName(GetUXSPiFullName()));
                     // Gives "" when the file name does not match the eight-character pattern.
-                    // VersionNormalize then turns "" into "0.0.0".
+                    // VersionNormalize then turns "" into "0.0.0.0".
                     installed_uxspi_version = GetUXSPiVersion(source_filename);
                 }
                 else if (args[0] == "-v")//need its value
@@ -359,7 +359,8 @@ namespace IBM.SystemUpdate.SUAP.Container
         public static string
         VersionNormalize(string v)
         {
-            string ret = null;
+            // An empty version is taken as "0", so it comes out as "0.0.0.0".
+            string ret = v.Length == 0 ? "0" : null;
 
             for (int i = 0; i < v.Length; ++i)
             {

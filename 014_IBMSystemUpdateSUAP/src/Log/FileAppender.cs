@@ -28,13 +28,11 @@ namespace IBM.SystemUpdate.SUAP.Log
                 fstream.Close();
             }
 
-            // Opens the file for append on every batch and closes it after, so lines from earlier
-            // batches are kept and the file is closed while the daemon sleeps.
-            fs = new StreamWriter(LogGlobalConfig.log_file_name, true, Encoding.Default);
-
             string msg;
 
-
+            // Opens the file for append on every batch and closes it after, so lines from earlier
+            // batches are kept and the file is closed while the daemon sleeps.
+            using (fs = new StreamWriter(LogGlobalConfig.log_file_name, true, Encoding.Default))
             lock (e.SyncRoot)
             {
                 while (e.Count > 0)
