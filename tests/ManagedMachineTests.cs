@@ -53,6 +53,14 @@ namespace IBM.SysMgmt.Tests
                 TestEnv.SetRegistryValue(@"SOFTWARE\IBM\SystemUpdate\SUAP\CONTAINER", "path", Path.Combine(TestEnv.Bin, "update_container.exe"));
                 Assert.Equal(0, TestEnv.Run("Update_Container_Invoker.exe", "-t " + TestEnv.Data("updates"), cwd, out output));
                 Assert.True(File.Exists(Path.Combine(cwd, "xml_parse_compare.txt")), output);
+
+                // A container that writes more than a pipe holds and gets each argument whole.
+                string container = Path.Combine(cwd, "container.sh");
+                File.WriteAllText(container, "#!/bin/sh\nprintf '%s\\n' \"$@\" > args.txt\nhead -c 200000 /dev/zero\nexit 12\n");
+                Process.Start(new ProcessStartInfo("chmod", "+x \"" + container + "\"") { UseShellExecute = false }).WaitForExit();
+                TestEnv.SetRegistryValue(@"SOFTWARE\IBM\SystemUpdate\SUAP\CONTAINER", "path", container);
+                Assert.Equal(12, TestEnv.Run("Update_Container_Invoker.exe", "-i \"a b\" true false", cwd, out output));
+                Assert.Equal(new[] { "-i", "a b", "true", "false" }, File.ReadAllLines(Path.Combine(cwd, "args.txt")));
             }
         }
 
@@ -94,9 +102,12 @@ namespace IBM.SysMgmt.Tests
         [Fact]
         public void InstallerCopiesAndRegistersTheToolAndTheContainer()
         {
-            string cwd = TestEnv.NewFolder("install");
-            File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), Path.Combine(cwd, "uxspi430.exe"));
-            string output;
+            string cwd = TestEnv.NewFolder("install"), output;
+            File.Copy(Path.Combine(TestEnv.Bin, "uxspi430.exe"), Path.Combine(cwd, "uxspi.exe"));
+            Assert.Equal(0, TestEnv.Run("UXSPi_Container.exe", "", cwd, out output));
+            Assert.Equal("0.0.0.0", TestEnv.RegistryValue(Suap + @"\UXSPi", "version"));
+
+            File.Move(Path.Combine(cwd, "uxspi.exe"), Path.Combine(cwd, "uxspi430.exe"));
             Assert.Equal(0, TestEnv.Run("UXSPi_Container.exe", "", cwd, out output));
             Assert.Equal("4.30.0.0", TestEnv.RegistryValue(Suap + @"\UXSPi", "version"));
             Assert.True(File.Exists(Path.Combine(TestEnv.SystemDrive, "Program Files", "IBM", "SUAP", "uxspi430.exe")));
@@ -208,9 +219,12 @@ namespace IBM.SysMgmt.Tests
         [InlineData("1", "<STATUS>Install did not succeed</STATUS><RCODE>60</RCODE>", 14)]
         [InlineData("1", null, 30)]
         [InlineData("1", "<STATUS>Successfully Installed</STATUS><RCODE>x</RCODE>", 30)]
+        [InlineData("1", "<RCODE>0</RCODE></PACKAGE><PACKAGE><UPDATEID>t_1.0</UPDATEID><RCODE>0</RCODE>", 30)]
         public void CheckerTurnsResultFilesIntoCodes(string selected, string upPackage, int code)
         {
-            string cwd = TestEnv.NewFolder("checker");
+            string cwd = TestEnv.NewFolder("checker"), results = Support(Path.Combine("SUAP", "t_1.0"));
+            if (Directory.Exists(results))
+                Directory.Delete(results, true);
             File.WriteAllText(Path.Combine(cwd, "co_result.xml"), "<COMPARISON><CONTENT><PACKAGE><NAME>T</NAME><UPDATEID>t_1.0</UPDATEID>" +
                 "<NEWVERSION>1.0</NEWVERSION><SELECTED>" + selected + "</SELECTED></PACKAGE></CONTENT></COMPARISON>");
             string copies = "cp co_result.xml \"" + Support("") + "\"\n";
@@ -227,6 +241,7 @@ namespace IBM.SysMgmt.Tests
                 TestEnv.SetRegistryValue(Suap + @"\UXSPi", "path", tool);
                 string output;
                 Assert.Equal(code, TestEnv.Run("update_container.exe", "-i t_1.0", cwd, out output));
+                Assert.NotEmpty(Directory.GetFiles(results, "suap_t_1.0_*.log"));
             }
         }
     }
