@@ -30,23 +30,17 @@ namespace IBM.SysMgmt.Common.Log
             { FileStream tmp_stream = File.Create(LogGlobalConfig.log_file_name); tmp_stream.Close(); }
 
 
-            fs = new StreamWriter(LogGlobalConfig.log_file_name, true,System.Text.Encoding.Default);
-            try
+            using (fs = new StreamWriter(LogGlobalConfig.log_file_name, true,System.Text.Encoding.Default))
+            lock (e.SyncRoot)
             {
-                lock (e.SyncRoot)
+                while (e.Count > 0)
                 {
-                    while (e.Count > 0)
-                    {
-                        // SetLayout must be called before this; the daemon does so before each call.
-                        string append_msg = this.layout.FormatLogMessage((LogEvent)e.Dequeue());
-                        fs.WriteLine(append_msg);
-                    }
+                    // SetLayout must be called before this; the daemon does so before each call.
+                    string append_msg = this.layout.FormatLogMessage((LogEvent)e.Dequeue());
+                    fs.WriteLine(append_msg);
                 }
             }
-            finally
-            {
-                fs.Close();
-            }
+            fs.Close();
             return true;
         }
 

@@ -6,7 +6,7 @@ namespace IBM.SysMgmt.Common.Log
     // ---------- LogEventBuffer ----------
     class LogEventBuffer
     {
-        private static LogEventBuffer instance = null;
+        private static LogEventBuffer instance = new LogEventBuffer();
         private Hashtable log_event_buffer = new Hashtable();
         private Object lock_object = new Object();
 
@@ -15,8 +15,7 @@ namespace IBM.SysMgmt.Common.Log
         }
 
         /// <summary>
-        /// Creates the instance lazily without a lock. Two threads calling this at the same moment
-        /// for the first time could each get a separate buffer.
+        /// The instance is made with the class, so every thread gets the same buffer.
         /// </summary>
         public static LogEventBuffer GetInstance()
         {

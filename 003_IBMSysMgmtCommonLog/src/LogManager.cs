@@ -4,7 +4,6 @@ using Microsoft.Win32;
 using System.Diagnostics;
 using System.Collections;
 using System.Threading;
-using System.Runtime.CompilerServices;
 
 namespace IBM.SysMgmt.Common.Log
 {
@@ -91,12 +90,12 @@ namespace IBM.SysMgmt.Common.Log
 
         /// <summary>
         /// The first call builds the shared logger from the registry level and starts its daemon;
-        /// later calls only add a wrapper for name. Calls run one at a time, so two first calls
-        /// cannot both build the logger.
+        /// later calls only add a wrapper for name. The check and the add are locked together, so
+        /// two first calls make one logger.
         /// </summary>
-        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ILog GetLogObject(string name)
         {
+            lock (log_objects.SyncRoot)
             if (!log_objects.ContainsKey(single_logger_name))
             {
                 /* Get Logger Level */
