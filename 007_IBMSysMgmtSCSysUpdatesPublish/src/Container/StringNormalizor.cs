@@ -40,7 +40,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.Container
 
         public static string VersionNormalize(string v)
         {
-            string _v = null;
+            // An empty version is taken as "0", so it comes out as "0.0.0.0".
+            string _v = v.Length == 0 ? "0" : null;
 
             //lower case
             int i;

@@ -54,8 +54,9 @@ namespace IBM.SystemUpdate.SUAP.Common
 				xSettings.ValidationType = System.Xml.ValidationType.None;
 
 				// The settings allow a DTD in the file; with XmlResolver null, no external
-				// resource is fetched while reading.
+				// resource is fetched while reading, and entities may not expand beyond the limit.
 				xSettings.ProhibitDtd = false;
+				xSettings.MaxCharactersFromEntities = 1024 * 1024;
 				System.Xml.XmlReader reader = System.Xml.XmlReader.Create(xmlName, xSettings);
 				System.Xml.XPath.XPathDocument xPathDocument = new System.Xml.XPath.XPathDocument(reader);
 				reader.Close();
