@@ -46,6 +46,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
         /// <returns>The object of the selected Update</returns>
         public UpdateInfo GetSelectedUpdate(string strUpdateID)
         {
+            _selectedUpdate = null;
             if (_updateInfoList == null)
             {
                 return null;
@@ -76,7 +77,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
 
             if (lupdate.WSUSUpdateExist || rupdate.WSUSUpdateExist)
             {
-                flag = CompareVersion(lupdate._listWSUSUpdateInfo[0].WSUSVersion, rupdate._listWSUSUpdateInfo[0].WSUSVersion);
+                // An update without WSUS data has no list; it compares as an empty version, as a
+                // missing remote or local version does below.
+                flag = CompareVersion(lupdate.WSUSUpdateExist ? lupdate._listWSUSUpdateInfo[0].WSUSVersion : "",
+                    rupdate.WSUSUpdateExist ? rupdate._listWSUSUpdateInfo[0].WSUSVersion : "");
             }
 
             if (lupdate.RemoteUpdateExist || rupdate.RemoteUpdateExist)
@@ -365,6 +369,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                             upInfo.RemoteApplyOSList = updateview.RemoteUpdate.ApplyOS;
                         }
                         upInfo.RemoteName = updateview.RemoteUpdate.Name;
+                        upInfo.RemoteUpdateSelection = updateview.RemoteUpdate.UpdateSelection;
                         upInfo.RemoteManufacturer = updateview.RemoteUpdate.Manufacture;
                         upInfo.RemoteCategory = updateview.RemoteUpdate.Category;
                         upInfo.RemoteFoldpath = updateview.RemoteUpdate.FolderPath;

@@ -129,10 +129,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
             try
             {
                 logger.Info("UpdateUxspiPL(DownloadModule.GetUpdatePackageList)");
-                // The count is logged before the null check, so a null list raises here and lands
-                // in the catch as a failure.
+                // The count is logged before the null check, so a null list is logged as count 0.
                 List<UpdatePackage> updateList = DownloadModule.GetUpdatePackageList();
-                logger.Info("UpdateUxspiPL(DownloadModule.GetUpdatePackageList) return a list of UpdatePackage , count = " + updateList.Count.ToString());
+                logger.Info("UpdateUxspiPL(DownloadModule.GetUpdatePackageList) return a list of UpdatePackage , count = " + (updateList == null ? 0 : updateList.Count).ToString());
                 if (updateList == null || updateList.Count == 0)
                 {
                     logger.Error("UpdateUxLite  failed with error message: No uxspi was downloaded. ");
@@ -155,7 +154,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                         {
                              // The Version group is whatever lies between the prefix and the
                              // platform suffix; an ID without that suffix is skipped silently.
-                             Regex uxspiPattern = new Regex("ibm_utl_uxspi_(?<Version>.{1,})_winsrvr_32-64", RegexOptions.None); 
+                             Regex uxspiPattern = new Regex("ibm_utl_uxspi_(?<Version>.{1,})_winsrvr_32-64", RegexOptions.IgnoreCase); 
                              if (uxspiPattern.IsMatch(updatePackage.ID))
                              {
                                  Match match = uxspiPattern.Match(updatePackage.ID);   

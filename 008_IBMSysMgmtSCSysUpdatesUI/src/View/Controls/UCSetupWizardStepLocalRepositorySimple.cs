@@ -60,6 +60,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             openFileDialog.ShowDialog();
 
             string result = openFileDialog.SelectedPath;
+            openFileDialog.Dispose();
             
             // An empty SelectedPath, such as from a cancelled dialog with no start folder, leaves
             // the current path unchanged.

@@ -199,7 +199,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
         {
             this.labelMessage.Text = e;
             // The progress icon should be hidden after the processing has completed
-            this.picbWaitIcon.Visible = false;
+            this.picbWaitIcon.Visible = UpdateUxspiPL.UpgradeUxspiResultEnum.Processing == this.uxspi.Result;
             // Machine types are fetched only on success; otherwise ReturnMachineTypes keeps its
             // previous value, which is null if no success came.
             if (UpdateUxspiPL.UpgradeUxspiResultEnum.Success == this.uxspi.Result)
@@ -268,6 +268,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 }
 
                 e.Cancel = true;
+                base.OnClosing(e);
+            }
+            else
+            {
                 base.OnClosing(e);
             }
         }

@@ -728,6 +728,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             frm.ShowInTaskbar = false;
             frm.StartPosition = FormStartPosition.CenterParent;
             frm.ShowDialog();
+            frm.Dispose();
             return;
         }
 
@@ -740,6 +741,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 frm.StartPosition = FormStartPosition.CenterParent;
                 frm.ShowDialog();
             }
+            frm.Dispose();
             return;
         }
 

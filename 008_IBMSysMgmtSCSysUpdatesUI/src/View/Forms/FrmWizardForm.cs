@@ -328,6 +328,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             if (dictionaryStep.Count > 0)
             {
                 SelectStep(currentStep);
+                // A wizard that starts on its last step gets the buttons Next gives that step.
+                if (currentStep == dictionaryStep.Count - 1)
+                {
+                    this.btnNext.Enabled = false;
+                    this.btnFinish.Enabled = true;
+                }
             }
         }
 
@@ -472,6 +478,11 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
         public virtual void Back()
         {
             dictionaryStep[currentStep].Visible = false;
+            // Next is disabled on the last step; the page gone back to may still disable it.
+            if (currentStep == dictionaryStep.Count - 1)
+            {
+                this.btnNext.Enabled = true;
+            }
             currentStep--;
             this.SelectStep(currentStep);
 
@@ -558,6 +569,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
         protected override void OnClosing(System.ComponentModel.CancelEventArgs e)
         {
             this.control.Hook_Clear();
+            base.OnClosing(e);
         }
 
         public int RemoveXButton(int iHWND)
