@@ -233,10 +233,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                     // The button stays disabled until the next result notice re-enables it.
                     this.btnOk.Enabled = false;
                     this.uxspi.AbortRequest();
+                    // The next close attempt is swallowed once without a prompt.
+                    this.finished = false;
                 }
-                // This is set even when the user answers No, so the next close attempt is
-                // swallowed once without a prompt.
-                this.finished = false;
             }
             else
             {

@@ -328,7 +328,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             if (dictionaryStep.Count > 0)
             {
                 SelectStep(currentStep);
-                // A wizard that starts on its last step gets the buttons Next gives that step.
+                // A wizard that starts on its last step cannot go on: Next is disabled, Finish enabled.
                 if (currentStep == dictionaryStep.Count - 1)
                 {
                     this.btnNext.Enabled = false;
