@@ -1771,7 +1771,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                     if (Directory.Exists(extractFolder))
                     {
                         // Any earlier extraction is removed, and failures are ignored. An extract
-                        // folder left in place would make the later move fail without notice.
+                        // folder left in place would make the later move fail.
                         Directory.Delete(extractFolder, true);
                     }
                 }
