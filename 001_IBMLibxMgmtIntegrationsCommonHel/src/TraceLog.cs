@@ -70,18 +70,17 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             return NullLogger;
          }
 
-         string sLogFileLowered = sLogFileNameIn;
          // The first colon is taken, so a drive path such as "C:\x.log" splits after "C:".
-         int nIndexSplitter = sLogFileLowered.IndexOf(':');
+         int nIndexSplitter = sLogFileNameIn.IndexOf(':');
          if (0 >= nIndexSplitter)
          {
             sLoggerName = "";
-            sLogFileNameOut = sLogFileNameIn.Substring(0);
+            sLogFileNameOut = sLogFileNameIn;
             return FileLogger;
          }
 
          // The name keeps the colon, for example "CON:".
-         sLoggerName = sLogFileLowered.Substring(0, nIndexSplitter + 1);// move 1 step pass the ':'
+         sLoggerName = sLogFileNameIn.Substring(0, nIndexSplitter + 1);// move 1 step pass the ':'
          foreach (LoggerCfg eachLogger in allLoggers)
          {
             if (eachLogger.LoggerName.Equals(sLoggerName, StringComparison.OrdinalIgnoreCase))
@@ -94,7 +93,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          // An unrecognised prefix, such as a drive letter, falls back to a file logger that uses
          // the whole input as the path.
          sLoggerName = FileLogger.LoggerName;
-         sLogFileNameOut = sLogFileNameIn.Substring(0);
+         sLogFileNameOut = sLogFileNameIn;
          return FileLogger;
       }
    }
