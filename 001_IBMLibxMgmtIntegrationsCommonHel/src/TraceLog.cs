@@ -145,8 +145,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
       /// </summary>
       private LoggerAbstract createLogger(Type tLoggerType, String sLogFileName)
       {
-         object[] arg1 = { sLogFileName };
-         return Activator.CreateInstance(tLoggerType, arg1)
+         return Activator.CreateInstance(tLoggerType, new object[] { sLogFileName })
                 as LoggerAbstract;
       }
       #endregion
@@ -251,7 +250,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
       /// </summary>
       public static Boolean IsToBeLogged(LOG_LEVEL_e nLogLevel, LOG_LEVEL_e nFilterLevel)
       {
-         return (int)nLogLevel <= (int)nFilterLevel;
+         return nLogLevel <= nFilterLevel;
       }
 
       public bool IsToBeLogged(LOG_LEVEL_e nLogLevel)
@@ -840,9 +839,8 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             }
             catch (Exception ex2)
             {
-               Exception bigEx = new Exception(
+               throw new Exception(
                   "Failed to register display name for event log '" + m_sourceName + "'" + " - " + ex2.Message);
-               throw (bigEx);
             }
          }
       }
