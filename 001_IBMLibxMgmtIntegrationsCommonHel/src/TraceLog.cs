@@ -168,11 +168,11 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                   = createLogger(m_currLoggerCfg.LoggerType,
                                  sLogFileNameOut);
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
             LogInternalError("Failed to set up TraceLog '" + sLogFileName
                                    + "' of '" + (null == m_currLoggerCfg ? null : m_currLoggerCfg.LoggerType)
-                                   + "' - " + ex2.Message);
+                                   + "' - " + ex.Message);
          }
       }
 
@@ -219,9 +219,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             // Assigned last, so a failure above leaves the previous config in place.
             m_currLoggerCfg = newLoggerCfg;
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
-            LogInternalError("Failed to switch to log to '" + sLogFileName + "' - " + ex2.Message);
+            LogInternalError("Failed to switch to log to '" + sLogFileName + "' - " + ex.Message);
          }
       }
 
@@ -235,9 +235,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             m_currLoggerObj = new LogToEventLog(sEventLogSource, sEventLogName, sEventLogMsgFile, lEventLogDisplayNameMsgId);
             m_currLoggerCfg = LoggerCfg.EventLogLogger;
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
-            LogInternalError("Failed to switch to log to event log 'of '" + sEventLogSource + "' - " + ex2.Message);
+            LogInternalError("Failed to switch to log to event log 'of '" + sEventLogSource + "' - " + ex.Message);
          }
       }
 
@@ -313,9 +313,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             // The extra 1 skips this frame so the caller name points at user code.
             sError = null == m_currLoggerObj  ? "Faied to log a message - TraceLog not set up correctly!!"    : m_currLoggerObj.LogMsg(nLogLevel, sLogMsg, 1 + nCallFramesBack);
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
-            sError = "Failed to log a message - " + ex2.Message;
+            sError = "Failed to log a message - " + ex.Message;
          }
 
          // Empty text is ignored by LogInternalError, so only failures reach the console.
@@ -738,23 +738,23 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          WindowsImpersonationContext impersonatedUser = null;
          try
          {
-            WindowsIdentity ptMe = WindowsIdentity.GetCurrent();
+            WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent();
             // Impersonation is used only when the current account name differs from the captured
             // one.
-            if ((null != m_logUser) && (!ptMe.Name.Equals(m_logUser.Name)))
+            if ((null != m_logUser) && (!currentIdentity.Name.Equals(m_logUser.Name)))
             {
                impersonatedUser = m_logUser.Impersonate();
             }
-            ptMe.Dispose();
+            currentIdentity.Dispose();
 
             // Creates the file if it is missing, and each entry gets a CRLF.
             File.AppendAllText(m_logFileName, sLogEntry + "\r\n");
 
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
             sError = "Failed to log a message to file '" + m_logFileName
-                     + "' - " + ex2.Message;
+                     + "' - " + ex.Message;
          }
          finally
          {
@@ -788,7 +788,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          }
          else
          {
-            EventSourceCreationData log_location =
+            EventSourceCreationData sourceCreationData =
              new EventSourceCreationData(m_sourceName, m_logName);
             // Resource files are registered only if the file exists, and otherwise the source is
             // created without them.
@@ -796,12 +796,12 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             {
                if (File.Exists(this.m_logMsgFile))
                {
-                  log_location.CategoryResourceFile = this.m_logMsgFile;
-                  log_location.MessageResourceFile = this.m_logMsgFile;
-                  log_location.ParameterResourceFile = this.m_logMsgFile;
+                  sourceCreationData.CategoryResourceFile = this.m_logMsgFile;
+                  sourceCreationData.MessageResourceFile = this.m_logMsgFile;
+                  sourceCreationData.ParameterResourceFile = this.m_logMsgFile;
                }
             }
-            EventLog.CreateEventSource(log_location);
+            EventLog.CreateEventSource(sourceCreationData);
          }
       }
 
@@ -837,10 +837,10 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                   eventLog.RegisterDisplayName(this.m_logMsgFile, this.m_logDisplayNameMsgid);
 
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
                throw new Exception(
-                  "Failed to register display name for event log '" + m_sourceName + "'" + " - " + ex2.Message);
+                  "Failed to register display name for event log '" + m_sourceName + "'" + " - " + ex.Message);
             }
          }
       }
@@ -933,22 +933,22 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          WindowsImpersonationContext impersonatedUser = null;
          try
          {
-            WindowsIdentity ptMe = WindowsIdentity.GetCurrent();
-            if ((null != m_logUser) && (!ptMe.Name.Equals(m_logUser.Name)))
+            WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent();
+            if ((null != m_logUser) && (!currentIdentity.Name.Equals(m_logUser.Name)))
             {
                impersonatedUser = m_logUser.Impersonate();
             }
-            ptMe.Dispose();
+            currentIdentity.Dispose();
 
             // The static overload is used, so the source must already be registered.
             EventLog.WriteEntry(m_sourceName, sLogEntry,
                                 eventEntryType, m_eventId);
 
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
             sError = "Failed to log a message to event log of '" + m_sourceName + "'"
-                     + " - " + ex2.Message;
+                     + " - " + ex.Message;
          }
          finally
          {
