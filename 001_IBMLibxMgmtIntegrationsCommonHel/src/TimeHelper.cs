@@ -114,7 +114,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          UInt64 nDaysSince1970 = (GetCurrentTimeAsFileTimeUInt64() - FileTimeUInt64Of1970) / FileTimeUInt64Of1Day;
          if (UInt32.MaxValue < nDaysSince1970)
          {
-            return (UInt32)(UInt32.MaxValue);
+            return UInt32.MaxValue;
          }
          return (UInt32)nDaysSince1970;
       }
