@@ -107,7 +107,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
       /// Silent filter level and null output, so callers can log through Global before it is
       /// configured.
       /// </summary>
-      public static TraceLog Global = new TraceLog(LOG_LEVEL_e.Silent, "NULL:");
+      public static TraceLog Global = new TraceLog(LOG_LEVEL_e.Silent, LoggerCfg.NullLoggerName);
       public LOG_LEVEL_e FilterLevel;
 
       /// <summary>
