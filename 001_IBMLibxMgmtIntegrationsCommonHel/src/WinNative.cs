@@ -153,7 +153,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
       public const int NoLogonServers = 1311; //0x0000051F
 
       // WBEM error codes
-      public const UInt32 WbemLocalCrentials = 0x80041064;
+      public const UInt32 WbemLocalCredentials = 0x80041064;
       /// <summary>
       /// Seen when the remote WMI host cannot be reached over RPC.
       /// </summary>

@@ -60,11 +60,10 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                 }
                 catch (ManagementException xMgt)
                 {
-                    uint t = (uint)xMgt.ErrorCode;
                     // WMI returns 0x80041064 when user credentials are supplied for a local
                     // connection; only that code falls back to a local connect, every other
                     // failure is rethrown.
-                    if (t == 0x80041064)
+                    if ((uint)xMgt.ErrorCode == Win32ErrorCode.WbemLocalCredentials)
                     {
                         TraceLog.LogException(LOG_LEVEL_e.Info, "WmiConnect: Failed to new the MgmtScope or failed to connect to '" + sComputerName + "', expected for local WMI operations. Will connect to local WMI w/o user credential or by impersonation.", xMgt, null, 1);
                         this.localWmiConnect(sUserName, sPassword, sWmiNamespace);
