@@ -58,11 +58,11 @@ namespace IBM.Lib.xMgmtIntegrations.LicMgmt
         /// <summary>
         /// the global filter level for tracing/logging
         /// </summary>
-        public static IBM.Lib.xMgmtIntegrations.CommonHelpers.LOG_LEVEL_e LogFilterLevelBase = IBM.Lib.xMgmtIntegrations.CommonHelpers.LOG_LEVEL_e.LFL_INFOMATIONAL;        
+        public static LOG_LEVEL_e LogFilterLevelBase = LOG_LEVEL_e.LFL_INFOMATIONAL;
         /// <summary>
         /// the global logger
         /// </summary>
-        public static IBM.Lib.xMgmtIntegrations.CommonHelpers.TraceLog Logger = IBM.Lib.xMgmtIntegrations.CommonHelpers.TraceLog.Global;
+        public static TraceLog Logger = TraceLog.Global;
 
         #endregion
 
