@@ -70,18 +70,17 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             return NullLogger;
          }
 
-         string sLogFileLowered = sLogFileNameIn;
          // The first colon is taken, so a drive path such as "C:\x.log" splits after "C:".
-         int nIndexSplitter = sLogFileLowered.IndexOf(':');
+         int nIndexSplitter = sLogFileNameIn.IndexOf(':');
          if (0 >= nIndexSplitter)
          {
             sLoggerName = "";
-            sLogFileNameOut = sLogFileNameIn.Substring(0);
+            sLogFileNameOut = sLogFileNameIn;
             return FileLogger;
          }
 
          // The name keeps the colon, for example "CON:".
-         sLoggerName = sLogFileLowered.Substring(0, nIndexSplitter + 1);// move 1 step pass the ':'
+         sLoggerName = sLogFileNameIn.Substring(0, nIndexSplitter + 1);// move 1 step pass the ':'
          foreach (LoggerCfg eachLogger in allLoggers)
          {
             if (eachLogger.LoggerName.Equals(sLoggerName, StringComparison.OrdinalIgnoreCase))
@@ -94,7 +93,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          // An unrecognised prefix, such as a drive letter, falls back to a file logger that uses
          // the whole input as the path.
          sLoggerName = FileLogger.LoggerName;
-         sLogFileNameOut = sLogFileNameIn.Substring(0);
+         sLogFileNameOut = sLogFileNameIn;
          return FileLogger;
       }
    }
@@ -108,7 +107,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
       /// Silent filter level and null output, so callers can log through Global before it is
       /// configured.
       /// </summary>
-      public static TraceLog Global = new TraceLog(LOG_LEVEL_e.Silent, "NULL:");
+      public static TraceLog Global = new TraceLog(LOG_LEVEL_e.Silent, LoggerCfg.NullLoggerName);
       public LOG_LEVEL_e FilterLevel;
 
       /// <summary>
@@ -146,8 +145,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
       /// </summary>
       private LoggerAbstract createLogger(Type tLoggerType, String sLogFileName)
       {
-         object[] arg1 = { sLogFileName };
-         return Activator.CreateInstance(tLoggerType, arg1)
+         return Activator.CreateInstance(tLoggerType, new object[] { sLogFileName })
                 as LoggerAbstract;
       }
       #endregion
@@ -170,11 +168,11 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                   = createLogger(m_currLoggerCfg.LoggerType,
                                  sLogFileNameOut);
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
             LogInternalError("Failed to set up TraceLog '" + sLogFileName
                                    + "' of '" + (null == m_currLoggerCfg ? null : m_currLoggerCfg.LoggerType)
-                                   + "' - " + ex2.Message);
+                                   + "' - " + ex.Message);
          }
       }
 
@@ -221,9 +219,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             // Assigned last, so a failure above leaves the previous config in place.
             m_currLoggerCfg = newLoggerCfg;
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
-            LogInternalError("Failed to switch to log to '" + sLogFileName + "' - " + ex2.Message);
+            LogInternalError("Failed to switch to log to '" + sLogFileName + "' - " + ex.Message);
          }
       }
 
@@ -237,9 +235,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             m_currLoggerObj = new LogToEventLog(sEventLogSource, sEventLogName, sEventLogMsgFile, lEventLogDisplayNameMsgId);
             m_currLoggerCfg = LoggerCfg.EventLogLogger;
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
-            LogInternalError("Failed to switch to log to event log 'of '" + sEventLogSource + "' - " + ex2.Message);
+            LogInternalError("Failed to switch to log to event log 'of '" + sEventLogSource + "' - " + ex.Message);
          }
       }
 
@@ -252,7 +250,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
       /// </summary>
       public static Boolean IsToBeLogged(LOG_LEVEL_e nLogLevel, LOG_LEVEL_e nFilterLevel)
       {
-         return (int)nLogLevel <= (int)nFilterLevel;
+         return nLogLevel <= nFilterLevel;
       }
 
       public bool IsToBeLogged(LOG_LEVEL_e nLogLevel)
@@ -315,9 +313,9 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             // The extra 1 skips this frame so the caller name points at user code.
             sError = null == m_currLoggerObj  ? "Faied to log a message - TraceLog not set up correctly!!"    : m_currLoggerObj.LogMsg(nLogLevel, sLogMsg, 1 + nCallFramesBack);
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
-            sError = "Failed to log a message - " + ex2.Message;
+            sError = "Failed to log a message - " + ex.Message;
          }
 
          // Empty text is ignored by LogInternalError, so only failures reach the console.
@@ -740,23 +738,23 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          WindowsImpersonationContext impersonatedUser = null;
          try
          {
-            WindowsIdentity ptMe = WindowsIdentity.GetCurrent();
+            WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent();
             // Impersonation is used only when the current account name differs from the captured
             // one.
-            if ((null != m_logUser) && (!ptMe.Name.Equals(m_logUser.Name)))
+            if ((null != m_logUser) && (!currentIdentity.Name.Equals(m_logUser.Name)))
             {
                impersonatedUser = m_logUser.Impersonate();
             }
-            ptMe.Dispose();
+            currentIdentity.Dispose();
 
             // Creates the file if it is missing, and each entry gets a CRLF.
             File.AppendAllText(m_logFileName, sLogEntry + "\r\n");
 
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
             sError = "Failed to log a message to file '" + m_logFileName
-                     + "' - " + ex2.Message;
+                     + "' - " + ex.Message;
          }
          finally
          {
@@ -790,7 +788,7 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          }
          else
          {
-            EventSourceCreationData log_location =
+            EventSourceCreationData sourceCreationData =
              new EventSourceCreationData(m_sourceName, m_logName);
             // Resource files are registered only if the file exists, and otherwise the source is
             // created without them.
@@ -798,12 +796,12 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
             {
                if (File.Exists(this.m_logMsgFile))
                {
-                  log_location.CategoryResourceFile = this.m_logMsgFile;
-                  log_location.MessageResourceFile = this.m_logMsgFile;
-                  log_location.ParameterResourceFile = this.m_logMsgFile;
+                  sourceCreationData.CategoryResourceFile = this.m_logMsgFile;
+                  sourceCreationData.MessageResourceFile = this.m_logMsgFile;
+                  sourceCreationData.ParameterResourceFile = this.m_logMsgFile;
                }
             }
-            EventLog.CreateEventSource(log_location);
+            EventLog.CreateEventSource(sourceCreationData);
          }
       }
 
@@ -839,11 +837,10 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
                   eventLog.RegisterDisplayName(this.m_logMsgFile, this.m_logDisplayNameMsgid);
 
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-               Exception bigEx = new Exception(
-                  "Failed to register display name for event log '" + m_sourceName + "'" + " - " + ex2.Message);
-               throw (bigEx);
+               throw new Exception(
+                  "Failed to register display name for event log '" + m_sourceName + "'" + " - " + ex.Message);
             }
          }
       }
@@ -936,22 +933,22 @@ namespace IBM.Lib.xMgmtIntegrations.CommonHelpers
          WindowsImpersonationContext impersonatedUser = null;
          try
          {
-            WindowsIdentity ptMe = WindowsIdentity.GetCurrent();
-            if ((null != m_logUser) && (!ptMe.Name.Equals(m_logUser.Name)))
+            WindowsIdentity currentIdentity = WindowsIdentity.GetCurrent();
+            if ((null != m_logUser) && (!currentIdentity.Name.Equals(m_logUser.Name)))
             {
                impersonatedUser = m_logUser.Impersonate();
             }
-            ptMe.Dispose();
+            currentIdentity.Dispose();
 
             // The static overload is used, so the source must already be registered.
             EventLog.WriteEntry(m_sourceName, sLogEntry,
                                 eventEntryType, m_eventId);
 
          }
-         catch (Exception ex2)
+         catch (Exception ex)
          {
             sError = "Failed to log a message to event log of '" + m_sourceName + "'"
-                     + " - " + ex2.Message;
+                     + " - " + ex.Message;
          }
          finally
          {
