@@ -11,10 +11,9 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
         {
             InitializeComponent();
             
-            string licenseExpireTips = string.Empty;
             // The flag only changes the expiry text fetched here, because both branches below set
             // identical texts.
-            licenseExpireTips = LicenseEntitlement.GetTrialLicenseExpireInfomation(upgradeLice);
+            string licenseExpireTips = LicenseEntitlement.GetTrialLicenseExpireInfomation(upgradeLice);
             
             if (upgradeLice)
             {
