@@ -29,17 +29,17 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
         private void InitializeComponent()
         {
             this.btok = new System.Windows.Forms.Button();
-            this.panel2 = new System.Windows.Forms.Panel();
+            this.pnMessage = new System.Windows.Forms.Panel();
             this.llbWebSite = new System.Windows.Forms.LinkLabel();
             this.label1 = new System.Windows.Forms.Label();
             this.lbActive = new System.Windows.Forms.Label();
-            this.panel1 = new System.Windows.Forms.Panel();
+            this.pnHeader = new System.Windows.Forms.Panel();
             this.lbTitle = new System.Windows.Forms.Label();
-            this.pictureBox2 = new System.Windows.Forms.PictureBox();
+            this.pbLogo = new System.Windows.Forms.PictureBox();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
-            this.panel2.SuspendLayout();
-            this.panel1.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
+            this.pnMessage.SuspendLayout();
+            this.pnHeader.SuspendLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLogo)).BeginInit();
             this.tableLayoutPanel1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -54,16 +54,16 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             this.btok.UseVisualStyleBackColor = true;
             this.btok.Click += new System.EventHandler(this.btok_Click);
             // 
-            // panel2
+            // pnMessage
             // 
-            this.panel2.BackColor = System.Drawing.Color.Transparent;
-            this.panel2.Controls.Add(this.llbWebSite);
-            this.panel2.Controls.Add(this.label1);
-            this.panel2.Controls.Add(this.lbActive);
-            this.panel2.Location = new System.Drawing.Point(3, 49);
-            this.panel2.Name = "panel2";
-            this.panel2.Size = new System.Drawing.Size(555, 108);
-            this.panel2.TabIndex = 3;
+            this.pnMessage.BackColor = System.Drawing.Color.Transparent;
+            this.pnMessage.Controls.Add(this.llbWebSite);
+            this.pnMessage.Controls.Add(this.label1);
+            this.pnMessage.Controls.Add(this.lbActive);
+            this.pnMessage.Location = new System.Drawing.Point(3, 49);
+            this.pnMessage.Name = "pnMessage";
+            this.pnMessage.Size = new System.Drawing.Size(555, 108);
+            this.pnMessage.TabIndex = 3;
             // 
             // llbWebSite
             // 
@@ -100,18 +100,18 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             this.lbActive.Text = "If you purchased the license, activate it by using the license tool on this serve" +
                 "r, and then restart this application.";
             // 
-            // panel1
+            // pnHeader
             // 
-            this.panel1.BackColor = System.Drawing.Color.White;
-            this.panel1.BackgroundImage = global::IBM.SysMgmt.Common.License.EntitlementManager.Properties.Resources.header_bg;
-            this.panel1.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
-            this.panel1.Controls.Add(this.lbTitle);
-            this.panel1.Controls.Add(this.pictureBox2);
-            this.panel1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.panel1.Location = new System.Drawing.Point(3, 3);
-            this.panel1.Name = "panel1";
-            this.panel1.Size = new System.Drawing.Size(555, 40);
-            this.panel1.TabIndex = 0;
+            this.pnHeader.BackColor = System.Drawing.Color.White;
+            this.pnHeader.BackgroundImage = global::IBM.SysMgmt.Common.License.EntitlementManager.Properties.Resources.header_bg;
+            this.pnHeader.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+            this.pnHeader.Controls.Add(this.lbTitle);
+            this.pnHeader.Controls.Add(this.pbLogo);
+            this.pnHeader.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.pnHeader.Location = new System.Drawing.Point(3, 3);
+            this.pnHeader.Name = "pnHeader";
+            this.pnHeader.Size = new System.Drawing.Size(555, 40);
+            this.pnHeader.TabIndex = 0;
             // 
             // lbTitle
             // 
@@ -125,24 +125,24 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             this.lbTitle.Text = "Trial Expire Notification";
             this.lbTitle.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
             // 
-            // pictureBox2
+            // pbLogo
             // 
-            this.pictureBox2.BackColor = System.Drawing.Color.Transparent;
-            this.pictureBox2.Image = global::IBM.SysMgmt.Common.License.EntitlementManager.Properties.Resources.IBM_logo;
-            this.pictureBox2.Location = new System.Drawing.Point(514, 3);
-            this.pictureBox2.Name = "pictureBox2";
-            this.pictureBox2.Size = new System.Drawing.Size(47, 21);
-            this.pictureBox2.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
-            this.pictureBox2.TabIndex = 1;
-            this.pictureBox2.TabStop = false;
+            this.pbLogo.BackColor = System.Drawing.Color.Transparent;
+            this.pbLogo.Image = global::IBM.SysMgmt.Common.License.EntitlementManager.Properties.Resources.IBM_logo;
+            this.pbLogo.Location = new System.Drawing.Point(514, 3);
+            this.pbLogo.Name = "pbLogo";
+            this.pbLogo.Size = new System.Drawing.Size(47, 21);
+            this.pbLogo.SizeMode = System.Windows.Forms.PictureBoxSizeMode.AutoSize;
+            this.pbLogo.TabIndex = 1;
+            this.pbLogo.TabStop = false;
             // 
             // tableLayoutPanel1
             // 
             this.tableLayoutPanel1.BackColor = System.Drawing.Color.Transparent;
             this.tableLayoutPanel1.ColumnCount = 1;
             this.tableLayoutPanel1.ColumnStyles.Add(new System.Windows.Forms.ColumnStyle(System.Windows.Forms.SizeType.Percent, 100F));
-            this.tableLayoutPanel1.Controls.Add(this.panel1, 0, 0);
-            this.tableLayoutPanel1.Controls.Add(this.panel2, 0, 1);
+            this.tableLayoutPanel1.Controls.Add(this.pnHeader, 0, 0);
+            this.tableLayoutPanel1.Controls.Add(this.pnMessage, 0, 1);
             this.tableLayoutPanel1.Controls.Add(this.btok, 0, 2);
             this.tableLayoutPanel1.Location = new System.Drawing.Point(0, 0);
             this.tableLayoutPanel1.Name = "tableLayoutPanel1";
@@ -170,11 +170,11 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Trial Expire Notification";
             this.Load += new System.EventHandler(this.FrmNoLicenseDialog_Load);
-            this.panel2.ResumeLayout(false);
-            this.panel2.PerformLayout();
-            this.panel1.ResumeLayout(false);
-            this.panel1.PerformLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
+            this.pnMessage.ResumeLayout(false);
+            this.pnMessage.PerformLayout();
+            this.pnHeader.ResumeLayout(false);
+            this.pnHeader.PerformLayout();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLogo)).EndInit();
             this.tableLayoutPanel1.ResumeLayout(false);
             this.ResumeLayout(false);
 
@@ -182,13 +182,13 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
 
         #endregion
         private System.Windows.Forms.Button btok;
-        private System.Windows.Forms.Panel panel2;
+        private System.Windows.Forms.Panel pnMessage;
         private System.Windows.Forms.LinkLabel llbWebSite;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label lbActive;
-        private System.Windows.Forms.Panel panel1;
+        private System.Windows.Forms.Panel pnHeader;
         private System.Windows.Forms.Label lbTitle;
-        private System.Windows.Forms.PictureBox pictureBox2;
+        private System.Windows.Forms.PictureBox pbLogo;
         private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
 
     }
