@@ -33,7 +33,7 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             this.lbPurchaseOrderInfo = new System.Windows.Forms.Label();
             this.lbActiveInfo = new System.Windows.Forms.Label();
             this.leftImagePanel = new System.Windows.Forms.Panel();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.pbLeftImage = new System.Windows.Forms.PictureBox();
             this.purchaseOrderPanel = new System.Windows.Forms.Panel();
             this.pictureBoxTrialVersion = new System.Windows.Forms.PictureBox();
             this.pbValidationResultFail = new System.Windows.Forms.PictureBox();
@@ -42,7 +42,7 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             this.lbPurchaseURL = new System.Windows.Forms.LinkLabel();
             this.lbValidationResult = new System.Windows.Forms.Label();
             this.leftImagePanel.SuspendLayout();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLeftImage)).BeginInit();
             this.purchaseOrderPanel.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBoxTrialVersion)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.pbValidationResultFail)).BeginInit();
@@ -79,22 +79,22 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             // 
             // leftImagePanel
             // 
-            this.leftImagePanel.Controls.Add(this.pictureBox1);
+            this.leftImagePanel.Controls.Add(this.pbLeftImage);
             this.leftImagePanel.Location = new System.Drawing.Point(0, 0);
             this.leftImagePanel.Name = "leftImagePanel";
             this.leftImagePanel.Size = new System.Drawing.Size(123, 229);
             this.leftImagePanel.TabIndex = 4;
             // 
-            // pictureBox1
+            // pbLeftImage
             // 
-            this.pictureBox1.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("pictureBox1.BackgroundImage")));
-            this.pictureBox1.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
-            this.pictureBox1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.pictureBox1.Location = new System.Drawing.Point(0, 0);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(123, 229);
-            this.pictureBox1.TabIndex = 0;
-            this.pictureBox1.TabStop = false;
+            this.pbLeftImage.BackgroundImage = ((System.Drawing.Image)(resources.GetObject("pbLeftImage.BackgroundImage")));
+            this.pbLeftImage.BackgroundImageLayout = System.Windows.Forms.ImageLayout.Stretch;
+            this.pbLeftImage.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.pbLeftImage.Location = new System.Drawing.Point(0, 0);
+            this.pbLeftImage.Name = "pbLeftImage";
+            this.pbLeftImage.Size = new System.Drawing.Size(123, 229);
+            this.pbLeftImage.TabIndex = 0;
+            this.pbLeftImage.TabStop = false;
             // 
             // purchaseOrderPanel
             // 
@@ -187,7 +187,7 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
             this.Name = "PurchaseOrderInfo";
             this.Size = new System.Drawing.Size(686, 248);
             this.leftImagePanel.ResumeLayout(false);
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLeftImage)).EndInit();
             this.purchaseOrderPanel.ResumeLayout(false);
             this.purchaseOrderPanel.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBoxTrialVersion)).EndInit();
@@ -204,7 +204,7 @@ namespace IBM.SysMgmt.Common.License.Entitlement.View
         private System.Windows.Forms.Label lbActiveInfo;
         private System.Windows.Forms.Panel leftImagePanel;
         private System.Windows.Forms.Panel purchaseOrderPanel;
-        private System.Windows.Forms.PictureBox pictureBox1;
+        private System.Windows.Forms.PictureBox pbLeftImage;
         private System.Windows.Forms.LinkLabel lbPurchaseURL;
         private System.Windows.Forms.TextBox tbLicenseInfo;
         private System.Windows.Forms.PictureBox pbValidationResultSucc;
