@@ -11,33 +11,29 @@ namespace IBM.SysMgmt.Common.Log
         private static RegistryKey reg_key;
         public static RegistryKey SetTargetPath(string path)
         {
-            string subkey_path = path;
             // Creates the key under HKLM, or opens it for writing if it already exists.
             if (null != reg_key)
                 reg_key.Close();
-            reg_key = Registry.LocalMachine.CreateSubKey(subkey_path);
+            reg_key = Registry.LocalMachine.CreateSubKey(path);
             return reg_key;
         }
         public static RegistryKey OpenTargetPath(string path)
         {
-            string subkey_path = path;
             // Returns null when the key does not exist; callers test for that to decide whether to
             // create it.
             if (null != reg_key)
                 reg_key.Close();
-            reg_key = Registry.LocalMachine.OpenSubKey(subkey_path, true);
+            reg_key = Registry.LocalMachine.OpenSubKey(path, true);
             return reg_key;
         }
 
         public static string SetKeyValue(string key, string value)
         {
-            string key_path = key;
-            string key_value = value;
             if (reg_key != null)
             {
-                reg_key.SetValue(key_path, key_value);
+                reg_key.SetValue(key, value);
                 // Reads the value back, so the caller sees what was stored.
-                return (string)(reg_key.GetValue(key_path));
+                return (string)reg_key.GetValue(key);
             }
             return null;
         }
