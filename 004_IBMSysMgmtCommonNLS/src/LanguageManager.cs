@@ -245,16 +245,16 @@ namespace IBM.SysMgmt.Common.NLS
                 }
             }
 
-            RegistryKey product8003RegistryKey = localSoftwareRegistryKey.OpenSubKey(regPath);
+            RegistryKey productRegistryKey = localSoftwareRegistryKey.OpenSubKey(regPath);
             localSoftwareRegistryKey.Close();
 
-            if (product8003RegistryKey != null)
+            if (productRegistryKey != null)
             {
-                object valueObjectGuess = product8003RegistryKey.GetValue(regkeyName);
-                product8003RegistryKey.Close();
-                if (valueObjectGuess != null)
+                object valueObject = productRegistryKey.GetValue(regkeyName);
+                productRegistryKey.Close();
+                if (valueObject != null)
                 {
-                    regkeyValue = valueObjectGuess;
+                    regkeyValue = valueObject;
                     return true;
                 }
             }
