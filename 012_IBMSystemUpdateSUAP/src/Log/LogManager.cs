@@ -108,7 +108,7 @@ namespace IBM.SystemUpdate.SUAP.Log
 
                 // Info is used when the value is absent or is not one of the five exact,
                 // case-sensitive names.
-                IBM.SystemUpdate.SUAP.Log.LogLevel log_level = IBM.SystemUpdate.SUAP.Log.LogLevel.Info;
+                LogLevel log_level = LogLevel.Info;
                 if (level != null)
                 {
                     switch (level)

@@ -11,11 +11,9 @@ namespace IBM.SystemUpdate.SUAP.Log
 		static Microsoft.Win32.RegistryKey reg_key;
 		public static void SetTargetPath(string path)
 		{
-			Microsoft.Win32.RegistryKey ml=Microsoft.Win32.Registry.LocalMachine;
-            string str=path;
 			// CreateSubKey under HKEY_LOCAL_MACHINE opens the key for writing and creates it if it
 			// is absent.
-			reg_key = ml.CreateSubKey(str);
+			reg_key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(path);
 		}
 		public static void SetKeyValue(string key, string value)
 		{
