@@ -109,15 +109,15 @@ namespace IBM.SystemUpdate.SUAP.Container
             result = proc.ExitCode;
             switch (proc.ExitCode)
             {
-                case 0:
+                case UpdateReturnCode.UXSPIInstallRcode.UXSPI_SUCCESS:
                     logger.Info("UXSPi executed successfully.");
                     Console.WriteLine("UXSPi executed successfully.");
                     break;
-                case 171:
+                case UpdateReturnCode.UXSPIInstallRcode.UXSPI_NOT_APPLICABLE_TO_SYS_CONFIG:
                     logger.Info("This update is not applicable to the current system configuration.");
                     Console.WriteLine("This update is not applicable to the current system configuration.");
                     break;
-                case 172:
+                case UpdateReturnCode.UXSPIInstallRcode.UXSPI_PREREQUISITE_NOT_MEET:
                     logger.Info("Update was unable to install because all the prerequisites were not met.");
                     Console.WriteLine("Update was unable to install because all the prerequisites were not met.");
                     break;

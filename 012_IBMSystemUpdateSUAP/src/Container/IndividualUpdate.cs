@@ -94,7 +94,7 @@ namespace IBM.SystemUpdate.SUAP.Container
             execution_code = uxsp_checker.CheckResult(individual_name);
            
             // A 30 from the checker skips the result copies entirely.
-            if (execution_code == 30)
+            if (execution_code == UpdateReturnCode.ToolError.UXSPI_ERROR)
             {
                 log.Info("UXSPi tool error, no need to copy up_result.xml and co_result.xml");
                 return execution_code;
@@ -120,7 +120,7 @@ namespace IBM.SystemUpdate.SUAP.Container
             {
                 log.Error("Fail to find co_result.xml!!");
                 Console.WriteLine("Fail to find co_result.xml!!");
-                return 30;
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
 
             // A missing up_result.xml is tolerated silently and the checker's code is returned.

@@ -56,7 +56,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                 // main_exit is set before each return, apparently to tell the logging side that
                 // the program is ending.
                 LogGlobalConfig.main_exit = true;
-                return 40;
+                return UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
             }
           
             ILog Log = LogManager.GetLogObject("Update_Container");
@@ -362,9 +362,9 @@ namespace IBM.SystemUpdate.SUAP.Container
                 }
                 else
                 {
-                    Log.Info("Return Code is " + 40);
+                    Log.Info("Return Code is " + UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR);
                     LogGlobalConfig.main_exit = true;
-                    return 40;
+                    return UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
                 }
             }
             catch (Exception ex)
@@ -372,9 +372,9 @@ namespace IBM.SystemUpdate.SUAP.Container
                 // Any exception, including failed registry reads or file copies, is logged and
                 // becomes exit code 30; the log file is then not copied to the package folder.
                 Log.Fatal(ex.ToString(),ex);
-                Log.Info("Return Code is " + 30);
+                Log.Info("Return Code is " + UpdateReturnCode.ToolError.UXSPI_ERROR);
                 LogGlobalConfig.main_exit = true;
-                return 30;
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
         }
     }

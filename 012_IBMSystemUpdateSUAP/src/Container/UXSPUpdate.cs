@@ -127,9 +127,9 @@ namespace IBM.SystemUpdate.SUAP.Container
             // whatever the tool returned.
             int execution_code =cmd_lanucher.Execute();
 
-            if (execution_code != 0)
+            if (execution_code != UpdateReturnCode.UXSPIInstallRcode.UXSPI_SUCCESS)
             {
-                execution_code = 24;
+                execution_code = UpdateReturnCode.UXSP.FAILURE;
             }
 
             IBM.SystemUpdate.SUAP.Container.UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
@@ -148,7 +148,7 @@ namespace IBM.SystemUpdate.SUAP.Container
 
             // The applied bundle version is recorded only when the tool succeeded and only for
             // bundles, even though the log lines before it are written either way.
-            if (execution_code == 0 && pacakage_type == 0)
+            if (execution_code == UpdateReturnCode.UXSP.SUCCESS && pacakage_type == 0)
             {
                 // for uxsp
                 IBM.SystemUpdate.SUAP.Log.RegistryEdit.SetTargetPath("SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP");
@@ -194,7 +194,7 @@ namespace IBM.SystemUpdate.SUAP.Container
             else
             {
                 log.Error("Fail to find co_result.xml!!");
-                return 30;
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
 
             // A missing up_result.xml is only a warning; the tool's exit code is still returned.

@@ -102,15 +102,15 @@ namespace IBM.SystemUpdate.SUAP.Container
                 if (!LoadCoResult(co_result_xml_path))
                 {
                     log.Error("Can not load co_result.xml!!!");
-                    log.Warn("Now return UXSPI_ERROR: " + 30);
-                    return 30;
+                    log.Warn("Now return UXSPI_ERROR: " + UpdateReturnCode.ToolError.UXSPI_ERROR);
+                    return UpdateReturnCode.ToolError.UXSPI_ERROR;
                 }     
             }
             catch (Exception e)
             {
                 log.Error(e.ToString());
-                log.Warn("Now return UXSPI_ERROR: " + 30);
-                return 30;
+                log.Warn("Now return UXSPI_ERROR: " + UpdateReturnCode.ToolError.UXSPI_ERROR);
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
             bool unselect = false;
 
@@ -180,8 +180,8 @@ namespace IBM.SystemUpdate.SUAP.Container
             catch (Exception e)
             {
                 log.Error(e.ToString());
-                log.Warn("Now return UXSPI_ERROR: " + 30);
-                return 30;
+                log.Warn("Now return UXSPI_ERROR: " + UpdateReturnCode.ToolError.UXSPI_ERROR);
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
             if(up_loaded)
             {
@@ -189,7 +189,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                 {
                     UpPackage u_package = (UpPackage)n.Value;
                     //here two conditions are all for success since rc 171 is translated to "install did not succeed not applicable to this system configuration" in the update_log.txt
-                    if (u_package.rcode == 0 || u_package.status == "Successfully Installed")
+                    if (u_package.rcode == UpdateReturnCode.UXSPIInstallRcode.UXSPI_SUCCESS || u_package.status == "Successfully Installed")
                     {
                         MateData m_date = ParseMateDataXML.ParseMateDataFromXML(u_package.update_id + ".xml");
                         string update_key;
@@ -232,7 +232,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                 else
                 {
                     log.Error("up_result.xml not found, but UXSPi works well, was the xml file deleted unexpectedly?");
-                    return 30;
+                    return UpdateReturnCode.ToolError.UXSPI_ERROR;
                 }
             }
             //here is to warn of that some error may occur, the item of up_result.xml is lower than it in co_result.xml and is unselected
@@ -258,13 +258,13 @@ namespace IBM.SystemUpdate.SUAP.Container
                 if (result_co_package.selected == "0")
                 {
                     log.Warn("Individual Update: " + result_co_package.update_id + ", status: unselected");
-                    return 12;
+                    return UpdateReturnCode.Individual.NOT_SELECTED;
                 }
                 else if (up_package_table.Count != 1)
                 {
                     log.Error("Individual Update! selected from co_result.xml but up_result.xml dose not have just one update record!!");
                     log.Warn("Return UXSPi Error!");
-                    return 30;
+                    return UpdateReturnCode.ToolError.UXSPI_ERROR;
                 }
 
                 foreach (DictionaryEntry n in up_package_table)
@@ -274,28 +274,28 @@ namespace IBM.SystemUpdate.SUAP.Container
 
                 // The checks run in order: success, then 171 or not applicable, then 172 or
                 // prerequisites not met; anything else returns 14.
-                if (result_up_package.rcode == 0 || result_up_package.status == "Successfully Installed")
+                if (result_up_package.rcode == UpdateReturnCode.UXSPIInstallRcode.UXSPI_SUCCESS || result_up_package.status == "Successfully Installed")
                 {
                     log.Info("Individual Update: " + result_up_package.update_id + ", status: Successfully Installed");
-                    return 0;
+                    return UpdateReturnCode.Individual.SUCCESS;
                 }
-                else if (result_up_package.rcode == 171 || result_up_package.status == "Install did not succeed Update not applicable to this system configuration")
+                else if (result_up_package.rcode == UpdateReturnCode.UXSPIInstallRcode.UXSPI_NOT_APPLICABLE_TO_SYS_CONFIG || result_up_package.status == "Install did not succeed Update not applicable to this system configuration")
                 {
                     log.Warn("Individual Update: " + result_up_package.update_id + ", status: Install did not succeed Update not applicable to this system configuration");
-                    return 11;
+                    return UpdateReturnCode.Individual.NOT_APPLICABLE_TO_SYS_CONFIG;
                 }
-                else if (result_up_package.rcode == 172 || result_up_package.status == "Install did not succeed Pre-reqs were not met")
+                else if (result_up_package.rcode == UpdateReturnCode.UXSPIInstallRcode.UXSPI_PREREQUISITE_NOT_MEET || result_up_package.status == "Install did not succeed Pre-reqs were not met")
                 {
                     log.Warn("Individual Update: " + result_up_package.update_id + ", status: Install did not succeed Pre-reqs were not met");
-                    return 13;
+                    return UpdateReturnCode.Individual.PRE_REQS_NOT_MET;
                 }
                 else
                 {
                     log.Warn("Individual Update: " + result_up_package.update_id + ", status: failed with unknown reason: " + result_up_package.status);
-                    return 14;
+                    return UpdateReturnCode.Individual.FAILURE;
                 }
             }
-            return 0;
+            return UpdateReturnCode.Individual.SUCCESS;
         }
 
         public string CoResultXmlPath
@@ -537,37 +537,37 @@ namespace IBM.SystemUpdate.SUAP.Container
             // results that come from elsewhere.
             switch (result)
             {
-                case 0:
+                case UpdateReturnCode.Individual.SUCCESS:
                     strResult = "SUCCESS";
                     break;
-                case 11:
+                case UpdateReturnCode.Individual.NOT_APPLICABLE_TO_SYS_CONFIG:
                     strResult = "NOT_APPLICABLE_TO_SYS_CONFIG";
                     break;
-                case 12:
+                case UpdateReturnCode.Individual.NOT_SELECTED:
                     strResult = "NOT_SELECTED";
                     break;
-                case 13:
+                case UpdateReturnCode.Individual.PRE_REQS_NOT_MET:
                     strResult = "PRE_REQS_NOT_MET";
                     break;
-                case 14:
+                case UpdateReturnCode.Individual.FAILURE:
                     strResult = "FAILURE";
                     break;
-                case 21:
+                case UpdateReturnCode.UXSP.NOT_APPLICABLE_TO_SYS_CONFIG:
                     strResult = "NOT_APPLICABLE_TO_SYS_CONFIG";
                     break;
-                case 22:
+                case UpdateReturnCode.UXSP.NOT_SELECTED:
                     strResult = "NOT_SELECTED";
                     break;
-                case 23:
+                case UpdateReturnCode.UXSP.NOT_APPLICABLE_TO_SYS_CONFIG_AND_NOT_SELECTED:
                     strResult = "NOT_APPLICABLE_TO_SYS_CONFIG_AND_NOT_SELECTED";
                     break;
-                case 24:
+                case UpdateReturnCode.UXSP.FAILURE:
                     strResult = "FAILURE";
                     break;
-                case 30:
+                case UpdateReturnCode.ToolError.UXSPI_ERROR:
                     strResult = "UXSPI_ERROR";
                     break;
-                case 40:
+                case UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR:
                     strResult = "UPDATE_CONTAINER_ERROR";
                     break;
                 default:
