@@ -88,7 +88,7 @@ namespace IBM.SystemUpdate.SUAP.Container
 
             int execution_code = cmd_lanucher.Execute();
 
-            IBM.SystemUpdate.SUAP.Container.UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
+            UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
             // Unlike the bundle path, the checker's code replaces the tool's exit code, so the
             // tool's own exit status is never returned.
             execution_code = uxsp_checker.CheckResult(individual_name);

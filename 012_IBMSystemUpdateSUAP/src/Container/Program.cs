@@ -271,7 +271,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                             // parsed; "XML" is skipped.
                             if (xx.Substring(xx.LastIndexOf(".") + 1) == "xml")
                             {
-                                IBM.SystemUpdate.SUAP.Common.MateData md = ParseMateDataXML.ParseMateDataFromXML(xx);
+                                MateData md = ParseMateDataXML.ParseMateDataFromXML(xx);
                                 str = xx + '\t';
                                 str += md.OriginalName + '\t';
                                 str += md.Name + '\t';
@@ -287,7 +287,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                     finally
                     {
                         if (writer != null)
-                            ((IDisposable)writer).Dispose();
+                            writer.Dispose();
                     }
                 }
                 else if (args[0] == "-p")

@@ -132,7 +132,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                 execution_code = UpdateReturnCode.UXSP.FAILURE;
             }
 
-            IBM.SystemUpdate.SUAP.Container.UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
+            UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
 
             // The checker's return value is discarded here, so it does not change the exit code
             // for bundles or sequence packages.
@@ -151,14 +151,14 @@ namespace IBM.SystemUpdate.SUAP.Container
             if (execution_code == UpdateReturnCode.UXSP.SUCCESS && pacakage_type == 0)
             {
                 // for uxsp
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.SetTargetPath("SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP");
+                RegistryEdit.SetTargetPath("SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP");
 
                 // For example, the stored Version comes from StringNormalizor.UXSPVersionExtract
                 // applied to the bundle name, and UpdateID is the full name.
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.SetKeyValue("Version", StringNormalizor.UXSPVersionExtract(uxsp_name));
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.SetKeyValue("UpdateID", uxsp_name);
+                RegistryEdit.SetKeyValue("Version", StringNormalizor.UXSPVersionExtract(uxsp_name));
+                RegistryEdit.SetKeyValue("UpdateID", uxsp_name);
 
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.CloseTargetPath();
+                RegistryEdit.CloseTargetPath();
             }
 
             // A missing co_result.xml ends the run with 30 before up_result.xml is looked at,
