@@ -162,7 +162,7 @@ namespace IBM.SystemUpdate.SUAP.Common
             string old_version = "";
             int count = 0;
 			int start_index = -1;
-			int next_dot = -1;
+			int end_index = -1;
             System.Xml.XPath.XPathNavigator individualUpdate = navigator.SelectSingleNode("//MESSAGE/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='" + IBMPSG_SystemUpdateElementValue + "']");
             if (individualUpdate != null && individualUpdate.MoveToFirstChild())
             {
@@ -184,23 +184,23 @@ namespace IBM.SystemUpdate.SUAP.Common
                                 // Only the text between the first and last space is kept; with one
                                 // space or none, Version stays as read.
                                 start_index = mate_data.Version.IndexOf(' ');
-                                next_dot = mate_data.Version.LastIndexOf(' ');
-                                if (next_dot > start_index)
+                                end_index = mate_data.Version.LastIndexOf(' ');
+                                if (end_index > start_index)
                                 {
                                     start_index++;
-                                    mate_data.Version = mate_data.Version.Substring(start_index, next_dot - start_index);
+                                    mate_data.Version = mate_data.Version.Substring(start_index, end_index - start_index);
                                     // From here OriginalVersion holds the trimmed text, and the
                                     // fallback in the catch works on that text.
                                     mate_data.OriginalVersion = mate_data.Version;
                                     try
                                     {
                                         start_index = mate_data.Version.IndexOf('-');
-                                        next_dot = mate_data.Version.LastIndexOf('-');
+                                        end_index = mate_data.Version.LastIndexOf('-');
                                         // With two or more dashes, the part from the last dash on
                                         // is dropped.
-                                        if (start_index != next_dot)
+                                        if (start_index != end_index)
                                         {
-                                            mate_data.Version = mate_data.Version.Substring(0, next_dot);
+                                            mate_data.Version = mate_data.Version.Substring(0, end_index);
                                         }
                                         if (start_index != -1)
                                         {
@@ -252,12 +252,12 @@ namespace IBM.SystemUpdate.SUAP.Common
 					start_index = old_version.IndexOf('[');
 					if(start_index != -1)
 					{
-						next_dot = old_version.IndexOf('-',start_index);
-						if(next_dot != -1)
+						end_index = old_version.IndexOf('-',start_index);
+						if(end_index != -1)
 						{
 							// The text between '[' and the next '-' is taken, keeping at most its
 							// last three characters.
-							old_version = old_version.Substring(start_index+1,next_dot-(start_index+1));
+							old_version = old_version.Substring(start_index+1,end_index-(start_index+1));
 							if(old_version.Length > 3)
 								old_version = old_version.Substring(old_version.Length-3,3);
 						}
@@ -273,8 +273,8 @@ namespace IBM.SystemUpdate.SUAP.Common
 					if(count >= 3)
 					{
 						mate_data.Version = mate_data.Version + old_version;
-						next_dot = mate_data.Version.LastIndexOf('.');
-						string temp=mate_data.Version.Substring(next_dot+1);
+						end_index = mate_data.Version.LastIndexOf('.');
+						string temp=mate_data.Version.Substring(end_index+1);
 						// With three or more dots the build number is glued onto the last part,
 						// which is then cut to five characters.
 						if(temp.Length >= 5)

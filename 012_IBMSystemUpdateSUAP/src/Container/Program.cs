@@ -254,7 +254,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                         System.IO.File.Create("xml_parse_compare.txt");
                     FSTest1.Close();
 
-                    string[] x = System.IO.Directory.GetFiles(args[1]);
+                    string[] file_paths = System.IO.Directory.GetFiles(args[1]);
                     System.IO.StreamWriter writer = System.IO.File.AppendText("xml_parse_compare.txt");
                     try
                     {
@@ -265,14 +265,14 @@ namespace IBM.SystemUpdate.SUAP.Container
                         str += "Parsed Version" + '\t';
 
                         writer.WriteLine(str);
-                        foreach (string xx in x)
+                        foreach (string file_path in file_paths)
                         {
                             // Only files whose text after the last dot is exactly "xml" are
                             // parsed; "XML" is skipped.
-                            if (xx.Substring(xx.LastIndexOf(".") + 1) == "xml")
+                            if (file_path.Substring(file_path.LastIndexOf(".") + 1) == "xml")
                             {
-                                MateData md = ParseMateDataXML.ParseMateDataFromXML(xx);
-                                str = xx + '\t';
+                                MateData md = ParseMateDataXML.ParseMateDataFromXML(file_path);
+                                str = file_path + '\t';
                                 str += md.OriginalName + '\t';
                                 str += md.Name + '\t';
                                 str += md.OriginalVersion + '\t';

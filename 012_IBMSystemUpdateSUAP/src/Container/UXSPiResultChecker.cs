@@ -129,7 +129,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                     // Name and Version come from the update's metadata file, not from
                     // co_result.xml; if the metadata cannot be read, the loop stops with an
                     // exception.
-                    MateData m_date = ParseMateDataXML.ParseMateDataFromXML(c_package.update_id + ".xml");
+                    MateData mate_data = ParseMateDataXML.ParseMateDataFromXML(c_package.update_id + ".xml");
                     //here extract the key with version from index.xml
                     string update_key;
                     try
@@ -153,10 +153,10 @@ namespace IBM.SystemUpdate.SUAP.Container
                     log.Info("Set REG value: UpdateID->" + c_package.update_id);
                     RegistryEdit.SetKeyValue("UpdateID", c_package.update_id);
                     //use the value from index.xml other than the value from co_result.xml
-                    log.Info("Set REG value: Name->" + m_date.Name);
-                    RegistryEdit.SetKeyValue("Name", m_date.Name);
-                    log.Info("Set REG value: Version->" + StringNormalizor.VersionNormalize(m_date.Version));
-                    RegistryEdit.SetKeyValue("Version", StringNormalizor.VersionNormalize(m_date.Version));
+                    log.Info("Set REG value: Name->" + mate_data.Name);
+                    RegistryEdit.SetKeyValue("Name", mate_data.Name);
+                    log.Info("Set REG value: Version->" + StringNormalizor.VersionNormalize(mate_data.Version));
+                    RegistryEdit.SetKeyValue("Version", StringNormalizor.VersionNormalize(mate_data.Version));
                     log.Info("Set REG value: Applicable->false,indicate that this update has not been installed on client.");
                     RegistryEdit.SetKeyValue("Applicable", "false");
                     RegistryEdit.CloseTargetPath();
@@ -191,7 +191,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                     //here two conditions are all for success since rc 171 is translated to "install did not succeed not applicable to this system configuration" in the update_log.txt
                     if (u_package.rcode == UpdateReturnCode.UXSPIInstallRcode.UXSPI_SUCCESS || u_package.status == "Successfully Installed")
                     {
-                        MateData m_date = ParseMateDataXML.ParseMateDataFromXML(u_package.update_id + ".xml");
+                        MateData mate_data = ParseMateDataXML.ParseMateDataFromXML(u_package.update_id + ".xml");
                         string update_key;
                         try
                         {
@@ -210,10 +210,10 @@ namespace IBM.SystemUpdate.SUAP.Container
                         RegistryEdit.SetTargetPath(reg_target_path);
                         log.Info("Set REG value: UpdateID->" + u_package.update_id);
                         RegistryEdit.SetKeyValue("UpdateID", u_package.update_id);
-                        log.Info("Set REG value: Name->" + m_date.Name);
-                        RegistryEdit.SetKeyValue("Name", m_date.Name);
-                        log.Info("Set REG value: Version->" + StringNormalizor.VersionNormalize(m_date.Version));
-                        RegistryEdit.SetKeyValue("Version", StringNormalizor.VersionNormalize(m_date.Version));
+                        log.Info("Set REG value: Name->" + mate_data.Name);
+                        RegistryEdit.SetKeyValue("Name", mate_data.Name);
+                        log.Info("Set REG value: Version->" + StringNormalizor.VersionNormalize(mate_data.Version));
+                        RegistryEdit.SetKeyValue("Version", StringNormalizor.VersionNormalize(mate_data.Version));
                         log.Info("Set REG value: Applicable->true, indicate that this update has been installed on client.");
                         RegistryEdit.SetKeyValue("Applicable", "true");
                         RegistryEdit.CloseTargetPath();
