@@ -53,8 +53,8 @@ namespace IBM.SystemUpdate.SUAP.Container
                 Log_Application.Fatal(current_log_argument + ". NOT ACCEPTEABLE!");
                 Log_Application.Fatal("Cmd Should be : update_container.exe -i individual_update, update_container.exe -u uxsp_name or update_container.exe -t test_folder");
                 Log_Application.Fatal("Cmd parameter not meet the requires. application exit.");
-                // main_exit is set before each return, apparently to tell the logging side that
-                // the program is ending.
+                // main_exit is set before each return, so the log daemon ends once the queued
+                // lines are written.
                 LogGlobalConfig.main_exit = true;
                 return UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
             }
