@@ -232,14 +232,13 @@ namespace IBM.SystemUpdate.SUAP.Container
                   
                     LogGlobalConfig.main_exit = true;
                     System.Threading.Thread.Sleep(2000);
-                    string emergency_dir = emergency_path;
-                    if (!Directory.Exists(emergency_dir))
+                    if (!Directory.Exists(emergency_path))
                     {
-                        Directory.CreateDirectory(emergency_dir);
+                        Directory.CreateDirectory(emergency_path);
                     }
                     try
                     {
-                        System.IO.File.Copy(log_file, emergency_dir + "\\" + Path.GetFileName(log_file), true);
+                        System.IO.File.Copy(log_file, emergency_path + "\\" + Path.GetFileName(log_file), true);
                     }
                     catch
                     {
@@ -345,14 +344,13 @@ namespace IBM.SystemUpdate.SUAP.Container
 
                     LogGlobalConfig.main_exit = true;
                     System.Threading.Thread.Sleep(2000);
-                    string emergency_dir = emergency_path;
-                    if (!Directory.Exists(emergency_dir))
+                    if (!Directory.Exists(emergency_path))
                     {
-                        Directory.CreateDirectory(emergency_dir);
+                        Directory.CreateDirectory(emergency_path);
                     }
                     try
                     {
-                        System.IO.File.Copy(log_file, emergency_dir + "\\" + Path.GetFileName(log_file), true);
+                        System.IO.File.Copy(log_file, emergency_path + "\\" + Path.GetFileName(log_file), true);
                     }
                     catch
                     {
