@@ -48,15 +48,13 @@ namespace IBM.SystemUpdate.SUAP.Log
 
             // The time zone suffix is the fixed text "+8" and is not taken from the machine's
             // settings.
-            String attri = "<time=\"" + message.create_time.ToString("HH':'mm':'ss'.'fff") + "+8\" "
+            return "<time=\"" + message.create_time.ToString("HH':'mm':'ss'.'fff") + "+8\" "
                 + "date=\"" + message.create_time.ToString("MM'-'dd'-'yyyy")
                 + "\" component=\"" + message.component
                 + "\" context=\"" + message.context
                 + "\" type=\"" + message.type + "\""
                 + " thread=\"" + message.thread_id + "\""
                 + " file=\"" + file_name + ":" + message.line_num + "\">";
-
-            return attri;
         }
     }
 }
