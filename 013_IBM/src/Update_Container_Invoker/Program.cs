@@ -32,7 +32,7 @@ namespace Update_Container_Invoker
                 // Lets the log daemon stop once the buffered Fatal lines are written; the
                 // background thread keeps the process alive until then.
                 LogGlobalConfig.main_exit = true;
-                return (int)IBM.SystemUpdate.SUAP.Container.UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
+                return IBM.SystemUpdate.SUAP.Container.UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
             }
 
             /// 1. find the update container path.
@@ -93,11 +93,11 @@ namespace Update_Container_Invoker
                 LogGlobalConfig.InitLogModule(Environment.ExpandEnvironmentVariables("%SystemDrive%") + @"\ibm_support\SUAP\suap_" + args[1] + "_" + DateTime.Now.ToString("MM'-'dd'-'yyyy") + "_" +
                    DateTime.Now.ToString("HH'-'mm'-'ss") + ".log");
 
-                ILog logger3 = LogManager.GetLogObject("Update_Container_invoker");
-                logger3.Fatal("The update container can not be found in register.");
+                ILog logger = LogManager.GetLogObject("Update_Container_invoker");
+                logger.Fatal("The update container can not be found in register.");
                 LogGlobalConfig.main_exit = true;
                 Console.WriteLine("container invoker does not find the update container!");
-                return (int)IBM.SystemUpdate.SUAP.Container.UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
+                return IBM.SystemUpdate.SUAP.Container.UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
             }
             return return_code;
         }
