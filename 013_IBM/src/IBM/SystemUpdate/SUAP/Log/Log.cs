@@ -112,8 +112,7 @@ namespace IBM.SystemUpdate.SUAP.Log
 			if( !log_objects.ContainsKey( name ) )
 				return null;
 			
-			ILogImpl log_object = ((ILogImpl)log_objects[name] );
-			return log_object.Appender;
+			return ((ILogImpl)log_objects[name]).Appender;
 		}
 
 		public static ILayout GetLayout(string name)
@@ -121,8 +120,7 @@ namespace IBM.SystemUpdate.SUAP.Log
 			if(!log_objects.ContainsKey(name))
 				return null;
 			
-			ILogImpl log_object = ((ILogImpl)log_objects[name]);
-			return log_object.Layout;
+			return ((ILogImpl)log_objects[name]).Layout;
 		}
 
 
