@@ -534,7 +534,6 @@ namespace IBM.SystemUpdate.SUAP.Container
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- RegistryEdit ----------
     public class RegistryEdit
     {
         /// <summary>

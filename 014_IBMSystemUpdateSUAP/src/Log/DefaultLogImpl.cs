@@ -3,7 +3,6 @@ using System.Diagnostics;
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- DefaultLogImpl ----------
     class DefaultLogImpl: ILogImpl
     {
         /*

@@ -5,7 +5,6 @@ using System.Collections;
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- FileAppender ----------
     class FileAppender : IAppender
     {
         public Boolean DoAppend(Queue e)

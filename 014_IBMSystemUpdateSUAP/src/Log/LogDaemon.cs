@@ -4,7 +4,6 @@ using System.Threading;
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- LogDaemonManager ----------
     class LogDaemonManager
     {
         /// <summary>
@@ -30,7 +29,6 @@ namespace IBM.SystemUpdate.SUAP.Log
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- LogDaemon ----------
     class LogDaemon
     {
         /// <summary>

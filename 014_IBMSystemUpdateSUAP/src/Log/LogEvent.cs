@@ -3,7 +3,6 @@ using System.Threading;
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- LogEvent ----------
     public class LogEvent
     {
 

@@ -3,7 +3,6 @@ using System.Collections;
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- LogEventBuffer ----------
     class LogEventBuffer
     {
         private static LogEventBuffer instance = new LogEventBuffer();

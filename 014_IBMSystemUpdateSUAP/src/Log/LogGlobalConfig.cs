@@ -1,7 +1,6 @@
 using System.IO;
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- LogGlobalConfig ----------
     public class LogGlobalConfig
     {
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- LogObjectWrapper ----------
     public class LogObjectWrapper : ILog
     {
         /// <summary>

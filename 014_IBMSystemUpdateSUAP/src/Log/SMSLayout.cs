@@ -2,7 +2,6 @@ using System;
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- SMSLayout ----------
     class SMSLayout : ILayout 
     {
         public string FormatLogMessage(LogEvent message)
