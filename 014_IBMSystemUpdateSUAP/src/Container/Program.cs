@@ -543,11 +543,9 @@ namespace IBM.SystemUpdate.SUAP.Log
 
         public static void SetTargetPath(string path)
         {
-            Microsoft.Win32.RegistryKey RegKey = Microsoft.Win32.Registry.LocalMachine;
-            string RegPath = path;
             // CreateSubKey opens the key under HKLM and creates it when missing, opened for
             // writing. This needs administrator rights.
-            reg_key = RegKey.CreateSubKey(RegPath);
+            reg_key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(path);
         }
 
         public static void SetKeyValue(string key, string value)
