@@ -360,53 +360,53 @@ namespace IBM.SystemUpdate.SUAP.Container
         VersionNormalize(string v)
         {
             // An empty version is taken as "0", so it comes out as "0.0.0.0".
-            string ret = v.Length == 0 ? "0" : null;
+            string converted = v.Length == 0 ? "0" : null;
 
             for (int i = 0; i < v.Length; ++i)
             {
                 if (Char.IsLetter(v[i]))
                 {
-                    char t = Char.ToLower(v[i]);
-                    ret += (t - 'a' + 10);
+                    char c = Char.ToLower(v[i]);
+                    converted += (c - 'a' + 10);
                 }
                 else
                 {
-                    ret += v[i];
+                    converted += v[i];
                 }
             }
 
-            ret = ret.Replace('_', '.');
-            ret = ret.Replace('-', '.');
+            converted = converted.Replace('_', '.');
+            converted = converted.Replace('-', '.');
 
-            string f = null;
-            int key = 0;
-            int dist = 0;
-            for (int i = 0; i < ret.Length; ++i)
+            string normalized = null;
+            int dot_count = 0;
+            int segment_length = 0;
+            for (int i = 0; i < converted.Length; ++i)
             {
-                if (ret[i] == '.')
+                if (converted[i] == '.')
                 {
-                    dist = 0;
-                    ++key;
-                    f += '.';
+                    segment_length = 0;
+                    ++dot_count;
+                    normalized += '.';
                 }
                 else
                 {
-                    ++dist;
+                    ++segment_length;
                     // Characters past the fifth in a part are dropped, for example "1234567"
                     // becomes "12345".
-                    if (dist > 5) continue;
+                    if (segment_length > 5) continue;
 
-                    f += ret[i];
+                    normalized += converted[i];
                 }
             }
 
             // Pads to at least four parts; a version that already has four or more parts is left
             // as it is.
-            for (int i = key; i < 3; ++i) f += ".0";
+            for (int i = dot_count; i < 3; ++i) normalized += ".0";
 
-            log.Info("Version normalize: " + v + " -> " + f);
+            log.Info("Version normalize: " + v + " -> " + normalized);
 
-            return f;
+            return normalized;
         }
 
         /// <summary>
