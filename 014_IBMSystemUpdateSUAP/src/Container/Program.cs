@@ -298,8 +298,7 @@ namespace IBM.SystemUpdate.SUAP.Container
 
                 xml_doc.Load(fn);
                 XmlNode tNode = xml_doc.SelectSingleNode("//UpdateContainer");
-                String ret = tNode.Attributes.GetNamedItem("Name").Value;
-                return ret;
+                return tNode.Attributes.GetNamedItem("Name").Value;
             }
             return "";
         }
@@ -424,14 +423,11 @@ namespace IBM.SystemUpdate.SUAP.Container
                 index = v.IndexOf('(');
                 if (-1 != index)
                 {
-                    string result1 = v.Substring(index + 1, v.Length - index - 2);
-                    return result1;
+                    return v.Substring(index + 1, v.Length - index - 2);
                 }
                 return "0";
             }
-            string result = v.Substring(index + 1);
-            
-            return result;
+            return v.Substring(index + 1);
         }
 
         /// <summary>

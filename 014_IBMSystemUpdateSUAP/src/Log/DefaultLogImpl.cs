@@ -271,8 +271,7 @@ namespace IBM.SystemUpdate.SUAP.Log
                 component = "unknown component";
             }
             // message.ToString() throws when message is null.
-            LogEvent log = new LogEvent(message.ToString(), this.name, level, file_name, line_num, component, type, e);
-            return log;
+            return new LogEvent(message.ToString(), this.name, level, file_name, line_num, component, type, e);
         }
 
         private LogLevel level;
