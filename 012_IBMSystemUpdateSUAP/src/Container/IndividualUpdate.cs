@@ -88,13 +88,13 @@ namespace IBM.SystemUpdate.SUAP.Container
 
             int execution_code = cmd_lanucher.Execute();
 
-            IBM.SystemUpdate.SUAP.Container.UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
+            UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
             // Unlike the bundle path, the checker's code replaces the tool's exit code, so the
             // tool's own exit status is never returned.
             execution_code = uxsp_checker.CheckResult(individual_name);
            
             // A 30 from the checker skips the result copies entirely.
-            if (execution_code == 30)
+            if (execution_code == UpdateReturnCode.ToolError.UXSPI_ERROR)
             {
                 log.Info("UXSPi tool error, no need to copy up_result.xml and co_result.xml");
                 return execution_code;
@@ -120,7 +120,7 @@ namespace IBM.SystemUpdate.SUAP.Container
             {
                 log.Error("Fail to find co_result.xml!!");
                 Console.WriteLine("Fail to find co_result.xml!!");
-                return 30;
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
 
             // A missing up_result.xml is tolerated silently and the checker's code is returned.

@@ -53,10 +53,10 @@ namespace IBM.SystemUpdate.SUAP.Container
                 Log_Application.Fatal(current_log_argument + ". NOT ACCEPTEABLE!");
                 Log_Application.Fatal("Cmd Should be : update_container.exe -i individual_update, update_container.exe -u uxsp_name or update_container.exe -t test_folder");
                 Log_Application.Fatal("Cmd parameter not meet the requires. application exit.");
-                // main_exit is set before each return, apparently to tell the logging side that
-                // the program is ending.
+                // main_exit is set before each return, so the log daemon ends once the queued
+                // lines are written.
                 LogGlobalConfig.main_exit = true;
-                return 40;
+                return UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
             }
           
             ILog Log = LogManager.GetLogObject("Update_Container");
@@ -232,14 +232,13 @@ namespace IBM.SystemUpdate.SUAP.Container
                   
                     LogGlobalConfig.main_exit = true;
                     System.Threading.Thread.Sleep(2000);
-                    string emergency_dir = emergency_path;
-                    if (!Directory.Exists(emergency_dir))
+                    if (!Directory.Exists(emergency_path))
                     {
-                        Directory.CreateDirectory(emergency_dir);
+                        Directory.CreateDirectory(emergency_path);
                     }
                     try
                     {
-                        System.IO.File.Copy(log_file, emergency_dir + "\\" + Path.GetFileName(log_file), true);
+                        System.IO.File.Copy(log_file, emergency_path + "\\" + Path.GetFileName(log_file), true);
                     }
                     catch
                     {
@@ -254,7 +253,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                         System.IO.File.Create("xml_parse_compare.txt");
                     FSTest1.Close();
 
-                    string[] x = System.IO.Directory.GetFiles(args[1]);
+                    string[] file_paths = System.IO.Directory.GetFiles(args[1]);
                     System.IO.StreamWriter writer = System.IO.File.AppendText("xml_parse_compare.txt");
                     try
                     {
@@ -265,14 +264,14 @@ namespace IBM.SystemUpdate.SUAP.Container
                         str += "Parsed Version" + '\t';
 
                         writer.WriteLine(str);
-                        foreach (string xx in x)
+                        foreach (string file_path in file_paths)
                         {
                             // Only files whose text after the last dot is exactly "xml" are
                             // parsed; "XML" is skipped.
-                            if (xx.Substring(xx.LastIndexOf(".") + 1) == "xml")
+                            if (file_path.Substring(file_path.LastIndexOf(".") + 1) == "xml")
                             {
-                                IBM.SystemUpdate.SUAP.Common.MateData md = ParseMateDataXML.ParseMateDataFromXML(xx);
-                                str = xx + '\t';
+                                MateData md = ParseMateDataXML.ParseMateDataFromXML(file_path);
+                                str = file_path + '\t';
                                 str += md.OriginalName + '\t';
                                 str += md.Name + '\t';
                                 str += md.OriginalVersion + '\t';
@@ -287,7 +286,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                     finally
                     {
                         if (writer != null)
-                            ((IDisposable)writer).Dispose();
+                            writer.Dispose();
                     }
                 }
                 else if (args[0] == "-p")
@@ -345,14 +344,13 @@ namespace IBM.SystemUpdate.SUAP.Container
 
                     LogGlobalConfig.main_exit = true;
                     System.Threading.Thread.Sleep(2000);
-                    string emergency_dir = emergency_path;
-                    if (!Directory.Exists(emergency_dir))
+                    if (!Directory.Exists(emergency_path))
                     {
-                        Directory.CreateDirectory(emergency_dir);
+                        Directory.CreateDirectory(emergency_path);
                     }
                     try
                     {
-                        System.IO.File.Copy(log_file, emergency_dir + "\\" + Path.GetFileName(log_file), true);
+                        System.IO.File.Copy(log_file, emergency_path + "\\" + Path.GetFileName(log_file), true);
                     }
                     catch
                     {
@@ -362,9 +360,9 @@ namespace IBM.SystemUpdate.SUAP.Container
                 }
                 else
                 {
-                    Log.Info("Return Code is " + 40);
+                    Log.Info("Return Code is " + UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR);
                     LogGlobalConfig.main_exit = true;
-                    return 40;
+                    return UpdateReturnCode.ToolError.UPDATE_CONTAINER_ERROR;
                 }
             }
             catch (Exception ex)
@@ -372,9 +370,9 @@ namespace IBM.SystemUpdate.SUAP.Container
                 // Any exception, including failed registry reads or file copies, is logged and
                 // becomes exit code 30; the log file is then not copied to the package folder.
                 Log.Fatal(ex.ToString(),ex);
-                Log.Info("Return Code is " + 30);
+                Log.Info("Return Code is " + UpdateReturnCode.ToolError.UXSPI_ERROR);
                 LogGlobalConfig.main_exit = true;
-                return 30;
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
         }
     }

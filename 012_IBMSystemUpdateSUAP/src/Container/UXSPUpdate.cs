@@ -127,12 +127,12 @@ namespace IBM.SystemUpdate.SUAP.Container
             // whatever the tool returned.
             int execution_code =cmd_lanucher.Execute();
 
-            if (execution_code != 0)
+            if (execution_code != UpdateReturnCode.UXSPIInstallRcode.UXSPI_SUCCESS)
             {
-                execution_code = 24;
+                execution_code = UpdateReturnCode.UXSP.FAILURE;
             }
 
-            IBM.SystemUpdate.SUAP.Container.UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
+            UXSPiResultChecker uxsp_checker = new UXSPiResultChecker();
 
             // The checker's return value is discarded here, so it does not change the exit code
             // for bundles or sequence packages.
@@ -148,17 +148,17 @@ namespace IBM.SystemUpdate.SUAP.Container
 
             // The applied bundle version is recorded only when the tool succeeded and only for
             // bundles, even though the log lines before it are written either way.
-            if (execution_code == 0 && pacakage_type == 0)
+            if (execution_code == UpdateReturnCode.UXSP.SUCCESS && pacakage_type == 0)
             {
                 // for uxsp
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.SetTargetPath("SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP");
+                RegistryEdit.SetTargetPath("SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP");
 
                 // For example, the stored Version comes from StringNormalizor.UXSPVersionExtract
                 // applied to the bundle name, and UpdateID is the full name.
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.SetKeyValue("Version", StringNormalizor.UXSPVersionExtract(uxsp_name));
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.SetKeyValue("UpdateID", uxsp_name);
+                RegistryEdit.SetKeyValue("Version", StringNormalizor.UXSPVersionExtract(uxsp_name));
+                RegistryEdit.SetKeyValue("UpdateID", uxsp_name);
 
-                IBM.SystemUpdate.SUAP.Log.RegistryEdit.CloseTargetPath();
+                RegistryEdit.CloseTargetPath();
             }
 
             // A missing co_result.xml ends the run with 30 before up_result.xml is looked at,
@@ -194,7 +194,7 @@ namespace IBM.SystemUpdate.SUAP.Container
             else
             {
                 log.Error("Fail to find co_result.xml!!");
-                return 30;
+                return UpdateReturnCode.ToolError.UXSPI_ERROR;
             }
 
             // A missing up_result.xml is only a warning; the tool's exit code is still returned.

@@ -298,8 +298,7 @@ namespace IBM.SystemUpdate.SUAP.Container
 
                 xml_doc.Load(fn);
                 XmlNode tNode = xml_doc.SelectSingleNode("//UpdateContainer");
-                String ret = tNode.Attributes.GetNamedItem("Name").Value;
-                return ret;
+                return tNode.Attributes.GetNamedItem("Name").Value;
             }
             return "";
         }
@@ -360,53 +359,53 @@ namespace IBM.SystemUpdate.SUAP.Container
         VersionNormalize(string v)
         {
             // An empty version is taken as "0", so it comes out as "0.0.0.0".
-            string ret = v.Length == 0 ? "0" : null;
+            string converted = v.Length == 0 ? "0" : null;
 
             for (int i = 0; i < v.Length; ++i)
             {
                 if (Char.IsLetter(v[i]))
                 {
-                    char t = Char.ToLower(v[i]);
-                    ret += (t - 'a' + 10);
+                    char c = Char.ToLower(v[i]);
+                    converted += (c - 'a' + 10);
                 }
                 else
                 {
-                    ret += v[i];
+                    converted += v[i];
                 }
             }
 
-            ret = ret.Replace('_', '.');
-            ret = ret.Replace('-', '.');
+            converted = converted.Replace('_', '.');
+            converted = converted.Replace('-', '.');
 
-            string f = null;
-            int key = 0;
-            int dist = 0;
-            for (int i = 0; i < ret.Length; ++i)
+            string normalized = null;
+            int dot_count = 0;
+            int segment_length = 0;
+            for (int i = 0; i < converted.Length; ++i)
             {
-                if (ret[i] == '.')
+                if (converted[i] == '.')
                 {
-                    dist = 0;
-                    ++key;
-                    f += '.';
+                    segment_length = 0;
+                    ++dot_count;
+                    normalized += '.';
                 }
                 else
                 {
-                    ++dist;
+                    ++segment_length;
                     // Characters past the fifth in a part are dropped, for example "1234567"
                     // becomes "12345".
-                    if (dist > 5) continue;
+                    if (segment_length > 5) continue;
 
-                    f += ret[i];
+                    normalized += converted[i];
                 }
             }
 
             // Pads to at least four parts; a version that already has four or more parts is left
             // as it is.
-            for (int i = key; i < 3; ++i) f += ".0";
+            for (int i = dot_count; i < 3; ++i) normalized += ".0";
 
-            log.Info("Version normalize: " + v + " -> " + f);
+            log.Info("Version normalize: " + v + " -> " + normalized);
 
-            return f;
+            return normalized;
         }
 
         /// <summary>
@@ -424,14 +423,11 @@ namespace IBM.SystemUpdate.SUAP.Container
                 index = v.IndexOf('(');
                 if (-1 != index)
                 {
-                    string result1 = v.Substring(index + 1, v.Length - index - 2);
-                    return result1;
+                    return v.Substring(index + 1, v.Length - index - 2);
                 }
                 return "0";
             }
-            string result = v.Substring(index + 1);
-            
-            return result;
+            return v.Substring(index + 1);
         }
 
         /// <summary>
@@ -534,7 +530,6 @@ namespace IBM.SystemUpdate.SUAP.Container
 
 namespace IBM.SystemUpdate.SUAP.Log
 {
-    // ---------- RegistryEdit ----------
     public class RegistryEdit
     {
         /// <summary>
@@ -544,11 +539,9 @@ namespace IBM.SystemUpdate.SUAP.Log
 
         public static void SetTargetPath(string path)
         {
-            Microsoft.Win32.RegistryKey RegKey = Microsoft.Win32.Registry.LocalMachine;
-            string RegPath = path;
             // CreateSubKey opens the key under HKLM and creates it when missing, opened for
             // writing. This needs administrator rights.
-            reg_key = RegKey.CreateSubKey(RegPath);
+            reg_key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(path);
         }
 
         public static void SetKeyValue(string key, string value)
