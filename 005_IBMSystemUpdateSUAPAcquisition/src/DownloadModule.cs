@@ -186,7 +186,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 {
                     // The list's types decide which passes run. Any SEP entry rejects the whole
                     // request before anything starts.
-                    if (updateID.UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP)
+                    if (updateID.UpdatePackType == PackageType.UXSP)
                     {
                         uxspDownType = true;
                     }
@@ -352,7 +352,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                         // original order.
                         if (updateType == DownloadType.Individual)
                         {
-                            if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual)
+                            if (SelectedUpdateList[i].UpdatePackType == PackageType.Individual)
                             {
                                 for (j = 0; j < UpdatePackageList.Count; j++)
                                 {
@@ -376,7 +376,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                     logFile.Warn("The update name: " + SelectedUpdateList[i].Name + " is not found on website\r\n");
                                 }
                             }
-                            else if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP)
+                            else if (SelectedUpdateList[i].UpdatePackType == PackageType.UXSP)
                             {
                                 tmpUxspi.Add(i, i);
                             }
@@ -388,7 +388,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                         else
                         {
 
-                            if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP)
+                            if (SelectedUpdateList[i].UpdatePackType == PackageType.UXSP)
                             {
                                 for (j = 0; j < UpdatePackageList.Count; j++)
                                 {
@@ -408,7 +408,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                     logFile.Warn("The update name: " + SelectedUpdateList[i].Name + " is not found on website\r\n");
                                 }
                             }
-                            else if (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual)
+                            else if (SelectedUpdateList[i].UpdatePackType == PackageType.Individual)
                             {
                                 tmpInd.Add(i, i);
                             }
@@ -596,7 +596,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                     // A missing entry is reported only when it belongs to the pass
                                     // being handled. Entries of the other type are left
                                     // unprocessed for their own pass.
-                                    if ((SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP && updateType == DownloadType.UXSP))
+                                    if ((SelectedUpdateList[i].UpdatePackType == PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == PackageType.UXSP && updateType == DownloadType.UXSP))
                                     {
                                         if (updateType == DownloadType.UXSP)
                                         {
@@ -714,7 +714,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                                 }
                                 if (!Flag) //Some IDs in UpdatePackageList maybe not found
                                 {
-                                    if ((SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP && updateType == DownloadType.UXSP))
+                                    if ((SelectedUpdateList[i].UpdatePackType == PackageType.Individual && updateType == DownloadType.Individual) || (SelectedUpdateList[i].UpdatePackType == PackageType.UXSP && updateType == DownloadType.UXSP))
                                     {
                                         if (updateType == DownloadType.UXSP)
                                         {
@@ -934,12 +934,12 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                     newpTmp.RemoteUpdateId = updatePackage.ID;
                     if (UpdateType == DownloadType.Individual && updatePackage.UpdateType == DownloadType.Individual)
                     {
-                        newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual;
+                        newpTmp.UpdatePackType = PackageType.Individual;
                         SelectedUpdateList.Add(newpTmp);
                     }
                     else if (UpdateType == DownloadType.UXSP && updatePackage.UpdateType == DownloadType.UXSP)
                     {
-                        newpTmp.UpdatePackType = global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP;
+                        newpTmp.UpdatePackType = PackageType.UXSP;
                         SelectedUpdateList.Add(newpTmp);
                     }
                 }
@@ -1309,7 +1309,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
             {
                 if (downloadType == DownloadType.Individual)
                 {
-                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual, out downFolder, out msg);
+                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, PackageType.Individual, out downFolder, out msg);
                     if (ret)
                     {
                         downFolder = downFolder + "\\SynTemp";
@@ -1317,7 +1317,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 }
                 else if (downloadType == DownloadType.UXSP)
                 {
-                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP, out downFolder, out msg);
+                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, PackageType.UXSP, out downFolder, out msg);
                     if (ret)
                     {
                         downFolder = downFolder + "\\SynTemp";
@@ -1329,11 +1329,11 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
             {   
                 if (downloadType == DownloadType.Individual)
                 {
-                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.Individual, out downFolder, out msg);
+                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, PackageType.Individual, out downFolder, out msg);
                 }
                 else if (downloadType == DownloadType.UXSP)
                 {
-                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, global::IBM.SysMgmt.SC.SysUpdates.UpdateManager.PackageType.UXSP, out downFolder, out msg);
+                    ret = UpdateManagement.BuildUpdateRepositoryMachineTypePath(machine, PackageType.UXSP, out downFolder, out msg);
                 }
             }
             if (!ret)
