@@ -147,17 +147,13 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
         public static bool DownloadRemoteUpdateByNameMachineList(List<SelectedUpdatePackage> updateIdList, string machineType, out string msg)
         {
             logFile.Info("DownloadRemoteUpdateByNameMachineList");
-            bool ret = false;
-            ret = GetRemoteUpdateByNameMachineList(updateIdList, machineType, false, false, out msg);
-            return ret;
+            return GetRemoteUpdateByNameMachineList(updateIdList, machineType, false, false, out msg);
         }
 
         public static bool SynRemoteUpdateByNameMachineList(List<SelectedUpdatePackage> updateIdList, string machineType, out string msg)
         {
             logFile.Info("SynRemoteupdateByNameMachineList");
-            bool ret = false;
-            ret = GetRemoteUpdateByNameMachineList(updateIdList, machineType, true, true, out msg);
-            return ret;
+            return GetRemoteUpdateByNameMachineList(updateIdList, machineType, true, true, out msg);
         }
 
         private static bool GetRemoteUpdateByNameMachineList(List<SelectedUpdatePackage> updatesList, string machineType, bool metaOnly, bool removeRemoteUpdate, out string msg)
@@ -219,7 +215,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
              
 
             }
-            else if ((uxspDownType)) 
+            else if (uxspDownType) 
             {
                 logFile.Debug("GetRemoteUpdateByNameMachineList: UxspDownType");
                 AcquireUpdateListByNameMachineList(updatesList, machineType, metaOnly);
@@ -786,17 +782,13 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
         public static bool DownloadRemoteUpdateByMachine(string machineType, out string msg)
         {
             logFile.Info("DownloadRemoteUpdateByMachine");
-            bool ret = false;
-            ret = GetRemoteUpdateByMachine(machineType, false, out msg);
-            return ret;
+            return GetRemoteUpdateByMachine(machineType, false, out msg);
         }
 
         public static bool SynRemoteUpdateByMachine(string machineType, out string msg)
         {
             logFile.Info("SynRemoteupdateByMachine");
-            bool ret = false;
-            ret = GetRemoteUpdateByMachine(machineType,true, out msg);
-            return ret;
+            return GetRemoteUpdateByMachine(machineType,true, out msg);
         }
 
 
@@ -831,7 +823,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                     AcquireUpdateListByMachine(null, machineType, metaOnly);
                 }
             }
-            else if ((uxspDownType))
+            else if (uxspDownType)
             {
                 if (metaOnly)
                 {
@@ -1804,7 +1796,7 @@ namespace IBM.SystemUpdate.SUAP.Acquisition
                 }
 
                 //delete old uxspi folder
-                string uxspiFolder = Path.Combine(ConfigurationManagement.GetInstallationPath(), "UXSPI").ToString();
+                string uxspiFolder = Path.Combine(ConfigurationManagement.GetInstallationPath(), "UXSPI");
                 string oldUxspiFolder = Path.Combine(ConfigurationManagement.GetInstallationPath(), UXSPI_Old);
                 if (Directory.Exists(uxspiFolder))
                 {
