@@ -244,7 +244,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                             sb.Append(CreateBarMachineType(machineType));
                             sb.Append("</lar:And>");
                             // This is a second And for the same item, checking 6.1 instead of the
-                            // mapping for Win2008R2X86_64. The Or at 239 lets either one satisfy.
+                            // mapping for Win2008R2X86_64. The Or around the items lets either one
+                            // satisfy.
                             if (orderedItem.OSType == OperatingSystemType.Win2008R2X86_64)
                             {
                                 sb.Append("<lar:And>");
@@ -289,9 +290,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                         
                         if (orderedItem.OSType == OperatingSystemType.ALL_OS)
                         {
-                            // Assignment discards the Or opened at 252, so it reopens it here. The
-                            // closing tag at 288 then balances it, and earlier matching items are
-                            // dropped.
+                            // Assignment discards the Or opened before the loop, so it reopens it
+                            // here. The closing tag after the loop then balances it, and earlier
+                            // matching items are dropped.
                             uxspiInstallable = "<lar:Or><lar:And>";
                             uxspiInstallable += "<bar:WindowsVersion Comparison=\"GreaterThanOrEqualTo\" MajorVersion=\"5\" MinorVersion=\"2\"/>"; //>=win2003
                             uxspiInstallable += CreateBarMachineType(machineType);
