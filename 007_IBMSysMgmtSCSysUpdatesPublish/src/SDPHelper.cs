@@ -134,7 +134,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                     winver.minor = "2";
                     break;
                 case OperatingSystemType.ALL_OS:
-                    winver.major = winver.major = "4";
+                    winver.major = "4";
                     winver.minor = "0";
                     break;
             }
@@ -155,8 +155,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                 strRegInstalled = strRegInstalled + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"_UXSP_VERSION_\"/></lar:And>";
 
             }
-            string installedRule = strRegInstalled.Replace("_UXSP_VERSION_", VersionNormalizor(version));
-            return installedRule;
+            return strRegInstalled.Replace("_UXSP_VERSION_", VersionNormalizor(version));
         }
 
         public static String CreateUXSPInstallableRule(String version)
@@ -168,8 +167,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                 rule = rule + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP\" Value=\"Version\" Comparison=\"GreaterThan\" Data=\"_UXSP_VERSION_\"/>";
             }
             rule = rule+"</lar:Or>";
-            string installableRule = rule.Replace("_UXSP_VERSION_", VersionNormalizor(version));
-            return installableRule;
+            return rule.Replace("_UXSP_VERSION_", VersionNormalizor(version));
         }
 
         public static String CreateBarWinVersion(WINVERSION winver)
@@ -193,8 +191,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             // known to the server at that moment.
             string uxspiVersion = PublishManager.GetLatestUXSPiVersionFromWSUS();            
             uxspiVersion = VersionNormalizor(uxspiVersion);
-            string installedRule = "<lar:And><bar:RegValueExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Type=\"REG_SZ\"/>" + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"" + uxspiVersion + "\"/>" + "</lar:And>";
-            return installedRule;
+            return "<lar:And><bar:RegValueExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Type=\"REG_SZ\"/>" + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"" + uxspiVersion + "\"/>" + "</lar:And>";
         }
 
         //under IU, there are three kinds of InstallableWhen
@@ -325,10 +322,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
 
         public static String CreateSepInstallable(List<OrderedInfo> orderedList, string machineType)
         {
-            string sepInstallable = "";
              // SEP packages use exactly the same installable rule as IU packages.
-             sepInstallable = CreateIUInstallable(orderedList, machineType);
-            return sepInstallable;
+            return CreateIUInstallable(orderedList, machineType);
         }
 
         public static String CreateUXSPIPreRequest(Hashtable PreRequest)
