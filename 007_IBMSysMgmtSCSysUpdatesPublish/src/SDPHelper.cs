@@ -234,7 +234,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                         }
                         else
                         {
-                            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                            StringBuilder sb = new StringBuilder();
                             sb.Append("<lar:And>");
                             sb.Append(procArch.Replace("_PROC_ARCH_", ConvertProcArch(orderedItem.OSArc)));
                             sb.Append(CreateBarWinVersion(ConvertWinVer(orderedItem.OSType)));
@@ -299,7 +299,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                         {
                             // Unlike CreateIUInstallable, these Ands carry no machine type query.
                             // Only architecture and Windows version are checked.
-                            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                            StringBuilder sb = new StringBuilder();
                             sb.Append("<lar:And>");
                             sb.Append(procArch.Replace("_PROC_ARCH_", ConvertProcArch(orderedItem.OSArc)));
                             sb.Append(CreateBarWinVersion(ConvertWinVer(orderedItem.OSType)));
@@ -423,7 +423,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                     }
                 }
             }
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<lar:And>");
             sb.Append(regInstalled.Replace("_UPDATE_KEY_", updateKey));
             // In downgrade mode the update counts as installed only at the exact version. Any
@@ -468,7 +468,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                 }
             }
 
-             System.Text.StringBuilder sb = new System.Text.StringBuilder();
+             StringBuilder sb = new StringBuilder();
              sb.Append("<lar:Or>");
              sb.Append("<lar:Not>");
              sb.Append(regInstallable.Replace("_UPDATE_KEY_", updateKey));
@@ -522,7 +522,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             version = VersionNormalizor(version);
             string installedRule = "<bar:RegKeyExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\"/>";
             string regCompare = "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"" + version + "\"/>";
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<lar:And>");            
             sb.Append(installedRule);
             sb.Append(regCompare);
@@ -548,7 +548,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             version = VersionNormalizor(version);
             string installableRule = "<bar:RegKeyExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\"/>";
             string regCompare = "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\" Value=\"Version\" Comparison=\"LessThan\" Data=\"" + version + "\"/>";
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<lar:Or>");
             sb.Append("<lar:Not>");
             sb.Append(installableRule);
@@ -577,7 +577,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
 
         public static string CreateRegVersionCompare(string updateKey, string version, string compare)
         {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\");
             sb.Append(updateKey);
             sb.Append("\" Value=\"Version\" Comparison=\"");
@@ -590,7 +590,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
 
         public static string CreateRegSzCompare(string updateKey, string value, string data, string compare)
         {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<bar:RegSz Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\");
             sb.Append(updateKey);
             sb.Append("\" Value=\"");
@@ -608,7 +608,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
         public static string CreateRegBuildNumCompare(string updateKey, string buildNum, string compare)
         {
             //here we do nothing, just return build number "123"
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<bar:RegDword Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\");
             sb.Append(updateKey);
             sb.Append("\" Value=\"BuildNumber\" Comparison=\"");
