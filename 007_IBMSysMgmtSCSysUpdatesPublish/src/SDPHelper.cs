@@ -134,7 +134,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                     winver.minor = "2";
                     break;
                 case OperatingSystemType.ALL_OS:
-                    winver.major = winver.major = "4";
+                    winver.major = "4";
                     winver.minor = "0";
                     break;
             }
@@ -155,8 +155,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                 strRegInstalled = strRegInstalled + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"_UXSP_VERSION_\"/></lar:And>";
 
             }
-            string installedRule = strRegInstalled.Replace("_UXSP_VERSION_", VersionNormalizor(version));
-            return installedRule;
+            return strRegInstalled.Replace("_UXSP_VERSION_", VersionNormalizor(version));
         }
 
         public static String CreateUXSPInstallableRule(String version)
@@ -168,8 +167,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                 rule = rule + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\UXSP\" Value=\"Version\" Comparison=\"GreaterThan\" Data=\"_UXSP_VERSION_\"/>";
             }
             rule = rule+"</lar:Or>";
-            string installableRule = rule.Replace("_UXSP_VERSION_", VersionNormalizor(version));
-            return installableRule;
+            return rule.Replace("_UXSP_VERSION_", VersionNormalizor(version));
         }
 
         public static String CreateBarWinVersion(WINVERSION winver)
@@ -193,8 +191,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             // known to the server at that moment.
             string uxspiVersion = PublishManager.GetLatestUXSPiVersionFromWSUS();            
             uxspiVersion = VersionNormalizor(uxspiVersion);
-            string installedRule = "<lar:And><bar:RegValueExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Type=\"REG_SZ\"/>" + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"" + uxspiVersion + "\"/>" + "</lar:And>";
-            return installedRule;
+            return "<lar:And><bar:RegValueExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Type=\"REG_SZ\"/>" + "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\UXSPI\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"" + uxspiVersion + "\"/>" + "</lar:And>";
         }
 
         //under IU, there are three kinds of InstallableWhen
@@ -237,14 +234,15 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                         }
                         else
                         {
-                            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                            StringBuilder sb = new StringBuilder();
                             sb.Append("<lar:And>");
                             sb.Append(procArch.Replace("_PROC_ARCH_", ConvertProcArch(orderedItem.OSArc)));
                             sb.Append(CreateBarWinVersion(ConvertWinVer(orderedItem.OSType)));
                             sb.Append(CreateBarMachineType(machineType));
                             sb.Append("</lar:And>");
                             // This is a second And for the same item, checking 6.1 instead of the
-                            // mapping for Win2008R2X86_64. The Or at 239 lets either one satisfy.
+                            // mapping for Win2008R2X86_64. The Or around the items lets either one
+                            // satisfy.
                             if (orderedItem.OSType == OperatingSystemType.Win2008R2X86_64)
                             {
                                 sb.Append("<lar:And>");
@@ -289,9 +287,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                         
                         if (orderedItem.OSType == OperatingSystemType.ALL_OS)
                         {
-                            // Assignment discards the Or opened at 252, so it reopens it here. The
-                            // closing tag at 288 then balances it, and earlier matching items are
-                            // dropped.
+                            // Assignment discards the Or opened before the loop, so it reopens it
+                            // here. The closing tag after the loop then balances it, and earlier
+                            // matching items are dropped.
                             uxspiInstallable = "<lar:Or><lar:And>";
                             uxspiInstallable += "<bar:WindowsVersion Comparison=\"GreaterThanOrEqualTo\" MajorVersion=\"5\" MinorVersion=\"2\"/>"; //>=win2003
                             uxspiInstallable += CreateBarMachineType(machineType);
@@ -301,7 +299,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                         {
                             // Unlike CreateIUInstallable, these Ands carry no machine type query.
                             // Only architecture and Windows version are checked.
-                            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+                            StringBuilder sb = new StringBuilder();
                             sb.Append("<lar:And>");
                             sb.Append(procArch.Replace("_PROC_ARCH_", ConvertProcArch(orderedItem.OSArc)));
                             sb.Append(CreateBarWinVersion(ConvertWinVer(orderedItem.OSType)));
@@ -324,10 +322,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
 
         public static String CreateSepInstallable(List<OrderedInfo> orderedList, string machineType)
         {
-            string sepInstallable = "";
              // SEP packages use exactly the same installable rule as IU packages.
-             sepInstallable = CreateIUInstallable(orderedList, machineType);
-            return sepInstallable;
+            return CreateIUInstallable(orderedList, machineType);
         }
 
         public static String CreateUXSPIPreRequest(Hashtable PreRequest)
@@ -427,7 +423,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                     }
                 }
             }
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<lar:And>");
             sb.Append(regInstalled.Replace("_UPDATE_KEY_", updateKey));
             // In downgrade mode the update counts as installed only at the exact version. Any
@@ -472,7 +468,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
                 }
             }
 
-             System.Text.StringBuilder sb = new System.Text.StringBuilder();
+             StringBuilder sb = new StringBuilder();
              sb.Append("<lar:Or>");
              sb.Append("<lar:Not>");
              sb.Append(regInstallable.Replace("_UPDATE_KEY_", updateKey));
@@ -526,7 +522,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             version = VersionNormalizor(version);
             string installedRule = "<bar:RegKeyExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\"/>";
             string regCompare = "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\" Value=\"Version\" Comparison=\"GreaterThanOrEqualTo\" Data=\"" + version + "\"/>";
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<lar:And>");            
             sb.Append(installedRule);
             sb.Append(regCompare);
@@ -552,7 +548,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
             version = VersionNormalizor(version);
             string installableRule = "<bar:RegKeyExists Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\"/>";
             string regCompare = "<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\SEP\" Value=\"Version\" Comparison=\"LessThan\" Data=\"" + version + "\"/>";
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<lar:Or>");
             sb.Append("<lar:Not>");
             sb.Append(installableRule);
@@ -581,7 +577,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
 
         public static string CreateRegVersionCompare(string updateKey, string version, string compare)
         {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<bar:RegSzToVersion Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\");
             sb.Append(updateKey);
             sb.Append("\" Value=\"Version\" Comparison=\"");
@@ -594,7 +590,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
 
         public static string CreateRegSzCompare(string updateKey, string value, string data, string compare)
         {
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<bar:RegSz Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\");
             sb.Append(updateKey);
             sb.Append("\" Value=\"");
@@ -612,7 +608,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Publish
         public static string CreateRegBuildNumCompare(string updateKey, string buildNum, string compare)
         {
             //here we do nothing, just return build number "123"
-            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            StringBuilder sb = new StringBuilder();
             sb.Append("<bar:RegDword Key=\"HKEY_LOCAL_MACHINE\" Subkey=\"SOFTWARE\\IBM\\SystemUpdate\\SUAP\\Updates\\");
             sb.Append(updateKey);
             sb.Append("\" Value=\"BuildNumber\" Comparison=\"");
