@@ -466,12 +466,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             cmd_finished = false;
         }
 
-        public void SetCmd(string exe_file, string arguments, IBM.SysMgmt.Common.Log.ILog log_obj, bool createWin)
+        public void SetCmd(string exe_file, string arguments, ILog log_obj, bool createNoWindow)
         {
             proc.StartInfo.FileName = exe_file;
             proc.StartInfo.Arguments = arguments;
             // The flag is passed straight to CreateNoWindow, so true hides the console window.
-            proc.StartInfo.CreateNoWindow = createWin;
+            proc.StartInfo.CreateNoWindow = createNoWindow;
             // Output redirection requires UseShellExecute to be off.
             proc.StartInfo.UseShellExecute = false;
             proc.StartInfo.RedirectStandardOutput = true;
