@@ -249,7 +249,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
                 if (Directory.Exists(newPosition))
                 {
                     result = true;
-                    DirectoryInfo newPositionFolderInfo = new DirectoryInfo(newPosition);
                     // After a successful copy or move the stored path follows to the new location.
                     if (copyFiles == 0)
                     {
@@ -525,7 +524,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             string exeFullName = ConfigurationManagement.GetUXSPiEXEFullName;
             CmdLanucher cl = new CmdLanucher();
             cl.SetCmd(exeFullName, "", log, false);
-            int iReturn = cl.Execute();
+            cl.Execute();
         }
 
         public static void UXSPILaunch()
@@ -542,7 +541,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             string exeFullName = ConfigurationManagement.GetRetrieveDeploymentFullName;
             CmdLanucher cl = new CmdLanucher();
             cl.SetCmd(exeFullName, "", log, false);
-            int iReturn = cl.Execute();
+            cl.Execute();
         }
 
         public static void RetrieveDeploymentLaunch() 
