@@ -1,7 +1,6 @@
 using System;
 
 using IBM.SysMgmt.SC.SysUpdates.Language;
-using IBM.SysMgmt.Common.NLS;
 
 using System.IO;
 using IBM.SysMgmt.Common.Log;
