@@ -994,7 +994,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         public static bool TestConnectionWithWSUS(string ip, int port, bool ssl, out int state, out string msg)
         {
             bool ret = true;
-            string local = LOCALHOST;
 
             WsusConnectionInfo wsusConnInfo = new WsusConnectionInfo();
 
@@ -1003,10 +1002,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
             state = 0;
 
             //first check whether wsus is remote,For example WSUS default port is  80 and SSL is False
-            if (ip.ToLower().Contains(local))
+            if (ip.ToLower().Contains(LOCALHOST))
             {
                 //Use local wsusserver
-                wsusConnInfo.wsusAddr = local;
+                wsusConnInfo.wsusAddr = LOCALHOST;
             }
             else
             {
