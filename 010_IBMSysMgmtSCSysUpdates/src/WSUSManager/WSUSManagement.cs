@@ -521,21 +521,21 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
 
             if (CreateConnectionWithWSUS(out wsusServer, out msg))
             {
-                UpdateCategoryCollection ibm_subcateogries = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
+                UpdateCategoryCollection ibm_subcategories = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
 
-                if (ibm_subcateogries != null)
+                if (ibm_subcategories != null)
                 {
                     List<string> doneTypes = new List<string>();
-                    for (int i = 0; i < ibm_subcateogries.Count; i++)
+                    for (int i = 0; i < ibm_subcategories.Count; i++)
                     {
-                        string mtType = ibm_subcateogries[i].Title;
+                        string mtType = ibm_subcategories[i].Title;
 
                         // Each pass looks up its own title again across all subcategories, which
                         // takes in every subcategory of that title, so a title is looked up once.
                         if (doneTypes.Contains(mtType))
                             continue;
                         doneTypes.Add(mtType);
-                        ibm_updates_by_type = FindUpdatesByMachineType(ibm_subcateogries, mtType, out msg);
+                        ibm_updates_by_type = FindUpdatesByMachineType(ibm_subcategories, mtType, out msg);
 
                         ibmUpdates.AddRange(ibm_updates_by_type);
                     }
@@ -565,13 +565,13 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
 
             if (CreateConnectionWithWSUS(out wsusServer, out msg))
             {
-                UpdateCategoryCollection ibm_subcateogries = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
+                UpdateCategoryCollection ibm_subcategories = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
                 updates = new List<IUpdate>();
 
 
-                if (ibm_subcateogries != null)
+                if (ibm_subcategories != null)
                 {
-                    updateCollection = FindUpdatesByMachineType(ibm_subcateogries, machineType, out msg);
+                    updateCollection = FindUpdatesByMachineType(ibm_subcategories, machineType, out msg);
 
                     // An empty match returns false but leaves updates as an empty list. A missing
                     // category returns true with an empty list.
