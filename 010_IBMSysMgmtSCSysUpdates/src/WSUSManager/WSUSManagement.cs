@@ -510,12 +510,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         /// </summary>
         public static bool GetIBMAllUpdates(out UpdateCollection ibmUpdates, out string msg)
         {
-            ILog logger = LogManager.GetLogObject(IBM_SYSTEMUPDATE_WSUSMANAGER);
-
             IUpdateServer wsusServer = null;
             UpdateCollection ibm_updates_by_type = null;
-
-            UpdateCollection ibm_updates = new UpdateCollection();
 
             ibmUpdates = new UpdateCollection();
 
@@ -557,8 +553,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         /// </summary>
         public static bool GetIBMUpdatesByMachineType(string machineType, out List<IUpdate> updates, out string msg)
         {
-            ILog logger = LogManager.GetLogObject(IBM_SYSTEMUPDATE_WSUSMANAGER);
-
             IUpdateServer wsusServer = null;
             UpdateCollection updateCollection = new UpdateCollection();
             updates = null;
@@ -602,7 +596,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         /// </summary>
         public static bool GetIBMUpdatesByNameMachineType(string name, string machineType, out List<IUpdate> updatesList, out string msg)
         {
-            ILog logger = LogManager.GetLogObject(IBM_SYSTEMUPDATE_WSUSMANAGER);
             List<IUpdate> allUpdates = new List<IUpdate>();
             bool ret = false;
             updatesList = null;
