@@ -88,7 +88,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
                         // read error goes to the catch, which sets both values to "N/A" and
                         // returns false.
                         certificate = new X509Certificate2(CertificatePath);
-                        CertInfoIssuer = certificate.IssuerName.Name.ToString();
+                        CertInfoIssuer = certificate.IssuerName.Name;
                         // Formatted with the current culture, so the text depends on the machine's
                         // locale settings.
                         CertInfoDate = certificate.NotAfter.ToString();
