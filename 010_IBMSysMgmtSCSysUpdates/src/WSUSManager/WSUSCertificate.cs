@@ -102,8 +102,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
                         CertInfoDate = "N/A";
                     }
                     // Runs only when InitTempCertPath succeeded, whether or not the download
-                    // worked. An exception on lines 86-89 jumps past it, so the temp file stays
-                    // until the next call's InitTempCertPath deletes it.
+                    // worked. An exception while loading the certificate jumps past it, so the
+                    // temp file stays until the next call's InitTempCertPath deletes it.
                     DeleteTempCertPath();
                 }                
             }
