@@ -1,6 +1,5 @@
 using System;
 
-using IBM.SysMgmt.Common.NLS;
 using Microsoft.UpdateServices.Administration;
 using System.IO;
 using IBM.SysMgmt.Common.Log;

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security;
 using IBM.SysMgmt.Common.Log;
-using IBM.SysMgmt.Common.NLS;
 
 using Microsoft.UpdateServices.Administration;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
