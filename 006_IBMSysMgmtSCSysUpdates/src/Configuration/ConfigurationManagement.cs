@@ -1,7 +1,6 @@
 using System;
 
 using IBM.SysMgmt.SC.SysUpdates.Language;
-using IBM.SysMgmt.Common.NLS;
 
 using System.IO;
 using IBM.SysMgmt.Common.Log;
@@ -249,7 +248,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
                 if (Directory.Exists(newPosition))
                 {
                     result = true;
-                    DirectoryInfo newPositionFolderInfo = new DirectoryInfo(newPosition);
                     // After a successful copy or move the stored path follows to the new location.
                     if (copyFiles == 0)
                     {
@@ -466,12 +464,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             cmd_finished = false;
         }
 
-        public void SetCmd(string exe_file, string arguments, IBM.SysMgmt.Common.Log.ILog log_obj, bool createWin)
+        public void SetCmd(string exe_file, string arguments, ILog log_obj, bool createNoWindow)
         {
             proc.StartInfo.FileName = exe_file;
             proc.StartInfo.Arguments = arguments;
             // The flag is passed straight to CreateNoWindow, so true hides the console window.
-            proc.StartInfo.CreateNoWindow = createWin;
+            proc.StartInfo.CreateNoWindow = createNoWindow;
             // Output redirection requires UseShellExecute to be off.
             proc.StartInfo.UseShellExecute = false;
             proc.StartInfo.RedirectStandardOutput = true;
@@ -525,7 +523,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             string exeFullName = ConfigurationManagement.GetUXSPiEXEFullName;
             CmdLanucher cl = new CmdLanucher();
             cl.SetCmd(exeFullName, "", log, false);
-            int iReturn = cl.Execute();
+            cl.Execute();
         }
 
         public static void UXSPILaunch()
@@ -542,7 +540,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Configuration
             string exeFullName = ConfigurationManagement.GetRetrieveDeploymentFullName;
             CmdLanucher cl = new CmdLanucher();
             cl.SetCmd(exeFullName, "", log, false);
-            int iReturn = cl.Execute();
+            cl.Execute();
         }
 
         public static void RetrieveDeploymentLaunch() 

@@ -1,6 +1,5 @@
 using System;
 
-using IBM.SysMgmt.Common.NLS;
 using Microsoft.UpdateServices.Administration;
 using System.IO;
 using IBM.SysMgmt.Common.Log;
@@ -88,7 +87,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
                         // read error goes to the catch, which sets both values to "N/A" and
                         // returns false.
                         certificate = new X509Certificate2(CertificatePath);
-                        CertInfoIssuer = certificate.IssuerName.Name.ToString();
+                        CertInfoIssuer = certificate.IssuerName.Name;
                         // Formatted with the current culture, so the text depends on the machine's
                         // locale settings.
                         CertInfoDate = certificate.NotAfter.ToString();
@@ -102,8 +101,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
                         CertInfoDate = "N/A";
                     }
                     // Runs only when InitTempCertPath succeeded, whether or not the download
-                    // worked. An exception on lines 86-89 jumps past it, so the temp file stays
-                    // until the next call's InitTempCertPath deletes it.
+                    // worked. An exception while loading the certificate jumps past it, so the
+                    // temp file stays until the next call's InitTempCertPath deletes it.
                     DeleteTempCertPath();
                 }                
             }

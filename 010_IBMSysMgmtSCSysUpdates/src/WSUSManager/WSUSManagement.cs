@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Security;
 using IBM.SysMgmt.Common.Log;
-using IBM.SysMgmt.Common.NLS;
 
 using Microsoft.UpdateServices.Administration;
 using IBM.SysMgmt.SC.SysUpdates.Configuration;
@@ -510,32 +508,28 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         /// </summary>
         public static bool GetIBMAllUpdates(out UpdateCollection ibmUpdates, out string msg)
         {
-            ILog logger = LogManager.GetLogObject(IBM_SYSTEMUPDATE_WSUSMANAGER);
-
             IUpdateServer wsusServer = null;
             UpdateCollection ibm_updates_by_type = null;
-
-            UpdateCollection ibm_updates = new UpdateCollection();
 
             ibmUpdates = new UpdateCollection();
 
             if (CreateConnectionWithWSUS(out wsusServer, out msg))
             {
-                UpdateCategoryCollection ibm_subcateogries = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
+                UpdateCategoryCollection ibm_subcategories = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
 
-                if (ibm_subcateogries != null)
+                if (ibm_subcategories != null)
                 {
                     List<string> doneTypes = new List<string>();
-                    for (int i = 0; i < ibm_subcateogries.Count; i++)
+                    for (int i = 0; i < ibm_subcategories.Count; i++)
                     {
-                        string mtType = ibm_subcateogries[i].Title;
+                        string mtType = ibm_subcategories[i].Title;
 
                         // Each pass looks up its own title again across all subcategories, which
                         // takes in every subcategory of that title, so a title is looked up once.
                         if (doneTypes.Contains(mtType))
                             continue;
                         doneTypes.Add(mtType);
-                        ibm_updates_by_type = FindUpdatesByMachineType(ibm_subcateogries, mtType, out msg);
+                        ibm_updates_by_type = FindUpdatesByMachineType(ibm_subcategories, mtType, out msg);
 
                         ibmUpdates.AddRange(ibm_updates_by_type);
                     }
@@ -557,21 +551,19 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         /// </summary>
         public static bool GetIBMUpdatesByMachineType(string machineType, out List<IUpdate> updates, out string msg)
         {
-            ILog logger = LogManager.GetLogObject(IBM_SYSTEMUPDATE_WSUSMANAGER);
-
             IUpdateServer wsusServer = null;
             UpdateCollection updateCollection = new UpdateCollection();
             updates = null;
 
             if (CreateConnectionWithWSUS(out wsusServer, out msg))
             {
-                UpdateCategoryCollection ibm_subcateogries = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
+                UpdateCategoryCollection ibm_subcategories = GetSubCategoryByCategory(wsusServer, IBMCATEGORY, out msg);
                 updates = new List<IUpdate>();
 
 
-                if (ibm_subcateogries != null)
+                if (ibm_subcategories != null)
                 {
-                    updateCollection = FindUpdatesByMachineType(ibm_subcateogries, machineType, out msg);
+                    updateCollection = FindUpdatesByMachineType(ibm_subcategories, machineType, out msg);
 
                     // An empty match returns false but leaves updates as an empty list. A missing
                     // category returns true with an empty list.
@@ -602,7 +594,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         /// </summary>
         public static bool GetIBMUpdatesByNameMachineType(string name, string machineType, out List<IUpdate> updatesList, out string msg)
         {
-            ILog logger = LogManager.GetLogObject(IBM_SYSTEMUPDATE_WSUSMANAGER);
             List<IUpdate> allUpdates = new List<IUpdate>();
             bool ret = false;
             updatesList = null;
@@ -994,7 +985,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
         public static bool TestConnectionWithWSUS(string ip, int port, bool ssl, out int state, out string msg)
         {
             bool ret = true;
-            string local = LOCALHOST;
 
             WsusConnectionInfo wsusConnInfo = new WsusConnectionInfo();
 
@@ -1003,10 +993,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.WSUSManager
             state = 0;
 
             //first check whether wsus is remote,For example WSUS default port is  80 and SSL is False
-            if (ip.ToLower().Contains(local))
+            if (ip.ToLower().Contains(LOCALHOST))
             {
                 //Use local wsusserver
-                wsusConnInfo.wsusAddr = local;
+                wsusConnInfo.wsusAddr = LOCALHOST;
             }
             else
             {
