@@ -18,11 +18,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         {
             bool bUpdateConsistent = true;
 
-            PackageType pPackageType = update.Packagetype;
-
             // Package types not listed here leave the result true, so they pass without any file
             // check.
-            switch (pPackageType)
+            switch (update.Packagetype)
             {
                 case PackageType.Individual:
                     {
