@@ -380,7 +380,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                             return totalSize;
                          }
                     default:
-                        return (long)0;
+                        return 0;
                 }                
             }
             internal set {sizebyte = value; }
