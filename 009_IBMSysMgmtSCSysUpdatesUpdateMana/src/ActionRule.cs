@@ -318,7 +318,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
                 if (ui.wsusId != null && ui.wsusId.Length > 0)
                 {
-                    object wuObj = new object();
+                    object wuObj;
                     // Only WSUS updates that are found in the table and are not expired count as
                     // selected. An expired update sets neither flag.
                     UpdateManagement.GetUpdatesFromHashtable(ui.name, mt, ui.arch, Locations.WSUS, ui.wsusId, out wuObj);
