@@ -1132,58 +1132,58 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 XmlElement id = xmlDoc.CreateElement(SeqID);
                 id.InnerText = seq.ID;
                 packageInfo.AppendChild(id);
-                XmlElement version = (XmlElement)xmlDoc.CreateElement(SeqVersion);
+                XmlElement version = xmlDoc.CreateElement(SeqVersion);
                 version.InnerText = seq.Version;
                 packageInfo.AppendChild(version);
-                XmlElement originVersion = (XmlElement)xmlDoc.CreateElement(SeqOriginalVersion);
+                XmlElement originVersion = xmlDoc.CreateElement(SeqOriginalVersion);
                 originVersion.InnerText = seq.OriginalVersion;
                 packageInfo.AppendChild(originVersion);
-                XmlElement nameElem = (XmlElement)xmlDoc.CreateElement(SeqName);
+                XmlElement nameElem = xmlDoc.CreateElement(SeqName);
                 nameElem.InnerText = seq.Name;
                 packageInfo.AppendChild(nameElem);
-                XmlElement description = (XmlElement)xmlDoc.CreateElement(SeqDescription);
+                XmlElement description = xmlDoc.CreateElement(SeqDescription);
                 description.InnerText = seq.Description;
                 packageInfo.AppendChild(description);
-                XmlElement mt = (XmlElement)xmlDoc.CreateElement(SeqMachineType);
+                XmlElement mt = xmlDoc.CreateElement(SeqMachineType);
                 mt.InnerText = seq.MachineType;
                 packageInfo.AppendChild(mt);
-                XmlElement xmlName = (XmlElement)xmlDoc.CreateElement(SeqXMLFileName);
+                XmlElement xmlName = xmlDoc.CreateElement(SeqXMLFileName);
                 xmlName.InnerText = seq.XMLFileName;
                 packageInfo.AppendChild(xmlName);
-                XmlElement changeFile = (XmlElement)xmlDoc.CreateElement(SeqChangeFile);
+                XmlElement changeFile = xmlDoc.CreateElement(SeqChangeFile);
                 changeFile.InnerText = seq.ChangeFile;
                 packageInfo.AppendChild(changeFile);
-                XmlElement readmeFile = (XmlElement)xmlDoc.CreateElement(SeqReadMeFile);
+                XmlElement readmeFile = xmlDoc.CreateElement(SeqReadMeFile);
                 readmeFile.InnerText = seq.ReadMeFile;
                 packageInfo.AppendChild(readmeFile);
-                XmlElement isExisted = (XmlElement)xmlDoc.CreateElement(SeqIsExisted);
+                XmlElement isExisted = xmlDoc.CreateElement(SeqIsExisted);
                 // Booleans are written with ToString ("True"/"False"), which Convert.ToBoolean in
                 // ParseSeqXML accepts.
                 isExisted.InnerText = seq.IsExisted.ToString();
                 packageInfo.AppendChild(isExisted);
-                XmlElement isSelected = (XmlElement)xmlDoc.CreateElement(SeqIsSelected);
+                XmlElement isSelected = xmlDoc.CreateElement(SeqIsSelected);
                 isSelected.InnerText = seq.IsSelected.ToString();
                 packageInfo.AppendChild(isSelected);
-                XmlElement isExpired = (XmlElement)xmlDoc.CreateElement(SeqIsExpired);
+                XmlElement isExpired = xmlDoc.CreateElement(SeqIsExpired);
                 // Enums are written by name so that Enum.Parse in ParseSeqXML can read them back.
                 // Renaming an enum member breaks files that were already saved.
                 isExpired.InnerText = seq.IsExpired.ToString();
                 packageInfo.AppendChild(isExpired);
-                XmlElement arch = (XmlElement)xmlDoc.CreateElement(SeqUpdateArch);
+                XmlElement arch = xmlDoc.CreateElement(SeqUpdateArch);
                 arch.InnerText = seq.Arch.ToString();
                 packageInfo.AppendChild(arch);
-                XmlElement seqPackageList = (XmlElement)xmlDoc.CreateElement(SeqPackageList);
+                XmlElement seqPackageList = xmlDoc.CreateElement(SeqPackageList);
                 packageInfo.AppendChild(seqPackageList);
                 foreach (IndividualInfo individualInfo in seq.PackageList)
                 {
                     // Only ID and machine type are stored per package. On reading, each package's
                     // folder falls back to the sequence file's own directory.
-                    XmlElement seqIndividualInfo = (XmlElement)xmlDoc.CreateElement(SeqIndividualInfo);
+                    XmlElement seqIndividualInfo = xmlDoc.CreateElement(SeqIndividualInfo);
                     seqPackageList.AppendChild(seqIndividualInfo);
-                    XmlElement individualID = (XmlElement)xmlDoc.CreateElement(SeqIndividualID);
+                    XmlElement individualID = xmlDoc.CreateElement(SeqIndividualID);
                     individualID.InnerText = individualInfo.ID;
                     seqIndividualInfo.AppendChild(individualID);
-                    XmlElement machineType = (XmlElement)xmlDoc.CreateElement(SeqMachineTypeInfoType);
+                    XmlElement machineType = xmlDoc.CreateElement(SeqMachineTypeInfoType);
                     machineType.InnerText = individualInfo.MachineType;
                     seqIndividualInfo.AppendChild(machineType);
                 }
