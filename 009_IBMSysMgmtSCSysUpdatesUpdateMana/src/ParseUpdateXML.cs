@@ -377,7 +377,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             // caller.
             if (System.IO.File.Exists(xmlName))
             {
-                UXSPInfo uxspInfo = new UXSPInfo();
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
@@ -388,9 +387,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
-                uxspInfo = GetPropertiesOfUXSP(myNavigator);
-
-                return uxspInfo;
+                return GetPropertiesOfUXSP(myNavigator);
             }
             return null;
         }
@@ -712,7 +709,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             // the sequence.
             if (System.IO.File.Exists(xmlName))
             {
-                IndividualInfo individual = new IndividualInfo();
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
@@ -723,9 +719,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
-                individual = GetPropertiesOfIndividual(myNavigator);
-
-                return individual;
+                return GetPropertiesOfIndividual(myNavigator);
             }
             return null;
         }
