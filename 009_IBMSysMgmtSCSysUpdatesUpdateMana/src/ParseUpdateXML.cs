@@ -848,7 +848,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             List<OperatingSystemType> opList = new List<OperatingSystemType>();
             List<OSArchitecture> oaList = new List<OSArchitecture>();
            
-            XPathNavigator uxspNavigator = navigator.SelectSingleNode("//" +
+            XPathNavigator individualNavigator = navigator.SelectSingleNode("//" +
                                             MESSAGENode +
                                             "/" +
                                             SIMPLEREQNode +
@@ -863,18 +863,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                             "= '" +
                                             IBMPSG_SystemUpdateElementValue +
                                             "']");
-            if (uxspNavigator != null && uxspNavigator.MoveToFirstChild())
+            if (individualNavigator != null && individualNavigator.MoveToFirstChild())
             {
                 do
                 {
-                    switch (uxspNavigator.GetAttribute(NAMEAtt, String.Empty))
+                    switch (individualNavigator.GetAttribute(NAMEAtt, String.Empty))
                     {
                         case NameValue:
-                            individual.Name = GetValueProperty(uxspNavigator);
+                            individual.Name = GetValueProperty(individualNavigator);
                             break;
                         case VersionValue:
                             
-                            individual.Version = GetValueProperty(uxspNavigator);
+                            individual.Version = GetValueProperty(individualNavigator);
                             keyValue = individual.Version;
                             try
                             {
@@ -943,20 +943,20 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
                             break;
                         case BuildNumberValue:
-                            individual.BuildNumber = GetValueProperty(uxspNavigator);
+                            individual.BuildNumber = GetValueProperty(individualNavigator);
                             break;
                         case DescriptionValue:
-                            individual.Description = GetValueProperty(uxspNavigator);
+                            individual.Description = GetValueProperty(individualNavigator);
                             break;
                         case IdentificationCodeValue:
-                            individual.ID = GetValueProperty(uxspNavigator);
+                            individual.ID = GetValueProperty(individualNavigator);
                             individual.XMLFileName = individual.ID + XMLSuffix;
                             break;
                         case IndividualReadMeValue:
-                            individual.ReadMeFile = GetValueProperty(uxspNavigator);
+                            individual.ReadMeFile = GetValueProperty(individualNavigator);
                             break;
                         case ReleaseDateValue:
-                            String releaseDate = GetValueProperty(uxspNavigator);
+                            String releaseDate = GetValueProperty(individualNavigator);
                             // releaseDate must be at least eight digits: four for the year, then
                             // two for the month, then two for the day. Shorter or non-numeric text
                             // throws, and this method does not catch it.
@@ -966,10 +966,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                             individual.ReleaseTime = new System.DateTime(int.Parse(year), int.Parse(month), int.Parse(day));
                             break;
                         case CategoryValue:
-                            individual.Category = GetValueProperty(uxspNavigator);
+                            individual.Category = GetValueProperty(individualNavigator);
                             break;
                         case RebootRequiredValue:
-                            String reboot = GetValueProperty(uxspNavigator);
+                            String reboot = GetValueProperty(individualNavigator);
                             try
                             {
                                 individual.RebootRequired = int.Parse(reboot);
@@ -980,69 +980,69 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                             }
                             break;
                         case OrderedMachineTypeListValue:
-                            machineTypeList = GetOrderedMachineTypeList(uxspNavigator);                                                                                   
+                            machineTypeList = GetOrderedMachineTypeList(individualNavigator);                                                                                   
                             break;
                         case OrderedOSListValue:
-                            opList = GetOrderedOSList(uxspNavigator);
+                            opList = GetOrderedOSList(individualNavigator);
                             break;
                         case OrderedOSArchitectureListValue:
-                            oaList = GetOrderedOSArchitectureList(uxspNavigator);  
+                            oaList = GetOrderedOSArchitectureList(individualNavigator);  
                             break;
                         case IndividualChangeHistoryFile:
-                            individual.ChangeFile = GetValueProperty(uxspNavigator);                          
+                            individual.ChangeFile = GetValueProperty(individualNavigator);                          
                             break;
                         case InstallCommandLine:     
-                            individual.InstallCMD = GetValueProperty(uxspNavigator);                            
+                            individual.InstallCMD = GetValueProperty(individualNavigator);                            
                             break;
                         case InstallDirectory:
-                            individual.InstallDir = GetValueProperty(uxspNavigator);
+                            individual.InstallDir = GetValueProperty(individualNavigator);
                             break;
                         case InstallLog:
-                            individual.InstallLog = GetValueProperty(uxspNavigator);
+                            individual.InstallLog = GetValueProperty(individualNavigator);
                             break;
                         case InstallationNotes:
-                            individual.InstallNotes = GetValueProperty(uxspNavigator);
+                            individual.InstallNotes = GetValueProperty(individualNavigator);
                             break;
                         case UninstallCommandLine:
-                            individual.UnInstallCMD = GetValueProperty(uxspNavigator);
+                            individual.UnInstallCMD = GetValueProperty(individualNavigator);
                             break;
                         case UnattendedInstallCommandLine:
-                            individual.UnattendedInstallCMD = GetValueProperty(uxspNavigator);
+                            individual.UnattendedInstallCMD = GetValueProperty(individualNavigator);
                             break;
                         case ApplicableOperatingSystemsValue:
-                            individual.ApplyOS = GetApplyOSList(uxspNavigator);
+                            individual.ApplyOS = GetApplyOSList(individualNavigator);
                             break;
                         case IndividualManufacturer:
-                            individual.Manufacture = GetValueProperty(uxspNavigator);                          
+                            individual.Manufacture = GetValueProperty(individualNavigator);                          
                             break;
                         case IndividualSize:
                             // Size must parse as a 64-bit integer. Otherwise the exception reaches
                             // the caller.
-                            individual.Size = Convert.ToInt64(GetValueProperty(uxspNavigator));
+                            individual.Size = Convert.ToInt64(GetValueProperty(individualNavigator));
                             break;
                         case LocalUpdateSelection:
-                            individual.UpdateSelection = GetValueProperty(uxspNavigator);
+                            individual.UpdateSelection = GetValueProperty(individualNavigator);
                             break;
                         case Payload:
-                            individual.Payload = GetValueProperty(uxspNavigator);
+                            individual.Payload = GetValueProperty(individualNavigator);
                             break;
                         case MinFlashModule:
-                            individual.MinFlashModule = GetValueProperty(uxspNavigator);
+                            individual.MinFlashModule = GetValueProperty(individualNavigator);
                             break;
                         case CoReq:
-                            individual.CoReq = GetValueList(uxspNavigator);
+                            individual.CoReq = GetValueList(individualNavigator);
                             break;
                         case PreReq:
-                            individual.PreReq = GetValueList(uxspNavigator);
+                            individual.PreReq = GetValueList(individualNavigator);
                             break;
                         case Supersede:
-                            individual.Supersede = GetValueList(uxspNavigator);
+                            individual.Supersede = GetValueList(individualNavigator);
                             break;
                         default:
                             break;
 
                     }
-                } while (uxspNavigator.MoveToNext());
+                } while (individualNavigator.MoveToNext());
 
                 // The three ordered lists are combined only after the loop, because their
                 // properties can appear in any order.
@@ -1572,7 +1572,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             if (IsIncludeMachineType(navigator, PackageType.Individual, machineType))
             {
                 individual = new IndividualInfo();
-                XPathNavigator uxspNavigator = navigator.SelectSingleNode("//" +
+                XPathNavigator individualNavigator = navigator.SelectSingleNode("//" +
                                                 MESSAGENode +
                                                 "/" +
                                                 SIMPLEREQNode +
@@ -1587,18 +1587,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                                 "= '" +
                                                 IBMPSG_SystemUpdateElementValue +
                                                 "']");
-                if (uxspNavigator != null && uxspNavigator.MoveToFirstChild())
+                if (individualNavigator != null && individualNavigator.MoveToFirstChild())
                 {
                     do
                     {
-                        switch (uxspNavigator.GetAttribute(NAMEAtt, String.Empty))
+                        switch (individualNavigator.GetAttribute(NAMEAtt, String.Empty))
                         {
                             case NameValue:
-                                individual.Name = GetValueProperty(uxspNavigator);
+                                individual.Name = GetValueProperty(individualNavigator);
                                 break;
                             case VersionValue:
 
-                                individual.Version = GetValueProperty(uxspNavigator);                             
+                                individual.Version = GetValueProperty(individualNavigator);                             
                                 // Unlike the full parser, this keeps only the text before the
                                 // first hyphen of the space-cut version, then drops one trailing
                                 // non-digit, e.g. "1.2a-3" becomes "1.2".
@@ -1625,14 +1625,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                 }
                                 break;
                             case IdentificationCodeValue:
-                                individual.ID = GetValueProperty(uxspNavigator);
+                                individual.ID = GetValueProperty(individualNavigator);
                                 individual.XMLFileName = individual.ID + XMLSuffix;
                                 break;
                             case CategoryValue:
-                                individual.Category = GetValueProperty(uxspNavigator);
+                                individual.Category = GetValueProperty(individualNavigator);
                                 break;
                             case RebootRequiredValue:
-                                String reboot = GetValueProperty(uxspNavigator);
+                                String reboot = GetValueProperty(individualNavigator);
                                 try
                                 {
                                     individual.RebootRequired = int.Parse(reboot);
@@ -1647,7 +1647,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                 break;
 
                         }
-                    } while (uxspNavigator.MoveToNext());
+                    } while (individualNavigator.MoveToNext());
                 }
             }
             return individual;
