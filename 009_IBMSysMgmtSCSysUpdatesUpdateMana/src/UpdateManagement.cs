@@ -77,7 +77,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
         private static Object lockObj = new Object();
 
-        private static ILog log = LogManager.GetLogObject("IBM.SysMgmt.SC.SysUpdates.UpdateManager");
+        private static ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
         #endregion
 
         #region property
