@@ -125,10 +125,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns>The categories of updates organized based on type and/or operating system.</returns>
         public static Hashtable CheckMachineTypeListFromLocalFolder(string folderName)
         {
-            Hashtable machineTypes = new Hashtable();
-            Locations location = Locations.LOCAL;
-            machineTypes = CheckMachineTypeListFromFolder(folderName, location);
-            return machineTypes;
+            return CheckMachineTypeListFromFolder(folderName, Locations.LOCAL);
         }
 
         /// <summary>
@@ -142,11 +139,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             log.Info("Check Updates From Folder " + folderName + " by " + machineType + " Machine Type");
 
             List<UpdateView> updatesList = new List<UpdateView>();
-            List<UpdateView> updatesListAll = null;
-
-            Locations location = Locations.LOCAL;
-
-            updatesListAll = CheckUpdatesViewFromFolderByMachineType(folderName, machineType, location);
+            List<UpdateView> updatesListAll = CheckUpdatesViewFromFolderByMachineType(folderName, machineType, Locations.LOCAL);
 
             if (updatesListAll != null && updatesListAll.Count > 0)
             {
@@ -184,12 +177,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
             log.Info("Check Updates From Folder " + folderName + " by " + machineType + " Machine Type");
 
-            List<UpdateView> updatesList = null;
-            Locations location = Locations.WEB;
-
-            updatesList = CheckUpdatesViewFromFolderByMachineType(folderName, machineType, location);
-
-            return updatesList;
+            return CheckUpdatesViewFromFolderByMachineType(folderName, machineType, Locations.WEB);
         }
 
        
@@ -392,8 +380,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         {
             log.Info("Add update " + packageID + " with the " + machineType + " machine type from " + folderPath + " local folder.");
             msg = "";            
-            Locations location = Locations.LOCAL;
-            return AddUpdatePackage(packageID,packType,machineType, folderPath, location, out msg);            
+            return AddUpdatePackage(packageID,packType,machineType, folderPath, Locations.LOCAL, out msg);            
         }
 
         /// <summary>
@@ -663,11 +650,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// </summary>
         public static UpdateView GetLastestLocalSEP(List<UpdateView> sepList)
         {
-            Locations location = Locations.LOCAL;
-            UpdateView sep = null;
-            sep = GetLastestSep(sepList, location);
-
-            return sep;
+            return GetLastestSep(sepList, Locations.LOCAL);
         }
 
         /// <summary>
@@ -684,14 +667,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         }
         public static bool IsSep(Update sep)
         {
-            bool ret = false;
-            string id = sep.ID;
-            ret = IsSep(id);
-            return ret;
+            return IsSep(sep.ID);
         }
         public static bool IsSep(UpdateView sep)
         {
-            bool ret = false;
             string id = "";
             if (sep.LocalUpdateExist)
             {
@@ -705,8 +684,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 id = sep.WSUSUpdateList[0].ID;
             }
-            ret = IsSep(id);
-            return ret;
+            return IsSep(id);
         }
 
 
@@ -841,12 +819,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns>The categories of updates organized based on type and/or operating system.</returns>
         public static Hashtable CheckMachineTypeListFromRemoteFolder(string folderName)
         {
-            Hashtable machineTypes = new Hashtable();
-            Locations location = Locations.WEB;
-
-            machineTypes = CheckMachineTypeListFromFolder(folderName, location);
-
-            return machineTypes;
+            return CheckMachineTypeListFromFolder(folderName, Locations.WEB);
         }
 
         public static bool AddRemoteUpdateViewPackage(string packageID, PackageType packType, string machineType, string folderPath, out string msg)
@@ -855,32 +828,22 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             
             msg = "";
 
-            Locations location = Locations.WEB;
-
-            return AddUpdatePackage(packageID, packType,machineType, folderPath, location, out msg);
+            return AddUpdatePackage(packageID, packType,machineType, folderPath, Locations.WEB, out msg);
         }
 
         public static bool RemoveRemoteUpdatePackageByNameMachine(string name, string machineType, UpdateArch arch, out string msg)
         {
-            bool ret = false;
-          
             msg = "";
 
             ///Remove Remote Update from updates list  
-            ret = DeleteUpdatesToHashtable(name, machineType, arch, Locations.WEB);
-
-            return ret;
+            return DeleteUpdatesToHashtable(name, machineType, arch, Locations.WEB);
         }
 
         public static bool RemoveRemoteUpdatePackageByMachine(string machineType, out string msg)
         {
-            bool ret = false;
-
             msg = "";            
 
-            ret = DeleteUpdatesToHashtable(machineType, Locations.WEB);
-           
-            return ret;
+            return DeleteUpdatesToHashtable(machineType, Locations.WEB);
         }
 
         /// <summary>
@@ -1240,13 +1203,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         public static bool TestWSUSServerConnection(string ip, int port, bool ssl, out int state, out string msg)
         {
-            bool ret = false;
             state = 0;
             msg = "";
 
-            ret = WSUSManagement.TestConnectionWithWSUS(ip, port, ssl, out state, out msg);
-
-            return ret;
+            return WSUSManagement.TestConnectionWithWSUS(ip, port, ssl, out state, out msg);
         }
 
         /// <summary>
@@ -1345,7 +1305,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
         public static bool TestOutboundConnection(string host, int port, bool auth, string userName, string pwd, out string msg)
         {
-            bool ret = false;
             InternetConnection.HostName = host;
             InternetConnection.Port = port;
             InternetConnection.Authenticate = auth;
@@ -1355,9 +1314,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 InternetConnection.AuthUserPassword = pwd;
             }
 
-            ret = InternetConnection.TestConnection(out msg);
-
-            return ret;
+            return InternetConnection.TestConnection(out msg);
         }
 
         /// <summary>
@@ -2995,9 +2952,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         static internal string GetWsusUpdateMachineType(string MT)
         {
-            string MachineType = "";
-            MachineType = MT;
-            return MachineType;
+            return MT;
         }
 
         /// <summary>
@@ -3074,8 +3029,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         static internal string GetWsusUpdateManufacturer(string Description)
         {
-            string Manufacturer = "";
-            return Manufacturer;
+            return "";
         }
 
         /// <summary>
