@@ -554,7 +554,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         {
             bool ret = false;
 
-            SeqPackageInfo seqPackage = new SeqPackageInfo(); ;
+            SeqPackageInfo seqPackage;
             msg = "";
 
             if (individualList == null || individualList.Count == 0)
@@ -586,9 +586,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 }
             }
 
-            Locations location = Locations.LOCAL;
-            
-            ret = CreateSequenceUpdate(name, machineType, id, path, location, individualList, out seqPackage);
+            ret = CreateSequenceUpdate(name, machineType, id, path, Locations.LOCAL, individualList, out seqPackage);
 
             if (ret)
             {
@@ -2402,20 +2400,19 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         private static bool SeqSerializer(SeqPackageInfo seq, string path)
         {
             ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
-            string sSerializerPath = path;
-            if (sSerializerPath != string.Empty)
+            if (path != string.Empty)
             {
                 FileStream fs = null;
                 try
                 {
                     if (File.Exists(path) == false)
                     {
-                       fs = new FileStream(sSerializerPath, System.IO.FileMode.Create);
+                       fs = new FileStream(path, System.IO.FileMode.Create);
                         
                     }
                     else
                     {
-                        fs = new FileStream(sSerializerPath, System.IO.FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+                        fs = new FileStream(path, System.IO.FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
                         fs.SetLength(0);
                     }
                     fs.Close();
@@ -2469,12 +2466,11 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         static internal List<OrderedInfo> GetOrderedListBySeqIndividualList(List<Update> individualList)
         {
-            List<OrderedInfo> orderedList = new List<OrderedInfo>();
             List<OrderedInfo> listOri = new List<OrderedInfo>();
             List<OrderedInfo> listOrdered = new List<OrderedInfo>();
             for (int i = 0; i < individualList.Count; i++)
             {
-                Update indPackage = (Update)individualList[i];
+                Update indPackage = individualList[i];
                 listOri = indPackage.OrderedInfoList;
                 if (listOrdered == null || listOrdered.Count == 0)
                 {
@@ -2502,21 +2498,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     }
                 }
             }
-            orderedList = listOrdered;
-
-            return orderedList;
+            return listOrdered;
         }
         /// <summary>
         /// Same merge as above for IndividualInfo items.
         /// </summary>
         static internal List<OrderedInfo> GetOrderedListBySeqIndividualList(List<IndividualInfo> individualList)
         {
-            List<OrderedInfo> orderedList = new List<OrderedInfo>();
             List<OrderedInfo> listOri = new List<OrderedInfo>();
             List<OrderedInfo> listOrdered = new List<OrderedInfo>();
             for (int i = 0; i < individualList.Count; i++)
             {
-                IndividualInfo indPackage = (IndividualInfo)individualList[i];
+                IndividualInfo indPackage = individualList[i];
                 listOri = indPackage.OrderedInfoList;
                 if (listOrdered == null || listOrdered.Count == 0)
                 {
@@ -2544,9 +2537,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     }
                 }
             }
-            orderedList = listOrdered;
-
-            return orderedList;
+            return listOrdered;
         }
     
         /// <summary>
@@ -2559,7 +2550,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             List<Update> packageList = new List<Update>();
             List<IndividualInfo> individualList = null;
             string seqPath = seqPackage.FolderPath + "\\" + seqPackage.XmlFile;
-            SeqPackageInfo seqInfo = ((SeqPackageInfo)GetSequenceInfoFromXML(seqPath));
+            SeqPackageInfo seqInfo = GetSequenceInfoFromXML(seqPath);
             if (seqInfo != null)
             {
                 individualList = seqInfo.PackageList;
@@ -2606,10 +2597,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 seqInfo = DeSeqSerializer(strSeqFullPath);
             }
 
-            if (seqInfo == null)
-            {
-                return null;
-            }
             return seqInfo;
         }
 
@@ -2675,8 +2662,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             object obj = null;
             if (GetUpdatesFromHashtable(seqUpdate.Name, seqUpdate.MachineType, seqUpdate.Arch, seqUpdate.Location, seqUpdate.ID, out obj))
             {
-                UpdateBase uxspInfo = (UpdateBase)obj;
-                orderedList = ((SeqPackageInfo)uxspInfo).OrderedInfoList;                         
+                orderedList = ((SeqPackageInfo)obj).OrderedInfoList;
             }
 
             return orderedList;
