@@ -2144,12 +2144,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             string sepID2 = sep2.ID;
             string sepPath1 = sep1.FolderPath;
             string sepPath2 = sep2.FolderPath;
-            string meessage = "";
             string machineType1 = sep1.MachineType;
             string machineType2 = sep2.MachineType;
             string arch1 = "x86";
             string arch2 = "x86";
-            string sarch = "x86";
             int Result = -1;
             int CatIsianResult = -1;//0: catalog is consistent; -1: tool exec faild; 1, need be catalog;
 
@@ -2159,8 +2157,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 return -1;
             }
-
-            meessage = machineType1;
 
             if (sepID1.LastIndexOf("64") > -1)
             {
@@ -2175,8 +2171,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 return -1;
             }
-
-            sarch = arch1;
 
             // Each package's XML is copied into its own folder under the relative "temp/" path,
             // which resolves against the process working directory. Any earlier folder of that
@@ -2213,7 +2207,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             sepPath2 = sepTemp2;
 
             //exec the sep command line to compare the  sep package with the local extract sepPath;
-            Result = SepToolCompareResult(sepPath1, sepPath2, meessage, sarch);
+            Result = SepToolCompareResult(sepPath1, sepPath2, machineType1, arch1);
             log.Info("sep tool compare result, return code: " + Result.ToString());
             if (Result != -1)
             {
