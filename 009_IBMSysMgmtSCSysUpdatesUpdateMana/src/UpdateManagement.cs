@@ -1377,7 +1377,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
             object obj = null;
 
-            UpdateBase uxsp = null;
+            UpdateBase localUpdate = null;
 
             string strMsg = "";
 
@@ -1390,10 +1390,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 if (GetUpdatesFromHashtable(info.name, machineType, info.arch, Locations.LOCAL, info.localId, out obj))
                 {
-                    uxsp = (UpdateBase)obj;
+                    localUpdate = (UpdateBase)obj;
 
-                    fileName = uxsp.XMLFileName;
-                    filePath = uxsp.FolderPath;
+                    fileName = localUpdate.XMLFileName;
+                    filePath = localUpdate.FolderPath;
                     file = filePath + "\\" + fileName;
 
                     #region hashtable
