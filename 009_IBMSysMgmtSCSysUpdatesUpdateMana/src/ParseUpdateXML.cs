@@ -377,7 +377,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             // caller.
             if (System.IO.File.Exists(xmlName))
             {
-                UXSPInfo uxspInfo = new UXSPInfo();
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
@@ -388,9 +387,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
-                uxspInfo = GetPropertiesOfUXSP(myNavigator);
-
-                return uxspInfo;
+                return GetPropertiesOfUXSP(myNavigator);
             }
             return null;
         }
@@ -712,7 +709,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             // the sequence.
             if (System.IO.File.Exists(xmlName))
             {
-                IndividualInfo individual = new IndividualInfo();
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.XmlResolver = null;
                 settings.ValidationType = ValidationType.None;
@@ -723,9 +719,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 myreader.Close();
                 XPathNavigator myNavigator = myDoc.CreateNavigator();
 
-                individual = GetPropertiesOfIndividual(myNavigator);
-
-                return individual;
+                return GetPropertiesOfIndividual(myNavigator);
             }
             return null;
         }
@@ -854,7 +848,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             List<OperatingSystemType> opList = new List<OperatingSystemType>();
             List<OSArchitecture> oaList = new List<OSArchitecture>();
            
-            XPathNavigator uxspNavigator = navigator.SelectSingleNode("//" +
+            XPathNavigator individualNavigator = navigator.SelectSingleNode("//" +
                                             MESSAGENode +
                                             "/" +
                                             SIMPLEREQNode +
@@ -869,18 +863,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                             "= '" +
                                             IBMPSG_SystemUpdateElementValue +
                                             "']");
-            if (uxspNavigator != null && uxspNavigator.MoveToFirstChild())
+            if (individualNavigator != null && individualNavigator.MoveToFirstChild())
             {
                 do
                 {
-                    switch (uxspNavigator.GetAttribute(NAMEAtt, String.Empty))
+                    switch (individualNavigator.GetAttribute(NAMEAtt, String.Empty))
                     {
                         case NameValue:
-                            individual.Name = GetValueProperty(uxspNavigator);
+                            individual.Name = GetValueProperty(individualNavigator);
                             break;
                         case VersionValue:
                             
-                            individual.Version = GetValueProperty(uxspNavigator);
+                            individual.Version = GetValueProperty(individualNavigator);
                             keyValue = individual.Version;
                             try
                             {
@@ -949,20 +943,20 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
                             break;
                         case BuildNumberValue:
-                            individual.BuildNumber = GetValueProperty(uxspNavigator);
+                            individual.BuildNumber = GetValueProperty(individualNavigator);
                             break;
                         case DescriptionValue:
-                            individual.Description = GetValueProperty(uxspNavigator);
+                            individual.Description = GetValueProperty(individualNavigator);
                             break;
                         case IdentificationCodeValue:
-                            individual.ID = GetValueProperty(uxspNavigator);
+                            individual.ID = GetValueProperty(individualNavigator);
                             individual.XMLFileName = individual.ID + XMLSuffix;
                             break;
                         case IndividualReadMeValue:
-                            individual.ReadMeFile = GetValueProperty(uxspNavigator);
+                            individual.ReadMeFile = GetValueProperty(individualNavigator);
                             break;
                         case ReleaseDateValue:
-                            String releaseDate = GetValueProperty(uxspNavigator);
+                            String releaseDate = GetValueProperty(individualNavigator);
                             // releaseDate must be at least eight digits: four for the year, then
                             // two for the month, then two for the day. Shorter or non-numeric text
                             // throws, and this method does not catch it.
@@ -972,10 +966,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                             individual.ReleaseTime = new System.DateTime(int.Parse(year), int.Parse(month), int.Parse(day));
                             break;
                         case CategoryValue:
-                            individual.Category = GetValueProperty(uxspNavigator);
+                            individual.Category = GetValueProperty(individualNavigator);
                             break;
                         case RebootRequiredValue:
-                            String reboot = GetValueProperty(uxspNavigator);
+                            String reboot = GetValueProperty(individualNavigator);
                             try
                             {
                                 individual.RebootRequired = int.Parse(reboot);
@@ -986,69 +980,69 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                             }
                             break;
                         case OrderedMachineTypeListValue:
-                            machineTypeList = GetOrderedMachineTypeList(uxspNavigator);                                                                                   
+                            machineTypeList = GetOrderedMachineTypeList(individualNavigator);                                                                                   
                             break;
                         case OrderedOSListValue:
-                            opList = GetOrderedOSList(uxspNavigator);
+                            opList = GetOrderedOSList(individualNavigator);
                             break;
                         case OrderedOSArchitectureListValue:
-                            oaList = GetOrderedOSArchitectureList(uxspNavigator);  
+                            oaList = GetOrderedOSArchitectureList(individualNavigator);  
                             break;
                         case IndividualChangeHistoryFile:
-                            individual.ChangeFile = GetValueProperty(uxspNavigator);                          
+                            individual.ChangeFile = GetValueProperty(individualNavigator);                          
                             break;
                         case InstallCommandLine:     
-                            individual.InstallCMD = GetValueProperty(uxspNavigator);                            
+                            individual.InstallCMD = GetValueProperty(individualNavigator);                            
                             break;
                         case InstallDirectory:
-                            individual.InstallDir = GetValueProperty(uxspNavigator);
+                            individual.InstallDir = GetValueProperty(individualNavigator);
                             break;
                         case InstallLog:
-                            individual.InstallLog = GetValueProperty(uxspNavigator);
+                            individual.InstallLog = GetValueProperty(individualNavigator);
                             break;
                         case InstallationNotes:
-                            individual.InstallNotes = GetValueProperty(uxspNavigator);
+                            individual.InstallNotes = GetValueProperty(individualNavigator);
                             break;
                         case UninstallCommandLine:
-                            individual.UnInstallCMD = GetValueProperty(uxspNavigator);
+                            individual.UnInstallCMD = GetValueProperty(individualNavigator);
                             break;
                         case UnattendedInstallCommandLine:
-                            individual.UnattendedInstallCMD = GetValueProperty(uxspNavigator);
+                            individual.UnattendedInstallCMD = GetValueProperty(individualNavigator);
                             break;
                         case ApplicableOperatingSystemsValue:
-                            individual.ApplyOS = GetApplyOSList(uxspNavigator);
+                            individual.ApplyOS = GetApplyOSList(individualNavigator);
                             break;
                         case IndividualManufacturer:
-                            individual.Manufacture = GetValueProperty(uxspNavigator);                          
+                            individual.Manufacture = GetValueProperty(individualNavigator);                          
                             break;
                         case IndividualSize:
                             // Size must parse as a 64-bit integer. Otherwise the exception reaches
                             // the caller.
-                            individual.Size = Convert.ToInt64(GetValueProperty(uxspNavigator));
+                            individual.Size = Convert.ToInt64(GetValueProperty(individualNavigator));
                             break;
                         case LocalUpdateSelection:
-                            individual.UpdateSelection = GetValueProperty(uxspNavigator);
+                            individual.UpdateSelection = GetValueProperty(individualNavigator);
                             break;
                         case Payload:
-                            individual.Payload = GetValueProperty(uxspNavigator);
+                            individual.Payload = GetValueProperty(individualNavigator);
                             break;
                         case MinFlashModule:
-                            individual.MinFlashModule = GetValueProperty(uxspNavigator);
+                            individual.MinFlashModule = GetValueProperty(individualNavigator);
                             break;
                         case CoReq:
-                            individual.CoReq = GetValueList(uxspNavigator);
+                            individual.CoReq = GetValueList(individualNavigator);
                             break;
                         case PreReq:
-                            individual.PreReq = GetValueList(uxspNavigator);
+                            individual.PreReq = GetValueList(individualNavigator);
                             break;
                         case Supersede:
-                            individual.Supersede = GetValueList(uxspNavigator);
+                            individual.Supersede = GetValueList(individualNavigator);
                             break;
                         default:
                             break;
 
                     }
-                } while (uxspNavigator.MoveToNext());
+                } while (individualNavigator.MoveToNext());
 
                 // The three ordered lists are combined only after the loop, because their
                 // properties can appear in any order.
@@ -1132,58 +1126,58 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 XmlElement id = xmlDoc.CreateElement(SeqID);
                 id.InnerText = seq.ID;
                 packageInfo.AppendChild(id);
-                XmlElement version = (XmlElement)xmlDoc.CreateElement(SeqVersion);
+                XmlElement version = xmlDoc.CreateElement(SeqVersion);
                 version.InnerText = seq.Version;
                 packageInfo.AppendChild(version);
-                XmlElement originVersion = (XmlElement)xmlDoc.CreateElement(SeqOriginalVersion);
+                XmlElement originVersion = xmlDoc.CreateElement(SeqOriginalVersion);
                 originVersion.InnerText = seq.OriginalVersion;
                 packageInfo.AppendChild(originVersion);
-                XmlElement nameElem = (XmlElement)xmlDoc.CreateElement(SeqName);
+                XmlElement nameElem = xmlDoc.CreateElement(SeqName);
                 nameElem.InnerText = seq.Name;
                 packageInfo.AppendChild(nameElem);
-                XmlElement description = (XmlElement)xmlDoc.CreateElement(SeqDescription);
+                XmlElement description = xmlDoc.CreateElement(SeqDescription);
                 description.InnerText = seq.Description;
                 packageInfo.AppendChild(description);
-                XmlElement mt = (XmlElement)xmlDoc.CreateElement(SeqMachineType);
+                XmlElement mt = xmlDoc.CreateElement(SeqMachineType);
                 mt.InnerText = seq.MachineType;
                 packageInfo.AppendChild(mt);
-                XmlElement xmlName = (XmlElement)xmlDoc.CreateElement(SeqXMLFileName);
+                XmlElement xmlName = xmlDoc.CreateElement(SeqXMLFileName);
                 xmlName.InnerText = seq.XMLFileName;
                 packageInfo.AppendChild(xmlName);
-                XmlElement changeFile = (XmlElement)xmlDoc.CreateElement(SeqChangeFile);
+                XmlElement changeFile = xmlDoc.CreateElement(SeqChangeFile);
                 changeFile.InnerText = seq.ChangeFile;
                 packageInfo.AppendChild(changeFile);
-                XmlElement readmeFile = (XmlElement)xmlDoc.CreateElement(SeqReadMeFile);
+                XmlElement readmeFile = xmlDoc.CreateElement(SeqReadMeFile);
                 readmeFile.InnerText = seq.ReadMeFile;
                 packageInfo.AppendChild(readmeFile);
-                XmlElement isExisted = (XmlElement)xmlDoc.CreateElement(SeqIsExisted);
+                XmlElement isExisted = xmlDoc.CreateElement(SeqIsExisted);
                 // Booleans are written with ToString ("True"/"False"), which Convert.ToBoolean in
                 // ParseSeqXML accepts.
                 isExisted.InnerText = seq.IsExisted.ToString();
                 packageInfo.AppendChild(isExisted);
-                XmlElement isSelected = (XmlElement)xmlDoc.CreateElement(SeqIsSelected);
+                XmlElement isSelected = xmlDoc.CreateElement(SeqIsSelected);
                 isSelected.InnerText = seq.IsSelected.ToString();
                 packageInfo.AppendChild(isSelected);
-                XmlElement isExpired = (XmlElement)xmlDoc.CreateElement(SeqIsExpired);
+                XmlElement isExpired = xmlDoc.CreateElement(SeqIsExpired);
                 // Enums are written by name so that Enum.Parse in ParseSeqXML can read them back.
                 // Renaming an enum member breaks files that were already saved.
                 isExpired.InnerText = seq.IsExpired.ToString();
                 packageInfo.AppendChild(isExpired);
-                XmlElement arch = (XmlElement)xmlDoc.CreateElement(SeqUpdateArch);
+                XmlElement arch = xmlDoc.CreateElement(SeqUpdateArch);
                 arch.InnerText = seq.Arch.ToString();
                 packageInfo.AppendChild(arch);
-                XmlElement seqPackageList = (XmlElement)xmlDoc.CreateElement(SeqPackageList);
+                XmlElement seqPackageList = xmlDoc.CreateElement(SeqPackageList);
                 packageInfo.AppendChild(seqPackageList);
                 foreach (IndividualInfo individualInfo in seq.PackageList)
                 {
                     // Only ID and machine type are stored per package. On reading, each package's
                     // folder falls back to the sequence file's own directory.
-                    XmlElement seqIndividualInfo = (XmlElement)xmlDoc.CreateElement(SeqIndividualInfo);
+                    XmlElement seqIndividualInfo = xmlDoc.CreateElement(SeqIndividualInfo);
                     seqPackageList.AppendChild(seqIndividualInfo);
-                    XmlElement individualID = (XmlElement)xmlDoc.CreateElement(SeqIndividualID);
+                    XmlElement individualID = xmlDoc.CreateElement(SeqIndividualID);
                     individualID.InnerText = individualInfo.ID;
                     seqIndividualInfo.AppendChild(individualID);
-                    XmlElement machineType = (XmlElement)xmlDoc.CreateElement(SeqMachineTypeInfoType);
+                    XmlElement machineType = xmlDoc.CreateElement(SeqMachineTypeInfoType);
                     machineType.InnerText = individualInfo.MachineType;
                     seqIndividualInfo.AppendChild(machineType);
                 }
@@ -1578,7 +1572,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             if (IsIncludeMachineType(navigator, PackageType.Individual, machineType))
             {
                 individual = new IndividualInfo();
-                XPathNavigator uxspNavigator = navigator.SelectSingleNode("//" +
+                XPathNavigator individualNavigator = navigator.SelectSingleNode("//" +
                                                 MESSAGENode +
                                                 "/" +
                                                 SIMPLEREQNode +
@@ -1593,18 +1587,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                                 "= '" +
                                                 IBMPSG_SystemUpdateElementValue +
                                                 "']");
-                if (uxspNavigator != null && uxspNavigator.MoveToFirstChild())
+                if (individualNavigator != null && individualNavigator.MoveToFirstChild())
                 {
                     do
                     {
-                        switch (uxspNavigator.GetAttribute(NAMEAtt, String.Empty))
+                        switch (individualNavigator.GetAttribute(NAMEAtt, String.Empty))
                         {
                             case NameValue:
-                                individual.Name = GetValueProperty(uxspNavigator);
+                                individual.Name = GetValueProperty(individualNavigator);
                                 break;
                             case VersionValue:
 
-                                individual.Version = GetValueProperty(uxspNavigator);                             
+                                individual.Version = GetValueProperty(individualNavigator);                             
                                 // Unlike the full parser, this keeps only the text before the
                                 // first hyphen of the space-cut version, then drops one trailing
                                 // non-digit, e.g. "1.2a-3" becomes "1.2".
@@ -1631,14 +1625,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                 }
                                 break;
                             case IdentificationCodeValue:
-                                individual.ID = GetValueProperty(uxspNavigator);
+                                individual.ID = GetValueProperty(individualNavigator);
                                 individual.XMLFileName = individual.ID + XMLSuffix;
                                 break;
                             case CategoryValue:
-                                individual.Category = GetValueProperty(uxspNavigator);
+                                individual.Category = GetValueProperty(individualNavigator);
                                 break;
                             case RebootRequiredValue:
-                                String reboot = GetValueProperty(uxspNavigator);
+                                String reboot = GetValueProperty(individualNavigator);
                                 try
                                 {
                                     individual.RebootRequired = int.Parse(reboot);
@@ -1653,7 +1647,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                                 break;
 
                         }
-                    } while (uxspNavigator.MoveToNext());
+                    } while (individualNavigator.MoveToNext());
                 }
             }
             return individual;

@@ -77,7 +77,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
         private static Object lockObj = new Object();
 
-        private static ILog log = LogManager.GetLogObject("IBM.SysMgmt.SC.SysUpdates.UpdateManager");
+        private static ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
         #endregion
 
         #region property
@@ -125,10 +125,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns>The categories of updates organized based on type and/or operating system.</returns>
         public static Hashtable CheckMachineTypeListFromLocalFolder(string folderName)
         {
-            Hashtable machineTypes = new Hashtable();
-            Locations location = Locations.LOCAL;
-            machineTypes = CheckMachineTypeListFromFolder(folderName, location);
-            return machineTypes;
+            return CheckMachineTypeListFromFolder(folderName, Locations.LOCAL);
         }
 
         /// <summary>
@@ -142,11 +139,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             log.Info("Check Updates From Folder " + folderName + " by " + machineType + " Machine Type");
 
             List<UpdateView> updatesList = new List<UpdateView>();
-            List<UpdateView> updatesListAll = null;
-
-            Locations location = Locations.LOCAL;
-
-            updatesListAll = CheckUpdatesViewFromFolderByMachineType(folderName, machineType, location);
+            List<UpdateView> updatesListAll = CheckUpdatesViewFromFolderByMachineType(folderName, machineType, Locations.LOCAL);
 
             if (updatesListAll != null && updatesListAll.Count > 0)
             {
@@ -184,12 +177,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
             log.Info("Check Updates From Folder " + folderName + " by " + machineType + " Machine Type");
 
-            List<UpdateView> updatesList = null;
-            Locations location = Locations.WEB;
-
-            updatesList = CheckUpdatesViewFromFolderByMachineType(folderName, machineType, location);
-
-            return updatesList;
+            return CheckUpdatesViewFromFolderByMachineType(folderName, machineType, Locations.WEB);
         }
 
        
@@ -392,8 +380,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         {
             log.Info("Add update " + packageID + " with the " + machineType + " machine type from " + folderPath + " local folder.");
             msg = "";            
-            Locations location = Locations.LOCAL;
-            return AddUpdatePackage(packageID,packType,machineType, folderPath, location, out msg);            
+            return AddUpdatePackage(packageID,packType,machineType, folderPath, Locations.LOCAL, out msg);            
         }
 
         /// <summary>
@@ -567,7 +554,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         {
             bool ret = false;
 
-            SeqPackageInfo seqPackage = new SeqPackageInfo(); ;
+            SeqPackageInfo seqPackage;
             msg = "";
 
             if (individualList == null || individualList.Count == 0)
@@ -599,9 +586,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 }
             }
 
-            Locations location = Locations.LOCAL;
-            
-            ret = CreateSequenceUpdate(name, machineType, id, path, location, individualList, out seqPackage);
+            ret = CreateSequenceUpdate(name, machineType, id, path, Locations.LOCAL, individualList, out seqPackage);
 
             if (ret)
             {
@@ -663,11 +648,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// </summary>
         public static UpdateView GetLastestLocalSEP(List<UpdateView> sepList)
         {
-            Locations location = Locations.LOCAL;
-            UpdateView sep = null;
-            sep = GetLastestSep(sepList, location);
-
-            return sep;
+            return GetLastestSep(sepList, Locations.LOCAL);
         }
 
         /// <summary>
@@ -684,14 +665,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         }
         public static bool IsSep(Update sep)
         {
-            bool ret = false;
-            string id = sep.ID;
-            ret = IsSep(id);
-            return ret;
+            return IsSep(sep.ID);
         }
         public static bool IsSep(UpdateView sep)
         {
-            bool ret = false;
             string id = "";
             if (sep.LocalUpdateExist)
             {
@@ -705,8 +682,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 id = sep.WSUSUpdateList[0].ID;
             }
-            ret = IsSep(id);
-            return ret;
+            return IsSep(id);
         }
 
 
@@ -841,12 +817,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns>The categories of updates organized based on type and/or operating system.</returns>
         public static Hashtable CheckMachineTypeListFromRemoteFolder(string folderName)
         {
-            Hashtable machineTypes = new Hashtable();
-            Locations location = Locations.WEB;
-
-            machineTypes = CheckMachineTypeListFromFolder(folderName, location);
-
-            return machineTypes;
+            return CheckMachineTypeListFromFolder(folderName, Locations.WEB);
         }
 
         public static bool AddRemoteUpdateViewPackage(string packageID, PackageType packType, string machineType, string folderPath, out string msg)
@@ -855,32 +826,22 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             
             msg = "";
 
-            Locations location = Locations.WEB;
-
-            return AddUpdatePackage(packageID, packType,machineType, folderPath, location, out msg);
+            return AddUpdatePackage(packageID, packType,machineType, folderPath, Locations.WEB, out msg);
         }
 
         public static bool RemoveRemoteUpdatePackageByNameMachine(string name, string machineType, UpdateArch arch, out string msg)
         {
-            bool ret = false;
-          
             msg = "";
 
             ///Remove Remote Update from updates list  
-            ret = DeleteUpdatesToHashtable(name, machineType, arch, Locations.WEB);
-
-            return ret;
+            return DeleteUpdatesToHashtable(name, machineType, arch, Locations.WEB);
         }
 
         public static bool RemoveRemoteUpdatePackageByMachine(string machineType, out string msg)
         {
-            bool ret = false;
-
             msg = "";            
 
-            ret = DeleteUpdatesToHashtable(machineType, Locations.WEB);
-           
-            return ret;
+            return DeleteUpdatesToHashtable(machineType, Locations.WEB);
         }
 
         /// <summary>
@@ -1240,13 +1201,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         public static bool TestWSUSServerConnection(string ip, int port, bool ssl, out int state, out string msg)
         {
-            bool ret = false;
             state = 0;
             msg = "";
 
-            ret = WSUSManagement.TestConnectionWithWSUS(ip, port, ssl, out state, out msg);
-
-            return ret;
+            return WSUSManagement.TestConnectionWithWSUS(ip, port, ssl, out state, out msg);
         }
 
         /// <summary>
@@ -1345,7 +1303,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
         public static bool TestOutboundConnection(string host, int port, bool auth, string userName, string pwd, out string msg)
         {
-            bool ret = false;
             InternetConnection.HostName = host;
             InternetConnection.Port = port;
             InternetConnection.Authenticate = auth;
@@ -1355,9 +1312,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 InternetConnection.AuthUserPassword = pwd;
             }
 
-            ret = InternetConnection.TestConnection(out msg);
-
-            return ret;
+            return InternetConnection.TestConnection(out msg);
         }
 
         /// <summary>
@@ -1422,7 +1377,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
 
             object obj = null;
 
-            UpdateBase uxsp = null;
+            UpdateBase localUpdate = null;
 
             string strMsg = "";
 
@@ -1435,10 +1390,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 if (GetUpdatesFromHashtable(info.name, machineType, info.arch, Locations.LOCAL, info.localId, out obj))
                 {
-                    uxsp = (UpdateBase)obj;
+                    localUpdate = (UpdateBase)obj;
 
-                    fileName = uxsp.XMLFileName;
-                    filePath = uxsp.FolderPath;
+                    fileName = localUpdate.XMLFileName;
+                    filePath = localUpdate.FolderPath;
                     file = filePath + "\\" + fileName;
 
                     #region hashtable
@@ -2189,12 +2144,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             string sepID2 = sep2.ID;
             string sepPath1 = sep1.FolderPath;
             string sepPath2 = sep2.FolderPath;
-            string meessage = "";
             string machineType1 = sep1.MachineType;
             string machineType2 = sep2.MachineType;
             string arch1 = "x86";
             string arch2 = "x86";
-            string sarch = "x86";
             int Result = -1;
             int CatIsianResult = -1;//0: catalog is consistent; -1: tool exec faild; 1, need be catalog;
 
@@ -2204,8 +2157,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 return -1;
             }
-
-            meessage = machineType1;
 
             if (sepID1.LastIndexOf("64") > -1)
             {
@@ -2220,8 +2171,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             {
                 return -1;
             }
-
-            sarch = arch1;
 
             // Each package's XML is copied into its own folder under the relative "temp/" path,
             // which resolves against the process working directory. Any earlier folder of that
@@ -2258,7 +2207,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             sepPath2 = sepTemp2;
 
             //exec the sep command line to compare the  sep package with the local extract sepPath;
-            Result = SepToolCompareResult(sepPath1, sepPath2, meessage, sarch);
+            Result = SepToolCompareResult(sepPath1, sepPath2, machineType1, arch1);
             log.Info("sep tool compare result, return code: " + Result.ToString());
             if (Result != -1)
             {
@@ -2445,20 +2394,19 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         private static bool SeqSerializer(SeqPackageInfo seq, string path)
         {
             ILog log = LogManager.GetLogObject(IBM_SYSTEMUPDATE_UPDATEMANAGER);
-            string sSerializerPath = path;
-            if (sSerializerPath != string.Empty)
+            if (path != string.Empty)
             {
                 FileStream fs = null;
                 try
                 {
                     if (File.Exists(path) == false)
                     {
-                       fs = new FileStream(sSerializerPath, System.IO.FileMode.Create);
+                       fs = new FileStream(path, System.IO.FileMode.Create);
                         
                     }
                     else
                     {
-                        fs = new FileStream(sSerializerPath, System.IO.FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+                        fs = new FileStream(path, System.IO.FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
                         fs.SetLength(0);
                     }
                     fs.Close();
@@ -2512,12 +2460,11 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         static internal List<OrderedInfo> GetOrderedListBySeqIndividualList(List<Update> individualList)
         {
-            List<OrderedInfo> orderedList = new List<OrderedInfo>();
             List<OrderedInfo> listOri = new List<OrderedInfo>();
             List<OrderedInfo> listOrdered = new List<OrderedInfo>();
             for (int i = 0; i < individualList.Count; i++)
             {
-                Update indPackage = (Update)individualList[i];
+                Update indPackage = individualList[i];
                 listOri = indPackage.OrderedInfoList;
                 if (listOrdered == null || listOrdered.Count == 0)
                 {
@@ -2545,21 +2492,18 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     }
                 }
             }
-            orderedList = listOrdered;
-
-            return orderedList;
+            return listOrdered;
         }
         /// <summary>
         /// Same merge as above for IndividualInfo items.
         /// </summary>
         static internal List<OrderedInfo> GetOrderedListBySeqIndividualList(List<IndividualInfo> individualList)
         {
-            List<OrderedInfo> orderedList = new List<OrderedInfo>();
             List<OrderedInfo> listOri = new List<OrderedInfo>();
             List<OrderedInfo> listOrdered = new List<OrderedInfo>();
             for (int i = 0; i < individualList.Count; i++)
             {
-                IndividualInfo indPackage = (IndividualInfo)individualList[i];
+                IndividualInfo indPackage = individualList[i];
                 listOri = indPackage.OrderedInfoList;
                 if (listOrdered == null || listOrdered.Count == 0)
                 {
@@ -2587,9 +2531,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                     }
                 }
             }
-            orderedList = listOrdered;
-
-            return orderedList;
+            return listOrdered;
         }
     
         /// <summary>
@@ -2602,7 +2544,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             List<Update> packageList = new List<Update>();
             List<IndividualInfo> individualList = null;
             string seqPath = seqPackage.FolderPath + "\\" + seqPackage.XmlFile;
-            SeqPackageInfo seqInfo = ((SeqPackageInfo)GetSequenceInfoFromXML(seqPath));
+            SeqPackageInfo seqInfo = GetSequenceInfoFromXML(seqPath);
             if (seqInfo != null)
             {
                 individualList = seqInfo.PackageList;
@@ -2649,10 +2591,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
                 seqInfo = DeSeqSerializer(strSeqFullPath);
             }
 
-            if (seqInfo == null)
-            {
-                return null;
-            }
             return seqInfo;
         }
 
@@ -2718,8 +2656,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
             object obj = null;
             if (GetUpdatesFromHashtable(seqUpdate.Name, seqUpdate.MachineType, seqUpdate.Arch, seqUpdate.Location, seqUpdate.ID, out obj))
             {
-                UpdateBase uxspInfo = (UpdateBase)obj;
-                orderedList = ((SeqPackageInfo)uxspInfo).OrderedInfoList;                         
+                orderedList = ((SeqPackageInfo)obj).OrderedInfoList;
             }
 
             return orderedList;
@@ -2995,9 +2932,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         static internal string GetWsusUpdateMachineType(string MT)
         {
-            string MachineType = "";
-            MachineType = MT;
-            return MachineType;
+            return MT;
         }
 
         /// <summary>
@@ -3074,8 +3009,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UpdateManager
         /// <returns></returns>
         static internal string GetWsusUpdateManufacturer(string Description)
         {
-            string Manufacturer = "";
-            return Manufacturer;
+            return "";
         }
 
         /// <summary>
