@@ -137,14 +137,14 @@ namespace IBM.SystemUpdate.SUAP.Container
         public static string UXSPVersionExtract(string v)
         {
             int i = 0;
-            int last_index = 0;
+            int segment_start = 0;
             int count = 0;
             // Finds the fourth underscore; the version sits between the fourth and fifth, so fewer
             // than five underscores leaves i at -1 and Substring throws.
             while (i != -1 && count < 4)
             {
-                last_index = i + 1;
-                i = v.IndexOf('_', last_index);
+                segment_start = i + 1;
+                i = v.IndexOf('_', segment_start);
                 if (-1 != i)
                     count++;
             }
@@ -152,7 +152,7 @@ namespace IBM.SystemUpdate.SUAP.Container
                 throw new Exception("Could not Get Version from UXSP UpdateID: " + v);
 
             // The segment must contain "-", and the text after the first one is the version.
-            string s = v.Substring(last_index, i - last_index);
+            string s = v.Substring(segment_start, i - segment_start);
             i = s.IndexOf('-');
             if (-1 != i)
                 return s.Substring(i + 1);
