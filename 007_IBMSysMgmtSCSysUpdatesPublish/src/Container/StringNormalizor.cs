@@ -41,7 +41,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Container
         public static string VersionNormalize(string v)
         {
             // An empty version is taken as "0", so it comes out as "0.0.0.0".
-            string _v = v.Length == 0 ? "0" : null;
+            string converted = v.Length == 0 ? "0" : null;
 
             //lower case
             int i;
@@ -49,47 +49,47 @@ namespace IBM.SysMgmt.SC.SysUpdates.Container
             {
                 if (Char.IsLetter(v[i]))
                 {
-                    char _c = Char.ToLower(v[i]);
+                    char c = Char.ToLower(v[i]);
                     // Each letter becomes its alphabet position plus 10, so "a" appends "10" and
                     // "B" appends "11"; "1a" gives "110".
-                    _v = _v + (_c - 'a' + 10);
+                    converted = converted + (c - 'a' + 10);
                 }
                 else
                 {
-                    _v = _v + v[i];
+                    converted = converted + v[i];
                 }
             }
 
             // Underscores and dashes count as separators too, so "6_20-1" is split like "6.20.1".
-            _v = _v.Replace('_', '.');
-            _v = _v.Replace('-', '.');
+            converted = converted.Replace('_', '.');
+            converted = converted.Replace('-', '.');
 
-            string __v = null;
-            int divider = 0;
-            int n = 0;
-            for (int j = 0; j < _v.Length; j++)
+            string normalized = null;
+            int dot_count = 0;
+            int segment_length = 0;
+            for (int j = 0; j < converted.Length; j++)
             {
-                if (_v[j] != '.')
+                if (converted[j] != '.')
                 {
-                    n++;
+                    segment_length++;
                     // Only the first five characters of each segment are kept, so "1234567.2"
                     // becomes "12345.2".
-                    if (n <= 5)
-                        __v += _v[j];
+                    if (segment_length <= 5)
+                        normalized += converted[j];
                 }
                 else
                 {
-                    n = 0;
-                    divider++;
-                    __v += '.';
+                    segment_length = 0;
+                    dot_count++;
+                    normalized += '.';
                 }
             }
 
-            for (int l = divider; l < 3; l++)
-                __v += ".0";
+            for (int l = dot_count; l < 3; l++)
+                normalized += ".0";
 
-            log.Info("Version normalize: " + v + " -> " + __v);
-            return __v;
+            log.Info("Version normalize: " + v + " -> " + normalized);
+            return normalized;
         }
 
         public static string BuildNumExtract(string v)
@@ -137,14 +137,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.Container
         public static string UXSPVersionExtract(string v)
         {
             int i = 0;
-            int _i = 0;
+            int segment_start = 0;
             int count = 0;
             // Finds the fourth underscore; the version sits between the fourth and fifth, so fewer
             // than five underscores leaves i at -1 and Substring throws.
             while (i != -1 && count < 4)
             {
-                _i = i + 1;
-                i = v.IndexOf('_', _i);
+                segment_start = i + 1;
+                i = v.IndexOf('_', segment_start);
                 if (-1 != i)
                     count++;
             }
@@ -152,7 +152,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.Container
                 throw new Exception("Could not Get Version from UXSP UpdateID: " + v);
 
             // The segment must contain "-", and the text after the first one is the version.
-            string s = v.Substring(_i, i - _i);
+            string s = v.Substring(segment_start, i - segment_start);
             i = s.IndexOf('-');
             if (-1 != i)
                 return s.Substring(i + 1);
