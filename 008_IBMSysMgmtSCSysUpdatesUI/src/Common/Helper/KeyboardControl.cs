@@ -1,8 +1,8 @@
 namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Helper
 {
     /// <summary>
-    /// Stand-in for the wizards' keyboard hook: a global Windows keyboard hook (user32) that
-    /// Mono does not offer. Starting and clearing it do nothing here.
+    /// The wizards' keyboard hook. A global Windows keyboard hook (user32) is not available
+    /// under Mono, so starting and clearing it do nothing here.
     /// </summary>
     public class KeyboardControl
     {

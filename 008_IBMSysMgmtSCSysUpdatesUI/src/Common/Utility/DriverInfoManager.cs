@@ -23,7 +23,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility
             // GB".
             float freeSizeValue = (float)dinfo.TotalFreeSpace;
             //(float)1073741824 (Byte) == (float)1GB
-            strDriverFree = ((float)freeSizeValue / (float)1073741824).ToString("f2") + " GB";
+            strDriverFree = (freeSizeValue / (float)1073741824).ToString("f2") + " GB";
             return strDriverFree;
         }
 
@@ -53,7 +53,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility
             // -1 means the path failed validation; an empty directory gives 0 and still prints "0
             // GB 0 MB 0 KB ".
             if (dirValue == -1)
-                return string.Empty; ;
+                return string.Empty;
             string strDirSize = (dirValue / 1073741824).ToString() + " GB " +
                 (dirValue / 1048576 % 1024).ToString() + " MB " + (dirValue / 1024 % 1024).ToString() + " KB ";
             return strDirSize;

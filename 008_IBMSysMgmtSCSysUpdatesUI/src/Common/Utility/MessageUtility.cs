@@ -64,8 +64,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility
                 msgTitle = LanguageManager.GetMessage("Msg_00323");
             }
 
-            MessageEntity msg = new MessageEntity(msgTitle, msgText, msgType);
-            return msg;
+            return new MessageEntity(msgTitle, msgText, msgType);
         }
 
         public DialogResult ShowMessage(string caption, string text, string type)
@@ -97,8 +96,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility
 
         public DialogResult ShowMessage(MessageEntity msg)
         {
-            DialogResult result = ShowMessage(msg.Caption, msg.Text, msg.Type);
-            return result;
+            return ShowMessage(msg.Caption, msg.Text, msg.Type);
         }
     }
 }

@@ -12,9 +12,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.Common.Utility
         {
             try
             {
-                byte[] toEncryptedArray = null;
-
-                toEncryptedArray = System.Text.UTF8Encoding.UTF8.GetBytes(data.ToString());
+                byte[] toEncryptedArray = System.Text.UTF8Encoding.UTF8.GetBytes(data.ToString());
                 return System.Convert.ToBase64String(toEncryptedArray);
             }
             catch (Exception)
