@@ -73,8 +73,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                 lv.Items.Clear();
             }
             allMachineList.Clear();
-            List<ListViewItem> allItemList = new List<ListViewItem>();
-            allItemList = getAllMachines(systemList);
+            List<ListViewItem> allItemList = getAllMachines(systemList);
 
             foreach (ListViewItem item in allItemList)
             {
@@ -167,8 +166,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
             ILog log = LogManager.GetLogObject(UIConstants.LogName.ManageSystemsPL);
             log.Info("Function<getAllSupportSystems>: ");
             List<ListViewItem> allItems = new List<ListViewItem>();
-            Hashtable systemList = new Hashtable();
-            systemList = UpdateManagement.SupportMachineTypes;
+            Hashtable systemList = UpdateManagement.SupportMachineTypes;
 
             // The supported types table is assumed to be non-null; only its count is checked.
             if (systemList.Count != 0)

@@ -47,8 +47,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
         {
             ILog log = LogManager.GetLogObject(UIConst.LogName.PublishManagerPL);
             log.Info("Function<publish_getUpdateViewbyMachineType>: ");
-            List<UpdateView> _cacheListUpdateview = new List<UpdateView>();
-            _cacheListUpdateview = UpdateManager.UpdateManagement.GetUpdateViewListByMachineType(type);
+            List<UpdateView> _cacheListUpdateview = UpdateManager.UpdateManagement.GetUpdateViewListByMachineType(type);
             log.Info("Get selected updateview count is " + _cacheListUpdateview.Count);
             return _cacheListUpdateview;
         }
@@ -89,10 +88,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                 {
                     // Status row columns are name, ID, version, size in bytes, state; the ID must
                     // stay at index 1 for RemoveUpdateByID.
-                    ListViewItem itemForeover = new ListViewItem(new string[] { uv.Name, uv.LocalID, uv.LocalUpdate.Version,
+                    ListViewItem itemStatus = new ListViewItem(new string[] { uv.Name, uv.LocalID, uv.LocalUpdate.Version,
                         uv.LocalUpdate.SizeByte.ToString(), UpdatePublishState.queued.ToString() });
-                    itemForeover.ImageKey = UpdatePublishState.queued.ToString();
-                    _allPublishListview.Add(itemForeover);
+                    itemStatus.ImageKey = UpdatePublishState.queued.ToString();
+                    _allPublishListview.Add(itemStatus);
 
                     // Returned row has a different column order: name, version, size, ID.
                     ListViewItem itemPackage = new ListViewItem(new string[] { uv.Name, uv.LocalUpdate.Version,
@@ -116,10 +115,10 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
             {
                 if (uv.LocalUpdateExist == true)
                 {
-                    ListViewItem itemForeover = new ListViewItem(new string[] { uv.Name, uv.LocalID, uv.LocalUpdate.Version,
+                    ListViewItem itemStatus = new ListViewItem(new string[] { uv.Name, uv.LocalID, uv.LocalUpdate.Version,
                         uv.LocalUpdate.SizeByte.ToString(), UpdatePublishState.queued.ToString() });
-                    itemForeover.ImageKey = UpdatePublishState.queued.ToString();
-                    _allPublishListview.Add(itemForeover);
+                    itemStatus.ImageKey = UpdatePublishState.queued.ToString();
+                    _allPublishListview.Add(itemStatus);
 
                     ListViewItem itemPackage = new ListViewItem(new string[] { uv.Name, uv.LocalUpdate.Version,
                         uv.LocalUpdate.SizeByte.ToString() ,uv.LocalID});
@@ -195,8 +194,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
             }
             else
             {
-                List<UpdateView> _cacheListUpdateview = new List<UpdateView>();
-                _cacheListUpdateview = UpdateManager.UpdateManagement.GetUpdateViewListByMachineType(MT);
+                List<UpdateView> _cacheListUpdateview = UpdateManager.UpdateManagement.GetUpdateViewListByMachineType(MT);
                 foreach (UpdateView uv in _cacheListUpdateview)
                 {
                     if (UpdateManager.UpdateManagement.IsSep(uv))
@@ -226,11 +224,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
         /// </summary>
         private List<PublishUpdateInfo> checkSepPackage(List<PublishUpdateInfo> sepPack, string type, out string message)
         {
-            List<PublishUpdateInfo> cachesepPack = new List<PublishUpdateInfo>();
-            string msg;
-            cachesepPack = PublishManager.CheckPublishPrerequisite(sepPack, type, out msg);
-            message = msg;
-            return cachesepPack;
+            return PublishManager.CheckPublishPrerequisite(sepPack, type, out message);
         }
     }
 }

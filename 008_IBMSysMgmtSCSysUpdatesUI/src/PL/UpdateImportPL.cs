@@ -48,7 +48,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                         if (updateViewList!=null
                             && updateViewList.Count >0)
                         {
-                            string tmp="";
+                            string boundIds="";
                             for (int i = 0; i < updateViewList.Count; i++)
                             {
                                 // Only updates found locally get a row and an entry, which keeps
@@ -78,12 +78,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                                     }
                                     lv.Items.Add(lvItem);
                                     localUpdateViewList.Add(new ImportUpdateView(u, mt, folder) );
-                                    tmp += u.ID + " , ";
+                                    boundIds += u.ID + " , ";
                                 } 
                                 
                             }
                              
-                            log.Info("LocalUpdate databinded,  machineType :" + mt + " , update :" + tmp);
+                            log.Info("LocalUpdate databinded,  machineType :" + mt + " , update :" + boundIds);
                         }
                     }
 

@@ -244,15 +244,15 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                 // Bit 1 adds the local version, bit 2 the remote version, bit 4 the WSUS version.
                 // Sub-items are added in this order, so the column headers must follow the same
                 // bits and order; for example a rule of 5 gives local then WSUS.
-                if ((UIConstants.ShowColumnItemRule & 1) != 0)
+                if ((UIConstants.ShowColumnItemRule & UIConstants.ShowLocalColumn) != 0)
                 {
                     item.SubItems.Add(upInfo.Versioninlocal);
                 }
-                if ((UIConstants.ShowColumnItemRule & 2) != 0)
+                if ((UIConstants.ShowColumnItemRule & UIConstants.ShowRemoteColumn) != 0)
                 {
                     item.SubItems.Add(upInfo.RemoteVersion);
                 }
-                if ((UIConstants.ShowColumnItemRule & 4) != 0)
+                if ((UIConstants.ShowColumnItemRule & UIConstants.ShowWSUSColumn) != 0)
                 {
                     item.SubItems.Add(strWSUSVersion);
                 }
@@ -484,7 +484,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                 return false;
             }
 
-            if (_selectedUpdate.PackageType == 1 || _selectedUpdate.PackageType == 3)
+            if (_selectedUpdate.PackageType == (int)PackageType.UXSP || _selectedUpdate.PackageType == (int)PackageType.SeqPackage)
             {
                 return true;
             }

@@ -108,8 +108,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL
                         AddText(fs, line);
 
                         AddText(fs, String.Format("{0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {8}, {9}\r\n", LanguageManager.GetMessage("Common_Report_UpdateName"), LanguageManager.GetMessage("Common_Report_LocalUpdateID"), LanguageManager.GetMessage("Common_Report_LocalUpdateVersion"), LanguageManager.GetMessage("Common_Report_LocalUpdateFolder"), LanguageManager.GetMessage("Common_Report_RemoteUpdateID"), LanguageManager.GetMessage("Common_Report_RemoteUpdateVersion"), LanguageManager.GetMessage("Common_Report_RemoteUpdateFolder"), LanguageManager.GetMessage("Common_Report_WSUSUpdateGUID"), LanguageManager.GetMessage("Common_Report_WSUSUpdateName"), LanguageManager.GetMessage("Common_Report_WSUSUpdateVersion")));
-                        List<UpdateView> updateViewList = null;
-                        updateViewList = UpdateManagement.GetUpdateViewListByMachineType(machinetype);
+                        List<UpdateView> updateViewList = UpdateManagement.GetUpdateViewListByMachineType(machinetype);
                         if (updateViewList != null && updateViewList.Count > 0)
                         {
                             foreach (UpdateView uView in updateViewList)

@@ -24,7 +24,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.Persistence
 
         /// <summary>
         /// Runs only when the garbage collector finalizes the single instance, typically at process
-        /// exit; the column rule is reset before saving so it is stored with the constant value.
+        /// exit; the current column rule is copied into the preferences before saving.
         /// </summary>
         ~PersistenceManager ()
         {

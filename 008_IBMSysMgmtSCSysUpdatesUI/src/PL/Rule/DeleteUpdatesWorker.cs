@@ -85,8 +85,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL.Rule
             {
                 log.Info("Call UpdateManagement.DeleteUpdatesFromRepository : No update selected to delete.");
                 // An empty or null list is reported as a failure, not a no-op success.
-                KeyValuePair<bool, string> result = new KeyValuePair<bool, string>(false, "Invalid condition");
-                e.Result = result;
+                e.Result = new KeyValuePair<bool, string>(false, "Invalid condition");
             }
         }
     }

@@ -174,8 +174,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL.Rule
                     logger.Info("DownloadModule.DownloadRemoteUpdateByNameMachineList : No update selected to check");
                     // An empty or null selection is reported as a failure rather than treated as
                     // nothing to do.
-                    KeyValuePair<bool, string> kvp = new KeyValuePair<bool, string>(false, "Invalid condition");
-                    e.Result = kvp;
+                    e.Result = new KeyValuePair<bool, string>(false, "Invalid condition");
                     return;
                 }
             }
@@ -183,8 +182,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL.Rule
             {
                 // Any exception becomes a failed result carrying its message, so
                 // RunWorkerCompleted never sees an error from here.
-                KeyValuePair<bool, string> kvp = new KeyValuePair<bool, string>(false, ex.Message);
-                e.Result = kvp;
+                e.Result = new KeyValuePair<bool, string>(false, ex.Message);
             }
             
         }

@@ -149,8 +149,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.PL.Rule
             {
                 return 0;
             }
-            int currentProgress = (int)((double)PublishManager.GetFinishedUpdatesCount() / (double)PublishManager.GetPublishUpdatesCount() * 100);
-            return currentProgress;
+            return (int)((double)PublishManager.GetFinishedUpdatesCount() / PublishManager.GetPublishUpdatesCount() * 100);
         }
     }
 }
