@@ -216,7 +216,7 @@ namespace IBM.SysMgmt.Tests
         static ToolStripMenuItem ActionMenu()
         {
             FrmIBMSystemUpdates main = (FrmIBMSystemUpdates)AppDomain.CurrentDomain.GetData("main");
-            return (ToolStripMenuItem)main.MainMenuStrip.Items.Find("editToolStripMenuItem", false).Single();
+            return (ToolStripMenuItem)main.MainMenuStrip.Items.Find("actionToolStripMenuItem", false).Single();
         }
 
         /// <summary>

@@ -54,12 +54,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             this.ToolStripMenuItemEdit = new System.Windows.Forms.ToolStripMenuItem();
             this.preferencesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.setupWizardToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.ToolStripMenuItemSynchonize = new System.Windows.Forms.ToolStripMenuItem();
-            this.synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.ToolStripMenuItemView = new System.Windows.Forms.ToolStripMenuItem();
+            this.showUpdatesColumnToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.versionInLocalToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.versionOnRemoteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.versionOnWSUSToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.editToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+            this.actionToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.reportUpdatesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.retrieveRemoteDeploymentResultToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -84,8 +84,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             this.menuStripMain.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.ToolStripMenuItemFile,
             this.ToolStripMenuItemEdit,
-            this.ToolStripMenuItemSynchonize,
-            this.editToolStripMenuItem,
+            this.ToolStripMenuItemView,
+            this.actionToolStripMenuItem,
             this.helpToolStripMenuItem});
             this.menuStripMain.Location = new System.Drawing.Point(0, 0);
             this.menuStripMain.Name = "menuStripMain";
@@ -131,23 +131,23 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             this.setupWizardToolStripMenuItem.Text = "&Setup Wizard";
             this.setupWizardToolStripMenuItem.Click += new System.EventHandler(this.setupWizardToolStripMenuItem_Click);
             // 
-            // ToolStripMenuItemSynchonize
+            // ToolStripMenuItemView
             // 
-            this.ToolStripMenuItemSynchonize.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem});
-            this.ToolStripMenuItemSynchonize.Name = "ToolStripMenuItemSynchonize";
-            this.ToolStripMenuItemSynchonize.Size = new System.Drawing.Size(47, 21);
-            this.ToolStripMenuItemSynchonize.Text = "&View";
+            this.ToolStripMenuItemView.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.showUpdatesColumnToolStripMenuItem});
+            this.ToolStripMenuItemView.Name = "ToolStripMenuItemView";
+            this.ToolStripMenuItemView.Size = new System.Drawing.Size(47, 21);
+            this.ToolStripMenuItemView.Text = "&View";
             // 
-            // synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem
+            // showUpdatesColumnToolStripMenuItem
             // 
-            this.synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.showUpdatesColumnToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.versionInLocalToolStripMenuItem,
             this.versionOnRemoteToolStripMenuItem,
             this.versionOnWSUSToolStripMenuItem});
-            this.synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem.Name = "synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem";
-            this.synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem.Size = new System.Drawing.Size(208, 22);
-            this.synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem.Text = "&Show Updates Column";
+            this.showUpdatesColumnToolStripMenuItem.Name = "showUpdatesColumnToolStripMenuItem";
+            this.showUpdatesColumnToolStripMenuItem.Size = new System.Drawing.Size(208, 22);
+            this.showUpdatesColumnToolStripMenuItem.Text = "&Show Updates Column";
             // 
             // versionInLocalToolStripMenuItem
             // 
@@ -170,16 +170,16 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             this.versionOnWSUSToolStripMenuItem.Text = "Version on &WSUS";
             this.versionOnWSUSToolStripMenuItem.Click += new System.EventHandler(this.versionOnWSUSToolStripMenuItem_Click);
             // 
-            // editToolStripMenuItem
+            // actionToolStripMenuItem
             // 
-            this.editToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+            this.actionToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem,
             this.reportUpdatesToolStripMenuItem,
             this.retrieveRemoteDeploymentResultToolStripMenuItem});
-            this.editToolStripMenuItem.Name = "editToolStripMenuItem";
-            this.editToolStripMenuItem.Size = new System.Drawing.Size(56, 21);
-            this.editToolStripMenuItem.Text = "&Action";
-            this.editToolStripMenuItem.Click += new System.EventHandler(this.editToolStripMenuItem_Click);
+            this.actionToolStripMenuItem.Name = "actionToolStripMenuItem";
+            this.actionToolStripMenuItem.Size = new System.Drawing.Size(56, 21);
+            this.actionToolStripMenuItem.Text = "&Action";
+            this.actionToolStripMenuItem.Click += new System.EventHandler(this.actionToolStripMenuItem_Click);
             // 
             // upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem
             // 
@@ -336,16 +336,16 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
         private System.Windows.Forms.MenuStrip menuStripMain;
         private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItemFile;
         private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItemEdit;
-        private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItemSynchonize;
+        private System.Windows.Forms.ToolStripMenuItem ToolStripMenuItemView;
         private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem preferencesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem setupWizardToolStripMenuItem;
-        private System.Windows.Forms.ToolStripMenuItem synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem showUpdatesColumnToolStripMenuItem;
         private System.Windows.Forms.TreeView treeViewMain;
         private System.Windows.Forms.ImageList imageListForTreeView;
         private System.Windows.Forms.Panel panelUserControlContainer;
         private System.Windows.Forms.SplitContainer splitContainer1;
-        private System.Windows.Forms.ToolStripMenuItem editToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem actionToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem reportUpdatesToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;
@@ -400,12 +400,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             //Menu
             this.ToolStripMenuItemFile.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&File");
             this.ToolStripMenuItemEdit.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&Edit");
-            this.ToolStripMenuItemSynchonize.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&View");
+            this.ToolStripMenuItemView.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&View");
             this.exitToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&Exit");
             this.preferencesToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&Preferences");
             this.setupWizardToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&SetupWizard");
-            this.synchonizeIBMWebSiteUpdatesToLocalRepositoryToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&ShowUpdatesColumn");
-            this.editToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&Action");
+            this.showUpdatesColumnToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&ShowUpdatesColumn");
+            this.actionToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&Action");
             this.upgradeUXSPIAndCheckTheLatestMachineTypesToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&UpgradeUXSPi");
             this.reportUpdatesToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&GenerateUpdatesComparisonReport");
             this.helpToolStripMenuItem.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Menu_&Help");
@@ -470,7 +470,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                 p.LicenseInfoList = new System.Collections.Generic.List<Preference.LicenseInfo>();
                 p.LocalRepository = UIConstants.DefaultRepository;
                 p.OutBoundConnect = new OutBoundConnectivity();
-                p.OutBoundConnect.InternetStatus = 2;
+                p.OutBoundConnect.InternetStatus = UIConstants.ConnectDirectly;
                 p.OutBoundConnect.bAuthenticate = false;
                 p.OutBoundConnect.HostName = "";
                 p.OutBoundConnect.SetPassword("");
@@ -834,7 +834,6 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 
         private void CheckConditionForLaunch()
         {
-            Process cproc = Process.GetCurrentProcess();
             string msgBeforeExit = "";
             if (CheckSameProcessRun(out msgBeforeExit))
             {
@@ -1069,7 +1068,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             return false;
         }
 
-        private void editToolStripMenuItem_Click(object sender, EventArgs e)
+        private void actionToolStripMenuItem_Click(object sender, EventArgs e)
         {
             //usable
             this.reportUpdatesToolStripMenuItem.Enabled =
