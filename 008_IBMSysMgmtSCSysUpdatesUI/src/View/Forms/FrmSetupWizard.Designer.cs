@@ -77,7 +77,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             setupFinish.TitleName = Language.LanguageHelper.LanguageManager.GetMessage("Msg_00285");
             setupFinish.TitleSpecific = Language.LanguageHelper.LanguageManager.GetMessage("Msg_00286");
 			setupFinish.ResultPicture.Image = UI.Properties.Resources.st22_info_24;
-            setupFinish.Description = Language.LanguageHelper.LanguageManager.GetMessage("Msg_00287"); ;
+            setupFinish.Description = Language.LanguageHelper.LanguageManager.GetMessage("Msg_00287");
             setupFinish.SetAccessibleName(setupFinish.TitleName, setupFinish.TitleSpecific);
             InitializeComponent();
 
@@ -193,8 +193,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             ListViewItem general1 = new ListViewItem(new string[] { Language.LanguageHelper.LanguageManager.GetMessage("Msg_00291"), first });
             temp.Add(general1);
 
-            string second = "";
-            second = ucWizardStepWSUSServerCertificate.Get();
+            string second = ucWizardStepWSUSServerCertificate.Get();
             if (second.Trim() == "")
             {
                 second = "Self-signed certificate";
@@ -204,12 +203,12 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
 
 
             string third = "";
-            if (ucWizardStepOutboundConnectivity.Get().InternetStatus == 3)
+            if (ucWizardStepOutboundConnectivity.Get().InternetStatus == Common.UIConstants.ConnectProxy)
             {
                 third = string.Format(Language.LanguageHelper.LanguageManager.GetMessage("Msg_00293"), ucWizardStepOutboundConnectivity.Get().HostName,
                     ucWizardStepOutboundConnectivity.Get().Port);
             }
-            else if (ucWizardStepOutboundConnectivity.Get().InternetStatus == 1)
+            else if (ucWizardStepOutboundConnectivity.Get().InternetStatus == Common.UIConstants.NoConnection)
             {
                 third = Language.LanguageHelper.LanguageManager.GetMessage("Msg_00294");
             }
