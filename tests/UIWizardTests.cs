@@ -160,7 +160,7 @@ namespace IBM.SysMgmt.Tests
                 Assert.False(wizard.ButtonNext.Enabled);
                 Find<RadioButton>(wizard, "rbAccept").PerformClick();
                 Next(wizard);
-                Assert.Equal(2, Find<ListView>(wizard, "listView1").Items.Count);
+                Assert.Equal(2, Find<ListView>(wizard, "lvConfirm").Items.Count);
                 RunPublishPages(wizard);
                 Assert.Equal("The updates were published successfully.", ((WizardFinish)wizard.dictionaryStep[4]).Description);
             }
@@ -194,7 +194,7 @@ namespace IBM.SysMgmt.Tests
                 Next(wizard);
                 WaitFor(() => wizard.ButtonNext.Enabled);
                 Next(wizard);
-                Assert.Equal(Nic, Assert.Single(Find<ListView>(wizard, "listView1").Items.Cast<ListViewItem>()).SubItems[3].Text);
+                Assert.Equal(Nic, Assert.Single(Find<ListView>(wizard, "lvConfirm").Items.Cast<ListViewItem>()).SubItems[3].Text);
                 RunPublishPages(wizard);
                 Assert.Equal("The updates were downloaded. The updates were published.", ((WizardFinish)wizard.dictionaryStep[4]).Description);
                 wizard.ButtonFinish.PerformClick();

@@ -17,19 +17,19 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
         /// <summary>
         /// Rows of PublishManagerPL.publishSequenceInit: name, version, size, ID.
         /// </summary>
-        public ListView listView1;
+        public ListView lvConfirm;
         /// <summary>
         /// Force the install even where the update is not detected as needed.
         /// </summary>
-        public CheckBox checkBox1;
+        public CheckBox cbForceUndetected;
         /// <summary>
         /// Force a new install.
         /// </summary>
-        public CheckBox checkBox2;
+        public CheckBox cbForceNew;
         /// <summary>
         /// Allow a downgrade.
         /// </summary>
-        public CheckBox checkBox3;
+        public CheckBox cbDowngrade;
         private Button btnRemove;
         private PublishManagerPL publishPL = new PublishManagerPL();
         private bool expire;
@@ -52,14 +52,14 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             TitleName = expire ? "Confirm the Updates to Expire" : "Confirm the Updates to Publish";
             TitleSpecific = "Check the list of updates, remove those you do not want, and click Confirm.";
             InitializeComponent();
-            this.listView1.Columns.Add(LanguageManager.GetMessage("Common_ColHeader_UpdateName"), 250);
-            this.listView1.Columns.Add("Version", 80);
-            this.listView1.Columns.Add("Size (bytes)", 90);
-            this.listView1.Columns.Add(LanguageManager.GetMessage("Common_ColHeader_UpdateID"), 220);
+            this.lvConfirm.Columns.Add(LanguageManager.GetMessage("Common_ColHeader_UpdateName"), 250);
+            this.lvConfirm.Columns.Add("Version", 80);
+            this.lvConfirm.Columns.Add("Size (bytes)", 90);
+            this.lvConfirm.Columns.Add(LanguageManager.GetMessage("Common_ColHeader_UpdateID"), 220);
             // The force options only apply to publishing.
-            this.checkBox1.Visible = this.checkBox2.Visible = this.checkBox3.Visible = !expire;
-            this.listView1.AccessibleName = TitleName;
-            this.listView1.AccessibleDescription = TitleSpecific;
+            this.cbForceUndetected.Visible = this.cbForceNew.Visible = this.cbDowngrade.Visible = !expire;
+            this.lvConfirm.AccessibleName = TitleName;
+            this.lvConfirm.AccessibleDescription = TitleSpecific;
         }
 
         /// <summary>
@@ -69,8 +69,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
         {
             string msg;
             List<ListViewItem> items = publishPL.publishSequenceInit(list, machineType, expire, out msg);
-            this.listView1.Items.Clear();
-            this.listView1.Items.AddRange(items.ToArray());
+            this.lvConfirm.Items.Clear();
+            this.lvConfirm.Items.AddRange(items.ToArray());
         }
 
         /// <summary>
@@ -78,40 +78,40 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
         /// </summary>
         public bool ValidateCheckList()
         {
-            return this.listView1.Items.Count > 0;
+            return this.lvConfirm.Items.Count > 0;
         }
 
         public override void SetSelfFocus()
         {
-            this.listView1.Focus();
+            this.lvConfirm.Focus();
         }
 
         private void btnRemove_Click(object sender, EventArgs e)
         {
-            foreach (ListViewItem item in this.listView1.SelectedItems)
+            foreach (ListViewItem item in this.lvConfirm.SelectedItems)
             {
                 publishPL.RemoveUpdateByID(item.SubItems[3].Text);
-                this.listView1.Items.Remove(item);
+                this.lvConfirm.Items.Remove(item);
             }
         }
 
         #region Component Designer generated code
         private void InitializeComponent()
         {
-            this.listView1 = new ListView();
-            this.checkBox1 = new CheckBox();
-            this.checkBox2 = new CheckBox();
-            this.checkBox3 = new CheckBox();
+            this.lvConfirm = new ListView();
+            this.cbForceUndetected = new CheckBox();
+            this.cbForceNew = new CheckBox();
+            this.cbDowngrade = new CheckBox();
             this.btnRemove = new Button();
             this.SuspendLayout();
-            this.listView1.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            this.listView1.FullRowSelect = true;
-            this.listView1.HideSelection = false;
-            this.listView1.Location = new Point(30, 10);
-            this.listView1.Name = "listView1";
-            this.listView1.Size = new Size(590, 215);
-            this.listView1.TabIndex = 0;
-            this.listView1.View = System.Windows.Forms.View.Details;
+            this.lvConfirm.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            this.lvConfirm.FullRowSelect = true;
+            this.lvConfirm.HideSelection = false;
+            this.lvConfirm.Location = new Point(30, 10);
+            this.lvConfirm.Name = "lvConfirm";
+            this.lvConfirm.Size = new Size(590, 215);
+            this.lvConfirm.TabIndex = 0;
+            this.lvConfirm.View = System.Windows.Forms.View.Details;
             this.btnRemove.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.btnRemove.Location = new Point(530, 230);
             this.btnRemove.Name = "btnRemove";
@@ -119,29 +119,29 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
             this.btnRemove.TabIndex = 1;
             this.btnRemove.Text = "&Remove";
             this.btnRemove.Click += new EventHandler(this.btnRemove_Click);
-            this.checkBox1.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            this.checkBox1.AutoSize = true;
-            this.checkBox1.Location = new Point(30, 240);
-            this.checkBox1.Name = "checkBox1";
-            this.checkBox1.TabIndex = 2;
-            this.checkBox1.Text = "Install even where the update is not detected as needed";
-            this.checkBox2.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            this.checkBox2.AutoSize = true;
-            this.checkBox2.Location = new Point(30, 265);
-            this.checkBox2.Name = "checkBox2";
-            this.checkBox2.TabIndex = 3;
-            this.checkBox2.Text = "Force a new install";
-            this.checkBox3.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-            this.checkBox3.AutoSize = true;
-            this.checkBox3.Location = new Point(30, 290);
-            this.checkBox3.Name = "checkBox3";
-            this.checkBox3.TabIndex = 4;
-            this.checkBox3.Text = "Allow a downgrade to this version";
-            this.Controls.Add(this.listView1);
+            this.cbForceUndetected.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            this.cbForceUndetected.AutoSize = true;
+            this.cbForceUndetected.Location = new Point(30, 240);
+            this.cbForceUndetected.Name = "cbForceUndetected";
+            this.cbForceUndetected.TabIndex = 2;
+            this.cbForceUndetected.Text = "Install even where the update is not detected as needed";
+            this.cbForceNew.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            this.cbForceNew.AutoSize = true;
+            this.cbForceNew.Location = new Point(30, 265);
+            this.cbForceNew.Name = "cbForceNew";
+            this.cbForceNew.TabIndex = 3;
+            this.cbForceNew.Text = "Force a new install";
+            this.cbDowngrade.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+            this.cbDowngrade.AutoSize = true;
+            this.cbDowngrade.Location = new Point(30, 290);
+            this.cbDowngrade.Name = "cbDowngrade";
+            this.cbDowngrade.TabIndex = 4;
+            this.cbDowngrade.Text = "Allow a downgrade to this version";
+            this.Controls.Add(this.lvConfirm);
             this.Controls.Add(this.btnRemove);
-            this.Controls.Add(this.checkBox1);
-            this.Controls.Add(this.checkBox2);
-            this.Controls.Add(this.checkBox3);
+            this.Controls.Add(this.cbForceUndetected);
+            this.Controls.Add(this.cbForceNew);
+            this.Controls.Add(this.cbDowngrade);
             this.Name = "UCPublishWizardConfirm";
             this.Size = new Size(650, 330);
             this.ResumeLayout(false);

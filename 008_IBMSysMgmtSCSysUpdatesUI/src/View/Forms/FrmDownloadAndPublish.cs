@@ -99,7 +99,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                         ucPublishProcess.InitListView();
                         // The three confirm check boxes are passed to the publish worker in this
                         // order.
-                        ucPublishProcess.InitPublishWorker(ucPublishConfirm.checkBox1.Checked, ucPublishConfirm.checkBox2.Checked, ucPublishConfirm.checkBox3.Checked);
+                        ucPublishProcess.InitPublishWorker(ucPublishConfirm.cbForceUndetected.Checked, ucPublishConfirm.cbForceNew.Checked, ucPublishConfirm.cbDowngrade.Checked);
                         ButtonNext.Enabled = ucPublishProcess.getButtonState();
                         ButtonCancel.Enabled = ucPublishProcess.getButtonState();
                         break;
@@ -151,8 +151,7 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
             List<object> objs = ucPublishProcess.PublishResult;
             bool b = (bool)objs[0];
             string s = (string)objs[1];
-            KeyValuePair<bool, string> keyvalue = new KeyValuePair<bool, string>(b, s);
-            return keyvalue;
+            return new KeyValuePair<bool, string>(b, s);
         }
 
         /// <summary>

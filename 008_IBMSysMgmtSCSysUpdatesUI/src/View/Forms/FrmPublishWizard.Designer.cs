@@ -181,8 +181,8 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Forms
                             ButtonNext.Text = Language.LanguageHelper.LanguageManager.GetMessage("Common_Button_&Next");
                             ButtonPrevious.Enabled = false;
                             ButtonCancel.Enabled = false;
-                            ucWizardProcess.InitListView(ucWizardConfirm.listView1);
-                            ucWizardProcess.InitPublishWorker(ucWizardConfirm.checkBox1.Checked, ucWizardConfirm.checkBox2.Checked,ucWizardConfirm.checkBox3.Checked);
+                            ucWizardProcess.InitListView(ucWizardConfirm.lvConfirm);
+                            ucWizardProcess.InitPublishWorker(ucWizardConfirm.cbForceUndetected.Checked, ucWizardConfirm.cbForceNew.Checked,ucWizardConfirm.cbDowngrade.Checked);
                             ButtonNext.Enabled = ucWizardProcess.getButtonState();
                             ButtonCancel.Enabled = ucWizardProcess.getButtonState();
                         }
