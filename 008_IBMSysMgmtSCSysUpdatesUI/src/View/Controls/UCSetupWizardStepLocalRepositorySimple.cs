@@ -107,10 +107,9 @@ namespace IBM.SysMgmt.SC.SysUpdates.UI.View.Controls
         {
             if (!Validator.isFilePath(this.tbCurrentPosition.Text))
             {
-                string msg = "SCCM1003E";
                 // The exception message is the message code that
                 // UIConstants.MessageName.InvalidFilePath also holds.
-                throw new Exception(msg);
+                throw new Exception("SCCM1003E");
             }
         }
 
